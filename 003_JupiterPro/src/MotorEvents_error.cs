@@ -1,0 +1,40 @@
+namespace JupiterPro
+{
+	using System;
+	using System.Windows.Forms;
+
+	public partial class MotorEvents
+	{
+		public string ErrorInfo(string error_name) 
+		{
+			string retVal = "";
+
+			// IndexOf > 0 ignores a match at position 0, so a message that starts with the phrase
+			// is passed through unchanged.
+			if (error_name.IndexOf("format pliku") > 0)
+			{
+				retVal = "Błąd importu pliku. " + "\n"
+					+ "Sprawdź czy w polu: 'Okres' wybrany jest właściwy rok.";
+			}
+			else
+				if (error_name.IndexOf("Nie można odszyfrować danych") > 0)
+			{
+				retVal = "Błąd importu pliku. " + "\n"
+					+ "Sprawdź czy w polu: 'Okres' wybrany jest właściwy rok.";
+			}
+			else
+				if (error_name.IndexOf("data not compatible with current engine") > 0)
+			{
+				retVal = "Błąd importu pliku. " + "\n"
+					+ "Sprawdź czy w polu: 'Okres' wybrany jest właściwy rok" + "\n"
+					+ "i w polu 'Rozliczenia' wybrany jest właściwy rodzaj rozliczeń.";
+			}
+			else
+			{
+				retVal = error_name;
+			}
+
+			return retVal;
+		}
+	}
+}
