@@ -1,7 +1,7 @@
 // Stand-in for the MotorX form engine (motorx.ocx, an ActiveX form renderer), written from its
 // callers (shared/notes/motorx.md §4). It reads plain XML form scripts:
 //   <script name version> <page name/>* <action label exvar|import [var] [fill="field .."]/>*
-//     <decl name> <var name type="text|money|int" [page] [input=label] [value] [exvar] [import="a1|a2|.."] [calc]/>* </decl>+
+//     <decl name> <var name type="text|money|int" [page] [input=label shown] [value] [exvar] [import="a1|a2|.."] [calc]/>* </decl>+
 //     <export> <var name type ref|calc|value/>* </export> </script>
 // asks the host for the exvar/import fields through the event sink (the answer comes back by
 // SetEventResult), computes calc fields with DataTable.Compute and shows the fields as labelled
@@ -299,8 +299,8 @@ namespace MotorX
 			if (string.IsNullOrEmpty(katalog)) katalog = Path.GetTempPath();
 			StringBuilder sb = new StringBuilder(a_sHeader + Environment.NewLine + Nazwa() + Environment.NewLine);
 			foreach (XmlElement pole in pola)
-				if (!pole.GetAttribute("name").StartsWith("_"))
-					sb.AppendLine(Etykieta(pole) + ": " + Format(wartosci[pole.GetAttribute("name")], pole.GetAttribute("type")));
+				if (pole.HasAttribute("input"))
+					sb.AppendLine(pole.GetAttribute("input") + ": " + Format(wartosci[pole.GetAttribute("name")], pole.GetAttribute("type")));
 			sb.AppendLine(a_sFooter);
 			Directory.CreateDirectory(katalog);
 			File.WriteAllText(Path.Combine(katalog, string.Format("{0}_{1:yyyyMMdd_HHmmss}_{2}.txt", Nazwa(), DateTime.Now, ++wydruki)), sb.ToString(), Encoding.UTF8);
@@ -314,14 +314,9 @@ namespace MotorX
 
 		public string GetScriptVersion() { return skrypt == null ? "" : skrypt.DocumentElement.GetAttribute("version"); }
 
-		static string Etykieta(XmlElement pole)
-		{
-			return pole.HasAttribute("input") ? pole.GetAttribute("input") : pole.GetAttribute("name");
-		}
-
 		/// <summary>
-		/// The view: the script's action buttons, a labelled text box per field (names starting
-		/// with "_" are hidden), and the wizard bar with the page and "Dalej".
+		/// The view: the script's action buttons, a text box per field labelled by its input
+		/// attribute (fields without one are not shown), and the wizard bar with the page and "Dalej".
 		/// </summary>
 		void Buduj()
 		{
@@ -333,8 +328,8 @@ namespace MotorX
 			foreach (XmlElement pole in pola)
 			{
 				string nazwa = pole.GetAttribute("name");
-				if (nazwa.StartsWith("_")) continue;
-				panelPol.Controls.Add(new Label { Text = Etykieta(pole), Location = new Point(8, y + 3), Size = new Size(260, 20) });
+				if (!pole.HasAttribute("input")) continue;
+				panelPol.Controls.Add(new Label { Text = pole.GetAttribute("input"), Location = new Point(8, y + 3), Size = new Size(260, 20) });
 				TextBox tb = new TextBox { Tag = nazwa, Location = new Point(272, y), Size = new Size(220, 20) };
 				tb.TextChanged += new EventHandler(Pole_TextChanged);
 				panelPol.Controls.Add(tb);
