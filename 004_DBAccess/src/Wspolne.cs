@@ -349,6 +349,53 @@ namespace DBAccess
             return ret;
         } // GetWersja
 
+        /// <summary>
+        /// Rok aplikacji (sRokAplikacji) wersji, którą dbo.WersjaRozliczeniaNew wybiera dla rodzaju
+        /// i daty; null, gdy nie ma połączenia, wersji lub wystąpi SqlException.
+        /// </summary>
+        public static string GetRokAplikacji(int id_rodzaju, DateTime dt)
+        {
+            SqlConnection conn = GetConnection();
+            if (conn == null) return null;
+
+            SqlCommand cmd = new SqlCommand("select sRokAplikacji from tWersja_Rozliczen " +
+                "where id=dbo.WersjaRozliczeniaNew(@id_rodzaju,@data)", conn);
+            cmd.Parameters.Add("@id_rodzaju", SqlDbType.Int).Value = id_rodzaju;
+            cmd.Parameters.Add("@data", SqlDbType.DateTime).Value = dt.Date;
+            try
+            {
+                return cmd.ExecuteScalar() as string;
+            }
+            catch (SqlException sex)
+            {
+                Wspolne.HandleException(sex);
+                return null;
+            }
+        } // GetRokAplikacji
+
+        /// <summary>
+        /// Czy rozliczenie jest zbiorcze, czyli ma powiązane rozliczenia źródłowe
+        /// (id_zbiorcze w tPOWIAZANIA_ROZLICZEN); false także bez połączenia lub po SqlException.
+        /// </summary>
+        public static bool CzyRozliczenieZbiorcze(int id_rozliczenia)
+        {
+            SqlConnection conn = GetConnection();
+            if (conn == null) return false;
+
+            SqlCommand cmd = new SqlCommand("select count(*) from tPOWIAZANIA_ROZLICZEN " +
+                "where id_zbiorcze=@id", conn);
+            cmd.Parameters.Add("@id", SqlDbType.Int).Value = id_rozliczenia;
+            try
+            {
+                return (int)cmd.ExecuteScalar() > 0;
+            }
+            catch (SqlException sex)
+            {
+                Wspolne.HandleException(sex);
+                return false;
+            }
+        } // CzyRozliczenieZbiorcze
+
         #region Połączenie z bazą
 
         /// <summary>
@@ -363,6 +410,29 @@ namespace DBAccess
         }
 
         private static string keyName = null;
+
+        /// <summary>
+        /// Ustawia dane logowania, które GetConnection próbuje najpierw: "sa" z własnym hasłem
+        /// (wartość "haslo" klucza z SetParams, bez niej puste), oraz tryb roboczy e-deklaracji
+        /// (wartość "TrybRoboczy": "tak" to bramka produkcyjna).
+        /// </summary>
+        public static void EnterOwnPassword()
+        {
+            RegistryKey rk = Registry.LocalMachine.OpenSubKey(keyName, false);
+            if (rk == null) return;
+            defaultUser = "sa";
+            defaultPwd = (string)rk.GetValue("haslo", "");
+            sTrybRoboczy = (string)rk.GetValue("TrybRoboczy", "");
+            rk.Close();
+        }
+
+        /// <summary>
+        /// Hasło ostatniego udanego lub próbowanego logowania (dla SQLBackupRestore).
+        /// </summary>
+        public static string GetPassword()
+        {
+            return lpwd;
+        }
         /// <summary>
         /// Funkcja odczytująca z rejestru bazy danych powiązanej z aplikacją.
         /// </summary>
