@@ -21,6 +21,14 @@ namespace JupiterPro
 		/// </summary>
 		private System.ComponentModel.Container components = null;
 
+		public cmpWebBrowser()
+		{
+			InitializeComponent();
+			// The browser has no document until it has loaded a page, and setBrowserHtml writes into
+			// the current document, so a blank one is loaded first.
+			axWebBrowser1.Navigate("about:blank");
+		}
+
 		/// <summary>
 		/// Only the designer container is disposed here; the browser control is a child control and
 		/// is disposed with the base control.

@@ -1,0 +1,51 @@
+<?xml version="1.0" encoding="utf-8"?>
+<!-- Dane osoby: widok wiersza <klient> z vKlienci (FOR XML AUTO, ELEMENTS) z jej firmami. -->
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
+  <xsl:output method="xml" omit-xml-declaration="yes" encoding="utf-8"/>
+  <xsl:template match="/">
+    <html>
+      <head><title>Dane osoby</title></head>
+      <body SCROLL="auto" style="background-color:D4D0C8;font-family:Tahoma;font-size:8pt">
+        <xsl:apply-templates select="klient"/>
+      </body>
+    </html>
+  </xsl:template>
+  <xsl:template match="klient">
+    <h3><xsl:value-of select="concat(Imię, ' ', Nazwisko)"/></h3>
+    <table>
+      <tr><td>NIP</td><td><xsl:value-of select="NIP"/></td></tr>
+      <tr><td>PESEL</td><td><xsl:value-of select="Pesel"/></td></tr>
+      <tr><td>Nazwisko rodowe</td><td><xsl:value-of select="NazwiskoRodowe"/></td></tr>
+      <tr><td>Imię ojca</td><td><xsl:value-of select="ImięOjca"/></td></tr>
+      <tr><td>Imię matki</td><td><xsl:value-of select="ImięMatki"/></td></tr>
+      <tr><td>Data urodzenia</td><td><xsl:value-of select="DataUrodzenia"/></td></tr>
+      <tr><td>Miejsce urodzenia</td><td><xsl:value-of select="MiejsceUrodzenia"/></td></tr>
+      <tr><td>Płeć</td><td><xsl:value-of select="Płeć"/></td></tr>
+      <tr><td>Dokument</td><td><xsl:value-of select="concat(RodzajDokumentu, ' ', NumerDokumentu, ' ', KodKrajuDokumentu)"/></td></tr>
+      <tr><td>Adres</td><td><xsl:value-of select="concat(Ulica, ' ', Dom)"/><xsl:if test="Lokal != ''">/<xsl:value-of select="Lokal"/></xsl:if></td></tr>
+      <tr><td></td><td><xsl:value-of select="concat(KodPocztowy, ' ', Miejscowość)"/><xsl:if test="Poczta != Miejscowość">, poczta <xsl:value-of select="Poczta"/></xsl:if></td></tr>
+      <tr><td>Gmina</td><td><xsl:value-of select="Gmina"/></td></tr>
+      <tr><td>Powiat</td><td><xsl:value-of select="Powiat"/></td></tr>
+      <tr><td>Województwo</td><td><xsl:value-of select="Województwo"/></td></tr>
+      <tr><td>Kraj</td><td><xsl:value-of select="Kraj"/></td></tr>
+      <tr><td>Telefon</td><td><xsl:value-of select="Telefon"/></td></tr>
+      <tr><td>Faks</td><td><xsl:value-of select="Faks"/></td></tr>
+      <tr><td>E-mail</td><td><xsl:value-of select="Email"/></td></tr>
+      <tr><td>Urząd skarbowy</td><td><xsl:value-of select="NazwaUS"/></td></tr>
+      <tr><td>Komentarz</td><td><xsl:value-of select="Komentarz"/></td></tr>
+    </table>
+    <xsl:if test="powiazanie/firma/sNazwa_skr">
+      <h4>Firmy</h4>
+      <table>
+        <xsl:for-each select="powiazanie[firma/sNazwa_skr]">
+          <tr>
+            <td><xsl:value-of select="firma/sNazwa_skr"/></td>
+            <td><xsl:value-of select="firma/sNIP"/></td>
+            <td><xsl:value-of select="firma/FormaPrawna"/></td>
+            <td><xsl:value-of select="sPowiazanie"/></td>
+          </tr>
+        </xsl:for-each>
+      </table>
+    </xsl:if>
+  </xsl:template>
+</xsl:stylesheet>
