@@ -132,8 +132,8 @@ namespace JupiterPro
             try
             {
                 SqlCommand cmd = new SqlCommand("SELECT f.sNazwa,f.sNazwa_skr,f.sNIP,f.sREGON,f.cFormaPrawna,f.cRodzaj,f.sImie,f.sNazwisko," +
-                    "convert(varchar(10),f.dtDataUrodz,105),f.sImieReprezentant,f.sNazwiskoReprezentant,f.sKomentarz,f.sKodUS,u.s_poczta+' '+u.s_nazwa," +
-                    "a.sUlica,a.sDom,a.sLokal,a.sMiejscowosc,a.sKodpocztowy,a.sPoczta,a.sPowiat,a.sGmina,a.idWojew,w.sNazwa,a.sKraj,a.sKodKraju," +
+                    "f.sDataUrodz,f.sImieReprezentant,f.sNazwiskoReprezentant,f.sKomentarz,f.sKodUS,u.s_poczta+' '+u.s_nazwa," +
+                    "a.sUlica,a.sDom,a.sLokal,a.sMiejscowosc,a.sKodpocztowy,a.sPoczta,a.sPowiat,a.sGmina,a.idWojew,w.sNazwa,a.sKraj,f.sKodKraju," +
                     "a.sTelefon,a.sFaks,a.sEmail FROM tFirma f LEFT JOIN tadres a ON f.idAdres=a.id LEFT JOIN twojewodztwa w ON a.idWojew=w.id " +
                     "LEFT JOIN tUSK_DANE_PODSTAWOWE u ON f.sKodUS=u.s_kod_urzedu WHERE f.id=@id", cs);
                 cmd.Parameters.AddWithValue("@id", id);
@@ -238,16 +238,14 @@ namespace JupiterPro
                 cmd.CommandType = System.Data.CommandType.StoredProcedure;
                 cmd.Parameters.AddWithValue("@id", id > 0 ? (object)id : DBNull.Value);
                 cmd.Parameters.AddWithValue("@snazwa", DBAccess.Wspolne.SetSpar(sNazwa));
-                cmd.Parameters.AddWithValue("@snazwa_skr", DBAccess.Wspolne.SetSpar(sNazwaSkr));
+                cmd.Parameters.AddWithValue("@snazwaskr", DBAccess.Wspolne.SetSpar(sNazwaSkr));
                 cmd.Parameters.AddWithValue("@snip", DBAccess.Wspolne.SetSpar(sNIP));
                 cmd.Parameters.AddWithValue("@sregon", DBAccess.Wspolne.SetSpar(sREGON));
                 cmd.Parameters.AddWithValue("@cformaprawna", DBAccess.Wspolne.SetSpar(sFormaPrawna));
                 cmd.Parameters.AddWithValue("@crodzaj", DBAccess.Wspolne.SetSpar(cRodzaj.ToString()));
                 cmd.Parameters.AddWithValue("@simie", DBAccess.Wspolne.SetSpar(sImie));
                 cmd.Parameters.AddWithValue("@snazwisko", DBAccess.Wspolne.SetSpar(sNazwisko));
-                DateTime dt;
-                cmd.Parameters.AddWithValue("@dtdataurodz", DateTime.TryParseExact(sDataUrodz, "dd-MM-yyyy",
-                    System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dt) ? (object)dt : DBNull.Value);
+                cmd.Parameters.AddWithValue("@sdataurodz", DBAccess.Wspolne.SetSpar(sDataUrodz));
                 cmd.Parameters.AddWithValue("@simiereprezentant", DBAccess.Wspolne.SetSpar(sImieReprezentant));
                 cmd.Parameters.AddWithValue("@snazwiskoreprezentant", DBAccess.Wspolne.SetSpar(sNazwiskoReprezentant));
                 cmd.Parameters.AddWithValue("@skomentarz", DBAccess.Wspolne.SetSpar(sKomentarz));
@@ -266,7 +264,7 @@ namespace JupiterPro
                 cmd.Parameters.AddWithValue("@sfaks", DBAccess.Wspolne.SetSpar(sFaks));
                 cmd.Parameters.AddWithValue("@semail", DBAccess.Wspolne.SetSpar(sEmail));
                 cmd.Parameters.AddWithValue("@idwojew", idWojew > 0 ? (object)idWojew : DBNull.Value);
-                SqlParameter mypkout = cmd.Parameters.Add("@idkout", System.Data.SqlDbType.Int);
+                SqlParameter mypkout = cmd.Parameters.Add("@idfout", System.Data.SqlDbType.Int);
                 mypkout.Direction = System.Data.ParameterDirection.Output;
                 cmd.Parameters.Add("@idaout", System.Data.SqlDbType.Int).Direction = System.Data.ParameterDirection.Output;
                 cmd.ExecuteNonQuery();

@@ -20,7 +20,6 @@ namespace JupiterPro
         public string sPesel;
         public string sRodzajDokumentu;
         public string sNumerDokumentu;
-        public string sKodKrajuDokumentu;
         public string sObywatelstwo;
         /// <summary>
         /// Birth date as the engine takes it, dd-MM-yyyy.
@@ -73,7 +72,7 @@ namespace JupiterPro
         private void ClearData()
         {
             sImie = ""; sNazwisko = ""; sNazwiskoRodowe = ""; sImieOjca = ""; sImieMatki = "";
-            sNIP = ""; sPesel = ""; sRodzajDokumentu = ""; sNumerDokumentu = ""; sKodKrajuDokumentu = "";
+            sNIP = ""; sPesel = ""; sRodzajDokumentu = ""; sNumerDokumentu = "";
             sObywatelstwo = ""; sDataUrodz = ""; sMiejsceUrodz = "";
             cPlec = ' ';
             cIdentyfikatorPodatkowy = ' ';
@@ -146,9 +145,9 @@ namespace JupiterPro
             try
             {
                 SqlCommand cmd = new SqlCommand("SELECT k.sImie,k.sNazwisko,k.sNazwiskoRodowe,k.sImieOjca,k.sImieMatki,k.sNIP,k.sPESEL," +
-                    "k.sRodzajDokumentu,k.sNumerDokumentu,k.sKodKrajuDokumentu,k.sObywatelstwo,convert(varchar(10),k.dtDataUrodz,105),k.sMiejsceUrodz," +
+                    "k.sRodzajDokumentu,k.sNumerDokumentu,k.sObywatelstwo,k.sDataUrodz,k.sMiejsceUrodz," +
                     "k.cPlec,k.cIdentyfikatorPodatkowy,a.sUlica,a.sDom,a.sLokal,a.sMiejscowosc,a.sKodpocztowy,a.sPoczta,a.sPowiat,a.sGmina," +
-                    "a.idWojew,w.sNazwa,a.sKraj,a.sKodKraju,a.sTelefon,a.sFaks,a.sEmail,k.sKodUS,u.s_poczta+' '+u.s_nazwa,k.sKomentarz " +
+                    "a.idWojew,w.sNazwa,a.sKraj,k.sKodKraju,a.sTelefon,a.sFaks,a.sEmail,k.sKodUS,u.s_poczta+' '+u.s_nazwa,k.sKomentarz " +
                     "FROM tKlient k LEFT JOIN tadres a ON k.idAdres=a.id LEFT JOIN twojewodztwa w ON a.idWojew=w.id " +
                     "LEFT JOIN tUSK_DANE_PODSTAWOWE u ON k.sKodUS=u.s_kod_urzedu WHERE k.id=@id", cs);
                 cmd.Parameters.AddWithValue("@id", id);
@@ -157,15 +156,15 @@ namespace JupiterPro
                 {
                     sImie = Pole(dr, 0); sNazwisko = Pole(dr, 1); sNazwiskoRodowe = Pole(dr, 2);
                     sImieOjca = Pole(dr, 3); sImieMatki = Pole(dr, 4); sNIP = Pole(dr, 5); sPesel = Pole(dr, 6);
-                    sRodzajDokumentu = Pole(dr, 7); sNumerDokumentu = Pole(dr, 8); sKodKrajuDokumentu = Pole(dr, 9);
-                    sObywatelstwo = Pole(dr, 10); sDataUrodz = Pole(dr, 11); sMiejsceUrodz = Pole(dr, 12);
-                    cPlec = Znak(dr, 13); cIdentyfikatorPodatkowy = Znak(dr, 14);
-                    sUlica = Pole(dr, 15); sDom = Pole(dr, 16); sLokal = Pole(dr, 17); sMiejscowosc = Pole(dr, 18);
-                    sKodpocztowy = Pole(dr, 19); sPoczta = Pole(dr, 20); sPowiat = Pole(dr, 21); sGmina = Pole(dr, 22);
-                    idWojew = dr.IsDBNull(23) ? -1 : dr.GetInt32(23);
-                    sWojew = Pole(dr, 24); sKraj = Pole(dr, 25); sKodKraju = Pole(dr, 26);
-                    sTelefon = Pole(dr, 27); sFaks = Pole(dr, 28); sEmail = Pole(dr, 29);
-                    sKodUS = Pole(dr, 30); sUS = Pole(dr, 31); sKomentarz = Pole(dr, 32);
+                    sRodzajDokumentu = Pole(dr, 7); sNumerDokumentu = Pole(dr, 8);
+                    sObywatelstwo = Pole(dr, 9); sDataUrodz = Pole(dr, 10); sMiejsceUrodz = Pole(dr, 11);
+                    cPlec = Znak(dr, 12); cIdentyfikatorPodatkowy = Znak(dr, 13);
+                    sUlica = Pole(dr, 14); sDom = Pole(dr, 15); sLokal = Pole(dr, 16); sMiejscowosc = Pole(dr, 17);
+                    sKodpocztowy = Pole(dr, 18); sPoczta = Pole(dr, 19); sPowiat = Pole(dr, 20); sGmina = Pole(dr, 21);
+                    idWojew = dr.IsDBNull(22) ? -1 : dr.GetInt32(22);
+                    sWojew = Pole(dr, 23); sKraj = Pole(dr, 24); sKodKraju = Pole(dr, 25);
+                    sTelefon = Pole(dr, 26); sFaks = Pole(dr, 27); sEmail = Pole(dr, 28);
+                    sKodUS = Pole(dr, 29); sUS = Pole(dr, 30); sKomentarz = Pole(dr, 31);
                 }
                 dr.Close();
                 cmd = new SqlCommand("SELECT f.id FROM tFirmaKlient fk JOIN tFirma f ON f.id=fk.id_firma " +
@@ -235,11 +234,8 @@ namespace JupiterPro
                 cmd.Parameters.AddWithValue("@spesel", DBAccess.Wspolne.SetSpar(sPesel));
                 cmd.Parameters.AddWithValue("@srodzajdokumentu", DBAccess.Wspolne.SetSpar(sRodzajDokumentu));
                 cmd.Parameters.AddWithValue("@snumerdokumentu", DBAccess.Wspolne.SetSpar(sNumerDokumentu));
-                cmd.Parameters.AddWithValue("@skodkrajudokumentu", DBAccess.Wspolne.SetSpar(sKodKrajuDokumentu));
                 cmd.Parameters.AddWithValue("@sobywatelstwo", DBAccess.Wspolne.SetSpar(sObywatelstwo));
-                DateTime dt;
-                cmd.Parameters.AddWithValue("@dtdataurodz", DateTime.TryParseExact(sDataUrodz, "dd-MM-yyyy",
-                    System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dt) ? (object)dt : DBNull.Value);
+                cmd.Parameters.AddWithValue("@sdataurodz", DBAccess.Wspolne.SetSpar(sDataUrodz));
                 cmd.Parameters.AddWithValue("@smiejsceurodz", DBAccess.Wspolne.SetSpar(sMiejsceUrodz));
                 cmd.Parameters.AddWithValue("@cplec", DBAccess.Wspolne.SetSpar(cPlec.ToString()));
                 cmd.Parameters.AddWithValue("@cidentyfikatorpodatkowy", DBAccess.Wspolne.SetSpar(cIdentyfikatorPodatkowy.ToString()));

@@ -457,7 +457,7 @@ namespace JupiterPro
         public int WybierzFirme()
         {
             XmlNode nodeRoot = MFDoc.SelectSingleNode("eksport/firmy");
-            WybierzFirme wybrfirm = new WybierzFirme();
+            WybierzMF wybrfirm = new WybierzMF();
             ListViewItem pozycja;
             int i = 0;
             // Enumerates every child of eksport/firmy. The cast to XmlElement throws on a comment
