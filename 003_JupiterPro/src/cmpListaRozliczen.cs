@@ -1596,7 +1596,7 @@ namespace JupiterPro
             foreach (string id_rozliczeniatmp in idRozliczenList)
             {
 
-                Rozliczenie rozliczeniatmp = new Rozliczenie(id_rozliczeniatmp, Wspolne.GetConnection());
+                Paka.Rozliczenie rozliczeniatmp = new Paka.Rozliczenie(id_rozliczeniatmp, Wspolne.GetConnection());
                 // Returns that are not ready are skipped without notice. A failing CreateAll
                 // aborts the whole batch, and anything created before it is kept.
                 if (rozliczeniatmp.IsReady())
@@ -1670,13 +1670,13 @@ namespace JupiterPro
             }
             foreach (string id_rozliczeniatmp in idRozliczenList)
             {
-                Rozliczenie rozliczeniatmp1 = new Rozliczenie(id_rozliczeniatmp, Wspolne.GetConnection());
+                Paka.Rozliczenie rozliczeniatmp1 = new Paka.Rozliczenie(id_rozliczeniatmp, Wspolne.GetConnection());
                 allrozl.Add(rozliczeniatmp1);
             }
             {
                 RCollection rl = new RCollection(RCollection.CollectionType.bulk);
                 this.Cursor = Cursors.WaitCursor;
-                foreach (Rozliczenie roz1 in allrozl)
+                foreach (Paka.Rozliczenie roz1 in allrozl)
                     rl.Add(roz1);
                 {
                     // The combined data is produced for the fixed script name "PIT_11Z(21)".
@@ -1696,7 +1696,7 @@ namespace JupiterPro
                                     this.ZapiszPowiazania(id_zbiorcze, idRozliczenList);
                                     this.Cursor = Cursors.WaitCursor;
                                     {
-                                        Rozliczenie rozliczenie = new Rozliczenie(t_dane, "Zbiorcze A", sWizzard);
+                                        Paka.Rozliczenie rozliczenie = new Paka.Rozliczenie(t_dane, "Zbiorcze A", sWizzard);
                                         {
                                             if (rozliczenie.IsReady())
                                             {
