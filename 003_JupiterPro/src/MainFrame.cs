@@ -808,12 +808,9 @@ namespace JupiterPro
 			// The installed product version is sent with the query, so the server can compare it.
 			string	site_ver	=	"http://kestrel.example/sprawdz_wersje/ver_new.html?app=J08PRO&ver_klient="+Application.ProductVersion;
 			this.Cursor = Cursors.WaitCursor;
-			UpdateApp	u	=	new UpdateApp();
-			u.CheckVersion(site_ver);
-			// The cursor is reset before ShowDialog, because the dialog blocks until the user
-			// closes it.
+			// The page is shown in the browser, as Explorer does it.
+			System.Diagnostics.Process.Start("IExplore", site_ver);
 			this.Cursor = Cursors.Default;
-			u.ShowDialog(this);
 		}
 
 		public void mnuPodatnicyOsoby_Click(object sender, System.EventArgs e)
@@ -840,7 +837,9 @@ namespace JupiterPro
 
 		private void mnuPomocOpinia_Click(object sender, System.EventArgs e)
 		{
-			Opinia	op = new Opinia();
+			PomocFrm	op = new PomocFrm();
+			op.Text = "Opinia o programie";
+			op.ShowHtmlPageNew("opinia_o_programie.html");
 			op.ShowDialog();
 		}
 
