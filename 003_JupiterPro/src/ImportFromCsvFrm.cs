@@ -258,7 +258,7 @@ namespace JupiterPro
 			{"Imię", "sImie"}, {"Nazwisko", "sNazwisko"}, {"NazwiskoRodowe", "sNazwiskoRodowe"},
 			{"ImięOjca", "sImieOjca"}, {"ImięMatki", "sImieMatki"}, {"DataUrodzenia", "sDataUrodz"},
 			{"MiejsceUrodzenia", "sMiejsceUrodz"}, {"RodzajDokumentu", "sRodzajDokumentu"},
-			{"NumerDokumentu", "sNumerDokumentu"}, {"KodKrajuDokumentu", "sKodKrajuDokumentu"},
+			{"NumerDokumentu", "sNumerDokumentu"}, {"KodKrajuDokumentu", "sKodKraju"},
 			{"NIP", "sNIP"}, {"Pesel", "sPesel"}, {"Ulica", "sUlica"}, {"Dom", "sDom"}, {"Lokal", "sLokal"},
 			{"KodPocztowy", "sKodpocztowy"}, {"Miejscowość", "sMiejscowosc"}, {"Poczta", "sPoczta"},
 			{"Powiat", "sPowiat"}, {"Gmina", "sGmina"}, {"Kraj", "sKraj"}, {"Telefon", "sTelefon"},
