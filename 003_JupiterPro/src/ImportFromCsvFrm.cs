@@ -386,6 +386,13 @@ namespace JupiterPro
 		private string SprawdzNaglowek(ArrayList naglowek)
 		{
 			if (naglowek == null) return "Plik nie ma wiersza nagłówka.";
+			// Column names of a DataTable ignore case, and the remark column is the grid's own.
+			ArrayList nazwy = new ArrayList(new string[] {UWAGI.ToLower()});
+			foreach (string kol in naglowek)
+			{
+				if (nazwy.Contains(kol.ToLower())) return "Powtórzona kolumna w nagłówku: " + kol;
+				nazwy.Add(kol.ToLower());
+			}
 			if (rodzaj == "osobowe")
 				return naglowek.Contains("Nazwisko") ? null : "Brak kolumny Nazwisko w nagłówku.";
 			if (!naglowek.Contains("OkresOd") || !naglowek.Contains("OkresDo") || !(naglowek.Contains("Pesel") || naglowek.Contains("NIP")))

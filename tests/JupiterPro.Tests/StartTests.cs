@@ -184,6 +184,7 @@ namespace JupiterPro.Tests
             Assert.Equal("brak nazwiska", dt.Rows[3]["Uwagi"]);
             // a header without Nazwisko refuses the whole file
             Assert.Null(Importuj("osobowe", -1, "Imię\tNazwisko\nJan\tKowalski\n", false));
+            Assert.Null(Importuj("osobowe", -1, "Nazwisko;nazwisko\nNowak;Nowak\n", false));
         }
 
         [Fact]
