@@ -1591,33 +1591,22 @@ namespace JupiterPro
                 if (!idRozliczenList.Contains(tag))
                     idRozliczenList.Add(tag);
             }
-            RCollection rl = new RCollection(RCollection.CollectionType.sequence);
+            List<string> rl = new List<string>();
             this.Cursor = Cursors.WaitCursor;
             foreach (string id_rozliczeniatmp in idRozliczenList)
             {
 
                 Paka.Rozliczenie rozliczeniatmp = new Paka.Rozliczenie(id_rozliczeniatmp, Wspolne.GetConnection());
-                // Returns that are not ready are skipped without notice. A failing CreateAll
-                // aborts the whole batch, and anything created before it is kept.
+                // Returns that are not ready are skipped without notice.
                 if (rozliczeniatmp.IsReady())
-                {
-                    if (status.Equals("nowa"))
-                    {
-                        if (!rozliczeniatmp.CreateAll())
-                        {
-                            this.Cursor = Cursors.Default;
-                            return;
-                        }
-                    }
-
-                    rl.Add(rozliczeniatmp);
-                }
+                    rl.Add(id_rozliczeniatmp);
             }
             this.Cursor = Cursors.Default;
 
-            // The dialog opens only when at least one return qualified.
-            if (rl.Count > 0)
-                rl.ShowDialog();
+            // The wizard opens for each return that qualified, one after another; for a new
+            // e-declaration it creates it itself.
+            foreach (string id_rozl in rl)
+                OtworzWizzard(id_rozl, status, trybroboczy);
 
             this.GetDbList();
             SetMenus();
@@ -1696,14 +1685,7 @@ namespace JupiterPro
                                     this.ZapiszPowiazania(id_zbiorcze, idRozliczenList);
                                     this.Cursor = Cursors.WaitCursor;
                                     {
-                                        Paka.Rozliczenie rozliczenie = new Paka.Rozliczenie(t_dane, "Zbiorcze A", sWizzard);
                                         {
-                                            if (rozliczenie.IsReady())
-                                            {
-                                                rozliczenie.CreateAll();
-                                                Wizzard wizz = new Wizzard(rozliczenie);
-                                                wizz.ShowDialog();
-                                            }
                                             this.GetDbList();
                                             SetMenus();
                                             foreach (ListViewItem lvi in this.lvRozlicz.Items)
@@ -1715,12 +1697,31 @@ namespace JupiterPro
                                                     break;
                                                 }
                                             }
+                                            this.Cursor = Cursors.Default;
+                                            OtworzWizzard(id_zbiorcze.ToString(), "nowa", DBAccess.Wspolne.sTrybRoboczy);
                                         }
                                     }
                                 }
                             }
                         }
                     }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Opens the e-declaration wizard for the selected row of the return with that id.
+        /// </summary>
+        private void OtworzWizzard(string id_rozl, string status, string tryb)
+        {
+            foreach (ListViewItem w in this.lvRozlicz.SelectedItems)
+            {
+                if (w.Tag.ToString() == id_rozl)
+                {
+                    EDeklaracjaWizz wizz = new EDeklaracjaWizz();
+                    wizz.PrepareWizzard(id_rozl, w.SubItems[20].Text, w.SubItems[7].Text, w.Text, w.SubItems[1].Text, status, w.SubItems[6].Text, Expl.dt, tryb);
+                    wizz.ShowDialog();
+                    return;
                 }
             }
         }

@@ -13,6 +13,7 @@ namespace Paka
 	{
 		private string id_rozliczenia;
 		private bool gotowe = false;
+		private string dane = null;
 		private ArrayList edeklaracje = new ArrayList();
 		private static readonly string[] kolumny = { "sId_edekl", "cTrybRoboczy", "sStatusElfina", "dtUtworzenia", "tDeklaracjaUtworzona",
 			"tDeklaracjaWysylka", "sNazwa", "dtModyfikacji", "sNumerReferencyjny", "iStatusNumer", "sStatusOpis", "tTrescUPO" };
@@ -29,9 +30,11 @@ namespace Paka
 			SqlDataReader dr = null;
 			try
 			{
-				SqlCommand cmd = new SqlCommand("SELECT count(*) FROM tRozliczenia WHERE id=@id", conn);
+				SqlCommand cmd = new SqlCommand("SELECT tDane FROM tRozliczenia WHERE id=@id", conn);
 				cmd.Parameters.AddWithValue("@id", Convert.ToInt32(idRozliczenia));
-				gotowe = Convert.ToInt32(cmd.ExecuteScalar()) > 0;
+				object o = cmd.ExecuteScalar();
+				gotowe = o != null;
+				dane = o as string;
 				cmd = new SqlCommand("SELECT " + String.Join(",", kolumny) + " FROM tEDEKLARACJE WHERE id_rozliczenia=@id ORDER BY id", conn);
 				cmd.Parameters.AddWithValue("@id", Convert.ToInt32(idRozliczenia));
 				dr = cmd.ExecuteReader();
@@ -60,6 +63,14 @@ namespace Paka
 				if (dr != null && !dr.IsClosed)
 					dr.Close();
 			}
+		}
+
+		/// <summary>
+		/// The engine data of the return (tRozliczenia.tDane); null when there is none.
+		/// </summary>
+		public string Dane
+		{
+			get { return dane; }
 		}
 
 		public bool IsReady()
