@@ -19,7 +19,7 @@ namespace SqlServerStandIn
 {
     class SqlError : Exception
     {
-        public int Number;
+        public int Number; public string Sql;
         public SqlError(int number, string msg) : base(msg) { Number = number; }
     }
 

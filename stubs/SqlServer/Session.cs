@@ -41,6 +41,11 @@ namespace SqlServerStandIn
                         }
                     }
                     catch (SqlError e) { o.Message(true, e.Number, 16, e.Message); o.Done(0xFD, TdsOut.Error, 0, 0); }
+                    catch (Exception e) when (e is not IOException)
+                    {
+                        Program.Log("error: " + e);
+                        o = new TdsOut(); o.Message(true, 50000, 16, e.Message); o.Done(0xFD, TdsOut.Error, 0, 0);
+                    }
                     Send(o);
                     if (!keep) return;
                 }
@@ -176,7 +181,7 @@ namespace SqlServerStandIn
                 try { Statement(TSql.Inline(st, pars), o, done); }
                 catch (SqlError e)
                 {
-                    Program.Log("error " + e.Number + ": " + e.Message + "\n" + text);
+                    Program.Log("error " + e.Number + ": " + e.Message + "\nT-SQL: " + text + (e.Sql != null ? "\nPostgreSQL: " + e.Sql : ""));
                     o.Message(true, e.Number, 16, e.Message); o.Done(done, TdsOut.Error | TdsOut.More, 0, 0);
                     return;
                 }
@@ -186,7 +191,7 @@ namespace SqlServerStandIn
         void Statement(List<Tok> t, TdsOut o, int done)
         {
             string w0 = t[0].T.ToLowerInvariant(), w1 = t.Count > 1 ? t[1].T.ToLowerInvariant() : "";
-            if (w0 is "set" or "use" or "print" or "declare") { o.Done(done, TdsOut.More, 0, 0); return; }
+            if (w0 is "set" or "use") { o.Done(done, TdsOut.More, 0, 0); return; }
             if (w0 == "begin" && w1.StartsWith("tran") || w0 is "commit" or "rollback") { Tran(w0 == "begin" ? 5 : w0 == "commit" ? 7 : 8, o); o.Done(done, TdsOut.More, 0, 0); return; }
             if (w0 is "exec" or "execute")
             {
@@ -268,8 +273,7 @@ namespace SqlServerStandIn
             catch (PostgresException e)
             {
                 if (inTran) Exec("rollback to savepoint s");
-                Program.Log("cannot run: " + e.MessageText + "\n" + sql);
-                throw new SqlError(Number(e.SqlState), e.MessageText);
+                throw new SqlError(Number(e.SqlState), e.MessageText) { Sql = sql };
             }
         }
 
@@ -345,7 +349,7 @@ namespace SqlServerStandIn
                 }
                 catch (SqlError e)
                 {
-                    Program.Log("error " + e.Number + ": " + e.Message + "\nRPC " + name);
+                    Program.Log("error " + e.Number + ": " + e.Message + "\nRPC " + name + "(" + string.Join(", ", pars.Select(p => p.Name)) + ")" + (e.Sql != null ? "\nPostgreSQL: " + e.Sql : ""));
                     o.Message(true, e.Number, 16, e.Message);
                 }
                 o.Done(0xFE, r.P < r.D.Length ? TdsOut.More : 0, 0xE0, 0);
@@ -383,7 +387,7 @@ namespace SqlServerStandIn
                 if (p.Name == "") { args.Add(TSql.Literal(p.Value)); continue; }
                 int i = Array.FindIndex(names, n => n.Equals(p.Name.TrimStart('@'), StringComparison.OrdinalIgnoreCase));
                 if (i < 0) throw new SqlError(8145, p.Name + " is not a parameter for procedure " + name + ".");
-                if (Mode(i) != 'o' || kind == "p") args.Add("\"" + names[i] + "\" => " + TSql.Literal(Mode(i) == 'o' ? null : p.Value));
+                if (Mode(i) is 'i' or 'b' || Mode(i) == 'o' && kind == "p") args.Add("\"" + names[i] + "\" => " + TSql.Literal(Mode(i) == 'o' ? null : p.Value));
             }
             if (kind == "p")
                 for (int i = 0; i < names.Length; i++)
