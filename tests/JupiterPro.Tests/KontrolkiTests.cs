@@ -33,5 +33,7 @@ public class KontrolkiTests
         Assert.Equal("29-2-1992", dc.Date);
         dc.Year = 1991;
         Assert.Equal("", dc.Date);
+        dc.Date = "05-03-1990";
+        Assert.Equal("5-3-1990", dc.Date);
     }
 }
