@@ -39,7 +39,8 @@ namespace SQLDMO
             }
         }
 
-        /// <summary>Starts the server stand-in with the command in JUPITER_SQL_START (set by start.sh).</summary>
+        /// <summary>Starts the server stand-in with the command in JUPITER_SQL_START (stubs/SqlServer/start.sh),
+        /// on the port of the server named.</summary>
         public void Start(bool startMode, string server, string login, string password)
         {
             string cmd = Environment.GetEnvironmentVariable("JUPITER_SQL_START");
@@ -47,6 +48,9 @@ namespace SQLDMO
                 throw new InvalidOperationException("Brak polecenia startu serwera (JUPITER_SQL_START)");
             ProcessStartInfo psi = new ProcessStartInfo("/bin/sh", "-c \"" + cmd.Replace("\"", "\\\"") + "\"");
             psi.UseShellExecute = false;
+            string host; int port;
+            Split(server, out host, out port);
+            psi.EnvironmentVariables["JUPITER_SQL_PORT"] = port.ToString();
             Process.Start(psi);
         }
 
