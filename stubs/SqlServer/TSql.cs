@@ -92,7 +92,8 @@ namespace SqlServerStandIn
             foreach (Tok x in t)
             {
                 if (x.K == K.Param && pars != null && pars.TryGetValue(x.T.ToLowerInvariant(), out object v))
-                    r.Add(v == null || v is DBNull ? new Tok(K.Word, "NULL") : new Tok(K.Str, TdsOut.Text(v is DateTime d ? d.ToString("yyyy-MM-dd HH:mm:ss.fff") : v)));
+                    r.Add(v == null || v is DBNull ? new Tok(K.Word, "NULL") : v is string || v is DateTime ? new Tok(K.Str, TdsOut.Text(v))
+                        : new Tok(K.Num, Literal(v)));
                 else if (x.K == K.Param && (x.T.Equals("@@identity", StringComparison.OrdinalIgnoreCase)))
                     r.AddRange(Lex("lastval()"));
                 else r.Add(x);
@@ -188,8 +189,10 @@ namespace SqlServerStandIn
                 if (x.Is("+") && (o.Count > 0 && o[^1].K == K.Str || i + 1 < t.Count && t[i + 1].K == K.Str)) { o.Add(new Tok(K.Op, "||")); continue; }
                 if (x.Is("like"))
                 {
+                    bool not = o.Count > 0 && o[^1].Is("not");
+                    if (not) o.RemoveAt(o.Count - 1);
                     CastLeft(o, "::text");
-                    o.Add(new Tok(K.Word, "ILIKE"));
+                    o.Add(new Tok(K.Word, not ? "NOT ILIKE" : "ILIKE"));
                     for (int j = i + 1; j < t.Count && t[j].K == K.Str; j += 2)
                     {
                         t[j] = new Tok(K.Str, LikePattern(t[j].T));
