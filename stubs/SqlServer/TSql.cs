@@ -226,7 +226,7 @@ namespace SqlServerStandIn
         {
             int s = o.Count - 1;
             if (s < 0) return -1;
-            if (o[s].Is(")")) { s = OpenOf(o, s); if (s > 0 && o[s - 1].K == K.Word) s--; }
+            if (o[s].Is(")")) { s = OpenOf(o, s); if (s > 0 && o[s - 1].K == K.Word && !IsKeyword(o[s - 1].T)) s--; }
             else if (o[s].K == K.Word || o[s].K == K.QId) { while (s >= 2 && o[s - 1].Is(".")) s -= 2; }
             else return -1;
             if (o[s].K == K.Word && IsKeyword(o[s].T)) return -1;
@@ -234,7 +234,7 @@ namespace SqlServerStandIn
             return s;
         }
 
-        static bool IsKeyword(string w) => w.ToLowerInvariant() is "and" or "or" or "not" or "where" or "on" or "when" or "then" or "else" or "case" or "select" or "null";
+        static bool IsKeyword(string w) => w.ToLowerInvariant() is "and" or "or" or "not" or "where" or "on" or "when" or "then" or "else" or "case" or "select" or "null" or "end" or "in" or "exists" or "like" or "is";
 
         /// <summary>Function-call rewrites, applied inside out.</summary>
         static List<Tok> Funcs(List<Tok> t)
@@ -325,7 +325,7 @@ create function pg_temp.conv(x boolean, s int) returns text language sql immutab
             int from = i; for (int d = 0; from < t.Count; from++) { if (t[from].Is("(")) d++; else if (t[from].Is(")")) d--; else if (d == 0 && t[from].Is("from")) break; }
             var alias = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             tables = new List<string>();
-            for (int j = from + 1; j < t.Count; j++)
+            for (int j = from + 1; j < t.Count && !(t[j].Is("where") || t[j].Is("order") || t[j].Is("group")); j++)
             {
                 bool start = j == from + 1 || t[j - 1].Is("join") || t[j - 1].Is(",");
                 if (!start || t[j].K != K.Word && t[j].K != K.QId) continue;
