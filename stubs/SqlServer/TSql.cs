@@ -251,7 +251,7 @@ namespace SqlServerStandIn
                 string A(int n) => Join(a[n]);
                 string rep = f switch
                 {
-                    "convert" when a.Count >= 2 && IsText(a[0]) => "pg_temp.conv(" + A(1) + "," + (a.Count > 2 ? A(2) : "0") + ")",
+                    "convert" when a.Count >= 2 && IsText(a[0]) => Cut(a[0], "pg_temp.conv(" + A(1) + "," + (a.Count > 2 ? A(2) : "0") + ")"),
                     "convert" when a.Count >= 2 => "cast(" + A(1) + " as " + PgType(a[0]) + ")",
                     "cast" when a[0].Count > 2 => CastRep(a[0]),
                     "str" => "lpad(cast(round(cast(" + A(0) + " as numeric)," + (a.Count > 2 ? A(2) : "0") + ") as text)," + (a.Count > 1 ? A(1) : "10") + ")",
@@ -275,8 +275,11 @@ namespace SqlServerStandIn
         {
             int k = a.FindLastIndex(z => z.Is("as"));
             var expr = Join(a.GetRange(0, k)); var type = a.GetRange(k + 1, a.Count - k - 1);
-            return IsText(type) ? "pg_temp.conv(" + expr + ",0)" : "cast(" + expr + " as " + PgType(type) + ")";
+            return IsText(type) ? Cut(type, "pg_temp.conv(" + expr + ",0)") : "cast(" + expr + " as " + PgType(type) + ")";
         }
+
+        /// <summary>varchar(n): the first n characters.</summary>
+        static string Cut(List<Tok> type, string e) => type.Count > 3 && type[2].K == K.Num ? "left(" + e + "," + type[2].T + ")" : e;
 
         public static string Join(List<Tok> t)
         {
