@@ -92,7 +92,8 @@ namespace SqlServerStandIn
             foreach (Tok x in t)
             {
                 if (x.K == K.Param && pars != null && pars.TryGetValue(x.T.ToLowerInvariant(), out object v))
-                    r.Add(v == null || v is DBNull ? new Tok(K.Word, "NULL") : new Tok(K.Str, TdsOut.Text(v is DateTime d ? d.ToString("yyyy-MM-dd HH:mm:ss.fff") : v)));
+                    r.Add(v == null || v is DBNull ? new Tok(K.Word, "NULL") : v is string || v is DateTime ? new Tok(K.Str, TdsOut.Text(v))
+                        : new Tok(K.Num, Literal(v)));
                 else if (x.K == K.Param && (x.T.Equals("@@identity", StringComparison.OrdinalIgnoreCase)))
                     r.AddRange(Lex("lastval()"));
                 else r.Add(x);
@@ -188,8 +189,10 @@ namespace SqlServerStandIn
                 if (x.Is("+") && (o.Count > 0 && o[^1].K == K.Str || i + 1 < t.Count && t[i + 1].K == K.Str)) { o.Add(new Tok(K.Op, "||")); continue; }
                 if (x.Is("like"))
                 {
+                    bool not = o.Count > 0 && o[^1].Is("not");
+                    if (not) o.RemoveAt(o.Count - 1);
                     CastLeft(o, "::text");
-                    o.Add(new Tok(K.Word, "ILIKE"));
+                    o.Add(new Tok(K.Word, not ? "NOT ILIKE" : "ILIKE"));
                     for (int j = i + 1; j < t.Count && t[j].K == K.Str; j += 2)
                     {
                         t[j] = new Tok(K.Str, LikePattern(t[j].T));
@@ -223,7 +226,7 @@ namespace SqlServerStandIn
         {
             int s = o.Count - 1;
             if (s < 0) return -1;
-            if (o[s].Is(")")) { s = OpenOf(o, s); if (s > 0 && o[s - 1].K == K.Word) s--; }
+            if (o[s].Is(")")) { s = OpenOf(o, s); if (s > 0 && o[s - 1].K == K.Word && !IsKeyword(o[s - 1].T)) s--; }
             else if (o[s].K == K.Word || o[s].K == K.QId) { while (s >= 2 && o[s - 1].Is(".")) s -= 2; }
             else return -1;
             if (o[s].K == K.Word && IsKeyword(o[s].T)) return -1;
@@ -231,7 +234,7 @@ namespace SqlServerStandIn
             return s;
         }
 
-        static bool IsKeyword(string w) => w.ToLowerInvariant() is "and" or "or" or "not" or "where" or "on" or "when" or "then" or "else" or "case" or "select" or "null";
+        static bool IsKeyword(string w) => w.ToLowerInvariant() is "and" or "or" or "not" or "where" or "on" or "when" or "then" or "else" or "case" or "select" or "null" or "end" or "in" or "exists" or "like" or "is";
 
         /// <summary>Function-call rewrites, applied inside out.</summary>
         static List<Tok> Funcs(List<Tok> t)
@@ -248,7 +251,7 @@ namespace SqlServerStandIn
                 string A(int n) => Join(a[n]);
                 string rep = f switch
                 {
-                    "convert" when a.Count >= 2 && IsText(a[0]) => "pg_temp.conv(" + A(1) + "," + (a.Count > 2 ? A(2) : "0") + ")",
+                    "convert" when a.Count >= 2 && IsText(a[0]) => Cut(a[0], "pg_temp.conv(" + A(1) + "," + (a.Count > 2 ? A(2) : "0") + ")"),
                     "convert" when a.Count >= 2 => "cast(" + A(1) + " as " + PgType(a[0]) + ")",
                     "cast" when a[0].Count > 2 => CastRep(a[0]),
                     "str" => "lpad(cast(round(cast(" + A(0) + " as numeric)," + (a.Count > 2 ? A(2) : "0") + ") as text)," + (a.Count > 1 ? A(1) : "10") + ")",
@@ -272,8 +275,11 @@ namespace SqlServerStandIn
         {
             int k = a.FindLastIndex(z => z.Is("as"));
             var expr = Join(a.GetRange(0, k)); var type = a.GetRange(k + 1, a.Count - k - 1);
-            return IsText(type) ? "pg_temp.conv(" + expr + ",0)" : "cast(" + expr + " as " + PgType(type) + ")";
+            return IsText(type) ? Cut(type, "pg_temp.conv(" + expr + ",0)") : "cast(" + expr + " as " + PgType(type) + ")";
         }
+
+        /// <summary>varchar(n): the first n characters.</summary>
+        static string Cut(List<Tok> type, string e) => type.Count > 3 && type[2].K == K.Num ? "left(" + e + "," + type[2].T + ")" : e;
 
         public static string Join(List<Tok> t)
         {
@@ -322,7 +328,7 @@ create function pg_temp.conv(x boolean, s int) returns text language sql immutab
             int from = i; for (int d = 0; from < t.Count; from++) { if (t[from].Is("(")) d++; else if (t[from].Is(")")) d--; else if (d == 0 && t[from].Is("from")) break; }
             var alias = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             tables = new List<string>();
-            for (int j = from + 1; j < t.Count; j++)
+            for (int j = from + 1; j < t.Count && !(t[j].Is("where") || t[j].Is("order") || t[j].Is("group")); j++)
             {
                 bool start = j == from + 1 || t[j - 1].Is("join") || t[j - 1].Is(",");
                 if (!start || t[j].K != K.Word && t[j].K != K.QId) continue;
