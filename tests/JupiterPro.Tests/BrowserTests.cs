@@ -1,14 +1,26 @@
 using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
 using System.IO;
-using System.Reflection;
+using System.Linq;
 using System.Windows.Forms;
+using DBAccess;
 using JupiterPro;
+using Microsoft.Win32;
 using Xunit;
 
 namespace JupiterPro.Tests
 {
+    /// <summary>
+    /// Explorer's details panes (cmpWebBrowser) over the SQL Server stand-in on 127.0.0.1,1433 and
+    /// the seeded Jupiter2003: the details query's FOR XML row, made into HTML by the pane's XSL view.
+    /// </summary>
+    [Collection("Jupiter2003")]
     public class BrowserTests
     {
+        const string Klucz = "SOFTWARE\\Elfin\\JupiterPro";
+
         static BrowserTests()
         {
             // The program reads xsl\ beside its executable, which under the test host is the host's folder.
@@ -18,39 +30,92 @@ namespace JupiterPro.Tests
                 File.Copy(f, Path.Combine(xsl, Path.GetFileName(f)), true);
         }
 
-        // The details panes: the row the details query returns FOR XML AUTO, ELEMENTS, made into
-        // HTML by the pane's XSL view from xsl\ and shown in the pane's browser.
-        [Theory]
-        [InlineData("Osoba.xsl",
-            "<klient><Imię>Jan</Imię><Nazwisko>Kowalski</Nazwisko><Płeć>mężczyzna</Płeć><NIP>123-456-78-90</NIP>" +
-            "<powiazanie><sPowiazanie>właściciel</sPowiazanie><firma><sNazwa_skr>Kowalski Sp.</sNazwa_skr>" +
-            "<FormaPrawna>osoba prawna</FormaPrawna></firma></powiazanie></klient>",
-            "Jan Kowalski", "Płeć\tmężczyzna", "Kowalski Sp.\t\tosoba prawna\twłaściciel")]
-        [InlineData("Firma.xsl",
-            "<firma><NazwaSkrócona>Kowalski Sp.</NazwaSkrócona><NIP>987-654-32-10</NIP><Miejscowość>Kraków</Miejscowość>" +
-            "<powiazanie><sPowiazanie>właściciel</sPowiazanie><klient><sNazwisko>Kowalski</sNazwisko><sImie>Jan</sImie></klient></powiazanie></firma>",
-            "Kowalski Sp.", "NIP\t987-654-32-10", "Jan Kowalski\t\twłaściciel")]
-        [InlineData("Rozliczenie.xsl",
-            "<vRozliczenia><typ_rozliczenia>rozliczenie roczne</typ_rozliczenia><skladajacy>Jan Kowalski</skladajacy>" +
-            "<charakter>złożenie</charakter><dtUtworzeniaEdeklaracji>2013-02-01</dtUtworzeniaEdeklaracji><iStatusNumer>200</iStatusNumer>" +
-            "<sStatusOpis>Przetwarzanie dokumentu zakończone poprawnie</sStatusOpis><sNumerReferencyjny>ab12</sNumerReferencyjny>" +
-            "<tTrescUPO>&lt;UPO/&gt;</tTrescUPO></vRozliczenia>",
-            "Składający\tJan Kowalski", "Status\t200 - Przetwarzanie dokumentu zakończone poprawnie", "UPO\tpobrane")]
-        public void DetailsPaneShowsItsViewOfTheRow(string xsl, string row, string a, string b, string c)
+        public BrowserTests()
         {
-            cmpWebBrowser pane = new cmpWebBrowser();
-            string html = (string)Call(pane, "Transform", "<?xml version=\"1.0\"?>" + row, xsl);
-            Call(pane, "setBrowserHtml", html);
-
-            string shown = pane.Controls[0].Text;
-            Assert.Contains(a, shown);
-            Assert.Contains(b, shown);
-            Assert.Contains(c, shown);
+            RegistryKey rk = Registry.LocalMachine.CreateSubKey(Klucz);
+            if (rk.GetValue("dbname") == null) rk.SetValue("dbname", "127.0.0.1,1433");
+            rk.Close();
+            Wspolne.SetParams(Klucz);
+            Wspolne.EnterOwnPassword();
         }
 
-        private static object Call(object o, string name, params object[] args)
+        [Fact]
+        public void Details_panes_show_the_seeded_person_company_and_return()
         {
-            return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+            List<string> okna = new List<string>();
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                foreach (Form okno in Application.OpenForms.Cast<Form>().Where(o => o.Modal).ToArray())
+                {
+                    okna.Add(okno.Text);
+                    okno.DialogResult = DialogResult.Cancel;
+                }
+            };
+            timer.Start();
+
+            int[] k = Procedura("spKlient", new[] { "@idkout", "@idaout" }, "@simie", "Jan", "@snazwisko", "Próbny",
+                "@cplec", "m", "@snip", "123-456-78-90", "@smiejscowosc", "Kraków");
+            int[] f = Procedura("spFirma", new[] { "@idfout", "@idaout" }, "@snazwa", "Próbna Spółka z o.o.",
+                "@snazwaskr", "Próbna Sp.", "@snip", "987-654-32-10", "@cformaprawna", "op");
+            int r = Procedura("spRozliczenie", new[] { "@idout" }, "@idklient", k[0], "@idfirma", -1,
+                "@iskryptv", 201, "@irok", 2013, "@snazwa", "PIT-37 Próbny", "@c_charakter", "p", "@tdane", "<dane/>")[0];
+            int e = Procedura("spEDEKLARACJA", new[] { "@idout" }, "@id_rozliczenia", r, "@sakcja", "utworz",
+                "@snazwa", "PIT-37", "@tdane", "<Deklaracja/>")[0];
+            try
+            {
+                Procedura("spEDEKLARACJA", new string[0], "@id_edeklaracji", e, "@sakcja", "wyslij",
+                    "@snumerreferencyjny", "ab12cd", "@istatusnumer", 301, "@sstatusopis", "Dokument w trakcie przetwarzania");
+                Wykonaj("INSERT INTO tFirmaKlient (id_klient, id_firma, sPowiazanie) VALUES (@k, @f, 'właściciel')", "@k", k[0], "@f", f[0]);
+                cmpWebBrowser pane = new cmpWebBrowser();
+
+                pane.ShowOsobaDetails(k[0]);
+                Assert.Contains("Jan Próbny", pane.Controls[0].Text);
+                Assert.Contains("Płeć\tmężczyzna", pane.Controls[0].Text);
+                Assert.Contains("Próbna Sp.\t987-654-32-10\tosoba prawna\twłaściciel", pane.Controls[0].Text);
+
+                pane.ShowFirmaDetails(f[0]);
+                Assert.Contains("Nazwa\tPróbna Spółka z o.o.", pane.Controls[0].Text);
+                Assert.Contains("Jan Próbny\t123-456-78-90\twłaściciel", pane.Controls[0].Text);
+
+                pane.ShowRozliczenieDetails(r, e);
+                Assert.Contains("rozliczenie roczne", pane.Controls[0].Text);
+                Assert.Contains("Składający\tJan Próbny", pane.Controls[0].Text);
+                Assert.Contains("Stan\tprzetwarzana", pane.Controls[0].Text);
+                Assert.Contains("Numer referencyjny\tab12cd", pane.Controls[0].Text);
+                Assert.Empty(okna);
+            }
+            finally
+            {
+                timer.Dispose();
+                Wykonaj("DELETE FROM tFirmaKlient WHERE id_klient=@k; DELETE FROM tEDEKLARACJE WHERE id_rozliczenia=@r; " +
+                    "DELETE FROM tRozliczenia WHERE id=@r; DELETE FROM tKlient WHERE id=@k; DELETE FROM tFirma WHERE id=@f; " +
+                    "DELETE FROM tadres WHERE id IN (@ka, @fa)", "@k", k[0], "@r", r, "@f", f[0], "@ka", k[1], "@fa", f[1]);
+            }
+        }
+
+        /// <summary>Runs a stored procedure with the given name/value pairs; returns its int outputs.</summary>
+        static int[] Procedura(string nazwa, string[] wyjscia, params object[] parametry)
+        {
+            SqlCommand cmd = Polecenie(nazwa, parametry);
+            cmd.CommandType = CommandType.StoredProcedure;
+            SqlParameter[] w = wyjscia.Select(n => cmd.Parameters.Add(n, SqlDbType.Int)).ToArray();
+            foreach (SqlParameter p in w) p.Direction = ParameterDirection.Output;
+            cmd.ExecuteNonQuery();
+            return w.Select(p => Convert.ToInt32(p.Value)).ToArray();
+        }
+
+        static void Wykonaj(string sql, params object[] parametry)
+        {
+            Polecenie(sql, parametry).ExecuteNonQuery();
+        }
+
+        static SqlCommand Polecenie(string sql, object[] parametry)
+        {
+            SqlCommand cmd = new SqlCommand(sql, Wspolne.GetConnection());
+            for (int i = 0; i < parametry.Length; i += 2)
+                cmd.Parameters.AddWithValue((string)parametry[i], parametry[i + 1]);
+            return cmd;
         }
     }
 }
