@@ -30,7 +30,7 @@ namespace JupiterPro
 		private Kontrolki.EditLabelCtrl elImieMatki;
 		public Kontrolki.DateCtrl dcDUrodz;
 		private Kontrolki.EditLabelCtrl elMiejsceUrodz;
-		public Kontrolki.SexCtrl scPlec;
+		public Kontrolki.PlecCtrl scPlec;
 		public Kontrolki.PESELctrl peselc;
 		public Kontrolki.NIPctrl nipc;
 		public System.Windows.Forms.RadioButton rdPesel;
@@ -122,10 +122,11 @@ namespace JupiterPro
 			klient.sNazwiskoRodowe = elNazwiskoRodowe.Value;
 			klient.sImieOjca = elImieOjca.Value;
 			klient.sImieMatki = elImieMatki.Value;
-			klient.sDataUrodz = dcDUrodz.Day.ToString("00")+"-"+dcDUrodz.Month.ToString("00")+"-"+dcDUrodz.Year.ToString();
+			// KlientData keeps the birth date as dd-MM-yyyy; a field without a real date saves none.
+			klient.sDataUrodz = dcDUrodz.Date.Length == 0 ? "" : dcDUrodz.Day.ToString("00")+"-"+dcDUrodz.Month.ToString("00")+"-"+dcDUrodz.Year.ToString();
 			klient.sMiejsceUrodz = elMiejsceUrodz.Value;
 			klient.cPlec = scPlec.sex;
-			klient.sPesel = peselc.Value;
+			klient.sPesel = peselc.Value.Trim();
 			klient.sNIP = nipc.GetNIP() ?? "";
 			klient.cIdentyfikatorPodatkowy = rdNip.Checked ? 'n' : (rdPesel.Checked ? 'p' : ' ');
 			klient.sRodzajDokumentu = elRodzajDokumentu.Value;
@@ -167,14 +168,7 @@ namespace JupiterPro
 			elNazwiskoRodowe.Value = klient.sNazwiskoRodowe;
 			elImieOjca.Value = klient.sImieOjca;
 			elImieMatki.Value = klient.sImieMatki;
-			// The birth date comes as dd-MM-yyyy; an empty or odd one leaves the control as it is.
-			string[] data_ur = klient.sDataUrodz.Split('-');
-			if( data_ur.Length == 3 )
-			{
-				dcDUrodz.Day = int.Parse(data_ur[0]);
-				dcDUrodz.Month = int.Parse(data_ur[1]);
-				dcDUrodz.Year = int.Parse(data_ur[2]);
-			}
+			dcDUrodz.Date = klient.sDataUrodz;
 			elMiejsceUrodz.Value = klient.sMiejsceUrodz;
 			scPlec.sex = klient.cPlec;
 			peselc.Value = klient.sPesel;
@@ -230,7 +224,7 @@ namespace JupiterPro
 			this.elImieMatki = new Kontrolki.EditLabelCtrl();
 			this.dcDUrodz = new Kontrolki.DateCtrl();
 			this.elMiejsceUrodz = new Kontrolki.EditLabelCtrl();
-			this.scPlec = new Kontrolki.SexCtrl();
+			this.scPlec = new Kontrolki.PlecCtrl();
 			this.peselc = new Kontrolki.PESELctrl();
 			this.nipc = new Kontrolki.NIPctrl();
 			this.rdPesel = new System.Windows.Forms.RadioButton();
@@ -448,8 +442,8 @@ namespace JupiterPro
 
 		/// <summary>
 		/// As cmpDaneFirmy.IsDataOk: every required field is coloured red or white, so all problems
-		/// show at once. The chosen tax identifier must be given; a NIP must have 10 digits and a
-		/// PESEL 11 whenever they are given.
+		/// show at once. The chosen tax identifier must be given; a NIP or PESEL, whenever given, must
+		/// pass its control's checksum, and a birth date must be a real date.
 		/// </summary>
 		public bool IsDataOk()
 		{
@@ -462,12 +456,15 @@ namespace JupiterPro
 			if( elNazwisko.EditColor == clrWrong ) wrong++;
 
 			string nip = nipc.Value.Replace("-","").Trim();
-			nipc.EditColor = (nip.Length > 0 || rdNip.Checked) && (nip.Length != 10 || nipc.GetNIP() == null) ? clrWrong : clrOK;
+			nipc.EditColor = (nip.Length > 0 || rdNip.Checked) && nipc.GetNIP() == null ? clrWrong : clrOK;
 			if( nipc.EditColor == clrWrong ) wrong++;
 
 			string pesel = peselc.Value.Trim();
-			peselc.EditColor = (pesel.Length > 0 || rdPesel.Checked) && (pesel.Length != 11 || !peselc.IsValid()) ? clrWrong : clrOK;
+			peselc.EditColor = (pesel.Length > 0 || rdPesel.Checked) && peselc.GetPESEL() == null ? clrWrong : clrOK;
 			if( peselc.EditColor == clrWrong ) wrong++;
+
+			dcDUrodz.EditColor = dcDUrodz.Value.Trim().Length > 0 && dcDUrodz.Date.Length == 0 ? clrWrong : clrOK;
+			if( dcDUrodz.EditColor == clrWrong ) wrong++;
 
 			// One of the two identifiers must be chosen; the radio buttons have no edit colour, so
 			// their text turns red.
