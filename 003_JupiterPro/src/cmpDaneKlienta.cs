@@ -49,7 +49,6 @@ namespace JupiterPro
 		private Kontrolki.EditLabelCtrl elEmail;
 		private Kontrolki.EditLabelCtrl elRodzajDokumentu;
 		private Kontrolki.EditLabelCtrl elNumerDokumentu;
-		private Kontrolki.EditLabelCtrl elKodKrajuDokumentu;
 		private Kontrolki.EditLabelCtrl elObywatelstwo;
 		private System.Windows.Forms.TextBox txtUwagi;
 		private System.ComponentModel.Container components = null;
@@ -131,7 +130,6 @@ namespace JupiterPro
 			klient.cIdentyfikatorPodatkowy = rdNip.Checked ? 'n' : (rdPesel.Checked ? 'p' : ' ');
 			klient.sRodzajDokumentu = elRodzajDokumentu.Value;
 			klient.sNumerDokumentu = elNumerDokumentu.Value;
-			klient.sKodKrajuDokumentu = elKodKrajuDokumentu.Value;
 			klient.sObywatelstwo = elObywatelstwo.Value;
 			klient.sKomentarz = txtUwagi.Text;
 			// Each combo's display text is mapped through its lookup table to a code or id, as in
@@ -178,7 +176,6 @@ namespace JupiterPro
 			cmbUS.Value = klient.sUS;
 			elRodzajDokumentu.Value = klient.sRodzajDokumentu;
 			elNumerDokumentu.Value = klient.sNumerDokumentu;
-			elKodKrajuDokumentu.Value = klient.sKodKrajuDokumentu;
 			elObywatelstwo.Value = klient.sObywatelstwo;
 			txtUwagi.Text = klient.sKomentarz;
 			elUlica.Value = klient.sUlica;
@@ -243,7 +240,6 @@ namespace JupiterPro
 			this.elEmail = new Kontrolki.EditLabelCtrl();
 			this.elRodzajDokumentu = new Kontrolki.EditLabelCtrl();
 			this.elNumerDokumentu = new Kontrolki.EditLabelCtrl();
-			this.elKodKrajuDokumentu = new Kontrolki.EditLabelCtrl();
 			this.elObywatelstwo = new Kontrolki.EditLabelCtrl();
 			this.txtUwagi = new System.Windows.Forms.TextBox();
 			this.tabControl1.SuspendLayout();
@@ -312,9 +308,8 @@ namespace JupiterPro
 			// 
 			Pole(tabPage3, "Rodzaj dokumentu:", elRodzajDokumentu, "elRodzajDokumentu", 0, 0, 30, 1);
 			Pole(tabPage3, "Numer dokumentu:", elNumerDokumentu, "elNumerDokumentu", 1, 0, 30, 2);
-			Pole(tabPage3, "Kraj wydania:", elKodKrajuDokumentu, "elKodKrajuDokumentu", 0, 1, 2, 3);
-			Pole(tabPage3, "Obywatelstwo:", elObywatelstwo, "elObywatelstwo", 1, 1, 30, 4);
-			Pole(tabPage3, "Uwagi:", txtUwagi, "txtUwagi", 0, 2, 0, 5);
+			Pole(tabPage3, "Obywatelstwo:", elObywatelstwo, "elObywatelstwo", 0, 1, 30, 3);
+			Pole(tabPage3, "Uwagi:", txtUwagi, "txtUwagi", 0, 2, 0, 4);
 			this.txtUwagi.Location = new System.Drawing.Point(2, 84);
 			this.txtUwagi.MaxLength = 1000;
 			this.txtUwagi.Multiline = true;
@@ -373,7 +368,6 @@ namespace JupiterPro
 				cmbUS.ReadOnly = value;
 				elRodzajDokumentu.ReadOnly = value;
 				elNumerDokumentu.ReadOnly = value;
-				elKodKrajuDokumentu.ReadOnly = value;
 				elObywatelstwo.ReadOnly = value;
 				txtUwagi.ReadOnly = value;
 				// Read-only fields are painted with the tab's background, as in cmpDaneFirmy.
@@ -410,7 +404,6 @@ namespace JupiterPro
 				cmbUS.EditColor = value;
 				elRodzajDokumentu.EditColor = value;
 				elNumerDokumentu.EditColor = value;
-				elKodKrajuDokumentu.EditColor = value;
 				elObywatelstwo.EditColor = value;
 				txtUwagi.BackColor = value;
 				elUlica.EditColor = value;
