@@ -48,6 +48,7 @@ namespace JupiterPro
 			// cmpDaneFirmy
 			// 
 			this.cmpDaneFirmy.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.cmpDaneFirmy.idFirma = -1;
 			this.cmpDaneFirmy.Name = "cmpDaneFirmy";
 			this.cmpDaneFirmy.TabIndex = 0;
 			// 

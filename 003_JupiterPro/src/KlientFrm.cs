@@ -45,6 +45,7 @@ namespace JupiterPro
 			// cmpDaneKlienta
 			// 
 			this.cmpDaneKlienta.Dock = System.Windows.Forms.DockStyle.Fill;
+			this.cmpDaneKlienta.idKlient = -1;
 			this.cmpDaneKlienta.Name = "cmpDaneKlienta";
 			this.cmpDaneKlienta.TabIndex = 0;
 			// 
