@@ -70,8 +70,10 @@ namespace JupiterPro
 		private string tryb_roboczy;
 		private string podpis_cyfrowy;
 		private string url;
-		private string url_testowy = "https://test-bramka.edeklaracje.gov.pl";
-		private string url_roboczy = "https://bramka.e-deklaracje.mf.gov.pl";
+		// The gateway addresses are settings of the program's .config (appSettings url_testowy,
+		// url_roboczy); these are the defaults.
+		private string url_testowy = System.Configuration.ConfigurationManager.AppSettings["url_testowy"] ?? "https://test-bramka.edeklaracje.gov.pl";
+		private string url_roboczy = System.Configuration.ConfigurationManager.AppSettings["url_roboczy"] ?? "https://bramka.e-deklaracje.mf.gov.pl";
 
 		private System.Windows.Forms.Button btnValiduj;
 		private System.Windows.Forms.CheckBox chkTryb;

@@ -1,0 +1,51 @@
+<?xml version="1.0" encoding="utf-8"?>
+<!-- E-deklaracja PIT-11 (20) z danych rozliczenia (rozl, jak silnik zapisuje je w tRozliczenia.tDane), w najprostszej
+     postaci: nagłówek (CelZlozenia czyta korekta), płatnik (Podmiot1), podatnik (Podmiot2) i kwoty. -->
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform"
+    xmlns="http://crd.gov.pl/wzor/2013/PIT-11-20/" xmlns:etd="http://crd.gov.pl/xml/schematy/dziedzinowe/mf/2011/06/21/eD/DefinicjeTypy/">
+  <xsl:output method="xml" omit-xml-declaration="yes" encoding="utf-8"/>
+  <xsl:variable name="d" select="/rozl/rozldecldata/decldata[@name='PIT11(20)']"/>
+  <xsl:template match="/">
+    <Deklaracja>
+      <Naglowek>
+        <KodFormularza kodSystemowy="PIT-11 (20)" wersjaSchemy="1-0E">PIT-11</KodFormularza>
+        <WariantFormularza>20</WariantFormularza>
+        <CelZlozenia><xsl:value-of select="$d/var[@name='fCel_zlozenia']"/></CelZlozenia>
+        <Rok><xsl:value-of select="$d/var[@name='rok']"/></Rok>
+        <OkresOd><xsl:value-of select="$d/var[@name='okres_od']"/></OkresOd>
+        <OkresDo><xsl:value-of select="$d/var[@name='okres_do']"/></OkresDo>
+        <KodUrzedu><xsl:value-of select="$d/var[@name='us_kod']"/></KodUrzedu>
+      </Naglowek>
+      <Podmiot1 rola="Płatnik">
+        <etd:OsobaNiefizyczna>
+          <etd:NIP><xsl:value-of select="$d/var[@name='p_nip']"/></etd:NIP>
+          <etd:PelnaNazwa><xsl:value-of select="$d/var[@name='p_nazwa']"/></etd:PelnaNazwa>
+          <etd:REGON><xsl:value-of select="$d/var[@name='p_regon']"/></etd:REGON>
+        </etd:OsobaNiefizyczna>
+      </Podmiot1>
+      <Podmiot2 rola="Podatnik">
+        <etd:OsobaFizyczna>
+          <xsl:if test="$d/var[@name='nip']!=''"><etd:NIP><xsl:value-of select="$d/var[@name='nip']"/></etd:NIP></xsl:if>
+          <xsl:if test="$d/var[@name='pesel']!=''"><etd:PESEL><xsl:value-of select="$d/var[@name='pesel']"/></etd:PESEL></xsl:if>
+          <etd:ImiePierwsze><xsl:value-of select="$d/var[@name='imie']"/></etd:ImiePierwsze>
+          <etd:Nazwisko><xsl:value-of select="$d/var[@name='nazwisko']"/></etd:Nazwisko>
+          <etd:DataUrodzenia><xsl:value-of select="$d/var[@name='data_ur']"/></etd:DataUrodzenia>
+        </etd:OsobaFizyczna>
+        <etd:AdresZamieszkania>
+          <etd:Miejscowosc><xsl:value-of select="$d/var[@name='miejscowosc']"/></etd:Miejscowosc>
+          <etd:Ulica><xsl:value-of select="$d/var[@name='ulica']"/></etd:Ulica>
+          <etd:NrDomu><xsl:value-of select="$d/var[@name='nr_domu']"/></etd:NrDomu>
+          <etd:KodPocztowy><xsl:value-of select="$d/var[@name='kod_pocztowy']"/></etd:KodPocztowy>
+          <etd:Poczta><xsl:value-of select="$d/var[@name='poczta']"/></etd:Poczta>
+        </etd:AdresZamieszkania>
+      </Podmiot2>
+      <PozycjeSzczegolowe>
+        <P_1><xsl:value-of select="$d/var[@name='przychod']"/></P_1>
+        <P_2><xsl:value-of select="$d/var[@name='koszty']"/></P_2>
+        <P_3><xsl:value-of select="$d/var[@name='dochod']"/></P_3>
+        <P_4><xsl:value-of select="$d/var[@name='skladki']"/></P_4>
+        <P_5><xsl:value-of select="$d/var[@name='zaliczka']"/></P_5>
+      </PozycjeSzczegolowe>
+    </Deklaracja>
+  </xsl:template>
+</xsl:stylesheet>
