@@ -1,0 +1,89 @@
+using System.Collections.Generic;
+using System.Configuration;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace JupiterPro.Tests
+{
+    /// <summary>
+    /// Company data by NIP through FirmaFrm's "Pobierz dane z GUS" (cmpDaneFirmy.LoadData, Paka.Services)
+    /// against the GUS stand-in stubs/GUS (App.config GUSUrl, 127.0.0.1:8091) started by .ci/run.
+    /// </summary>
+    public class GusTests
+    {
+        /// <summary>Fills in the NIP, clicks the GUS button and returns the message boxes it showed.</summary>
+        static List<string> Pobierz(string nip)
+        {
+            List<string> komunikaty = new List<string>();
+            FirmaFrm frm = new FirmaFrm();
+            bool klikniety = false;
+            using (Timer timer = new Timer { Interval = 100 })
+            {
+                timer.Tick += delegate
+                {
+                    Form f = Application.OpenForms.Cast<Form>().LastOrDefault(o => o.Modal && o.Visible);
+                    FieldInfo tekst = f == null ? null : f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                    if (tekst != null && f.DialogResult == DialogResult.None)
+                    {
+                        komunikaty.Add((string)tekst.GetValue(f));
+                        f.DialogResult = DialogResult.OK;
+                    }
+                    else if (f == frm && !klikniety)
+                    {
+                        klikniety = true;
+                        frm.BeginInvoke((MethodInvoker)delegate
+                        {
+                            frm.cmpDaneFirmy.nipc.SetNIP(nip);
+                            ((Button)frm.Controls.Find("btnGUS", true)[0]).PerformClick();
+                            frm.DialogResult = DialogResult.Cancel;
+                        });
+                    }
+                };
+                timer.Start();
+                frm.ShowDialog();
+            }
+            return komunikaty;
+        }
+
+        [Fact]
+        public void Known_NIP_shows_the_company_from_GUS()
+        {
+            string dane = Pobierz("111-222-33-32").Single();
+            Assert.Contains("<prefix>PL</prefix>", dane);
+            Assert.Contains("<nazwa>Piekarnia Złoty Kłos Spółka z o.o.</nazwa>", dane);
+            Assert.Contains("<regon>123456785</regon>", dane);
+        }
+
+        [Fact]
+        public void Unknown_NIP_gives_no_data_found()
+        {
+            Assert.Equal("Nie znaleziono danych", Pobierz("3334445554").Single());
+        }
+
+        [Fact]
+        public void Unreachable_service_gives_its_message()
+        {
+            TcpListener wolny = new TcpListener(IPAddress.Loopback, 0);
+            wolny.Start();
+            int port = ((IPEndPoint)wolny.LocalEndpoint).Port;
+            wolny.Stop();
+            // Mono's ConfigurationManager keeps the .config it read and builds AppSettings from it on each call.
+            object system = typeof(ConfigurationManager).GetProperty("ConfigurationSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            KeyValueConfigurationElement gusUrl = ((Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system)).AppSettings.Settings["GUSUrl"];
+            string url = gusUrl.Value;
+            gusUrl.Value = "http://127.0.0.1:" + port + "/gus";
+            try
+            {
+                Assert.Equal("Nie udało się pobrać danych z serwisu", Pobierz("1112223332").Single());
+            }
+            finally
+            {
+                gusUrl.Value = url;
+            }
+        }
+    }
+}
