@@ -1,0 +1,95 @@
+using System;
+using System.Data.SqlClient;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using DBAccess;
+using Microsoft.Win32;
+using Xunit;
+
+namespace JupiterPro.Tests
+{
+    /// <summary>
+    /// SQLBackupRestore.exe started as Explorer (Plik > Archiwum) and Wspolne.UpgradeBazy start it, and
+    /// waited for, against the SQL Server stand-in. The restore brings back the backup the test made at
+    /// its start, so the database stays as the other tests left it.
+    /// </summary>
+    [Collection("Jupiter2003")]
+    public class BackupTests
+    {
+        const string Klucz = "SOFTWARE\\Elfin\\JupiterPro";
+        string wynik;
+
+        public BackupTests()
+        {
+            RegistryKey rk = Registry.LocalMachine.CreateSubKey(Klucz);
+            if (rk.GetValue("dbname") == null) rk.SetValue("dbname", "127.0.0.1,1433");
+            rk.Close();
+            Wspolne.SetParams(Klucz);
+            Wspolne.EnterOwnPassword();
+            // a login dialog or message box (the stand-in down) is cancelled, not waited on
+            using (Timer t = new Timer())
+            {
+                t.Tick += delegate { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray()) f.DialogResult = DialogResult.Cancel; };
+                t.Start();
+                Assert.NotNull(Wspolne.GetConnection());
+            }
+        }
+
+        [Fact]
+        public void Backup_then_restore_brings_the_database_back_without_the_person_added_since()
+        {
+            string plik = Path.Combine(Path.GetTempPath(), "kopia bazy.bac");
+            Assert.Equal(0, Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, plik.Replace(" ", "#"), "sa", "backup", Wspolne.GetPassword()));
+            Assert.Contains("zapisana", wynik);
+            try
+            {
+                Polecenie("insert into tKlient (sImie, sNazwisko) values (@imie, @nazwisko)").ExecuteNonQuery();
+                Assert.Equal(1, (int)Polecenie("select count(*) from tKlient where sNazwisko = @nazwisko").ExecuteScalar());
+
+                Assert.Equal(0, Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, plik.Replace(" ", "#"), "sa", "restore", Wspolne.GetPassword()));
+                Assert.Contains("odtworzona", wynik);
+                Assert.Equal(0, (int)Polecenie("select count(*) from tKlient where sNazwisko = @nazwisko").ExecuteScalar());
+            }
+            finally
+            {
+                Polecenie("delete from tKlient where sNazwisko = @nazwisko").ExecuteNonQuery();
+                File.Delete(plik);
+            }
+        }
+
+        [Fact]
+        public void Upgrade_says_there_is_nothing_to_upgrade_from_and_leaves_the_database()
+        {
+            Assert.Equal(1, Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, "1", "sa", "upgrade"));
+            Assert.Contains("nie została zmieniona", wynik);
+            Assert.Equal("3.2", (string)Polecenie("select sVer from tDBVer").ExecuteScalar());
+        }
+
+        /// <summary>Starts the tool beside the program with the arguments as its callers join them; waits for it.</summary>
+        int Narzedzie(params string[] argumenty)
+        {
+            ProcessStartInfo info = new ProcessStartInfo();
+            info.FileName = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "\\SQLBackupRestore.exe";
+            info.Arguments = string.Join(" ", argumenty);
+            info.UseShellExecute = false;
+            info.CreateNoWindow = true;
+            info.RedirectStandardOutput = true;
+            using (Process p = Process.Start(info))
+            {
+                wynik = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                return p.ExitCode;
+            }
+        }
+
+        static SqlCommand Polecenie(string sql)
+        {
+            SqlCommand cmd = new SqlCommand(sql, Wspolne.GetConnection());
+            cmd.Parameters.AddWithValue("@imie", "Jan");
+            cmd.Parameters.AddWithValue("@nazwisko", "Sprzed-Kopii");
+            return cmd;
+        }
+    }
+}
