@@ -15,6 +15,8 @@ OUT="$ROOT/003_JupiterPro/bin/Debug"
 bash db/prepare.sh
 export JUPITER_SQL_START="bash $ROOT/stubs/SqlServer/start.sh"
 $JUPITER_SQL_START
+bash stubs/GUS/start.sh
+bash stubs/EDeklaracjeGateway/start.sh
 
 export MONO_IOMAP=all
 export MONO_HELP_VIEWER=xchm
