@@ -63,6 +63,7 @@ namespace JupiterPro
 		public	static	string	skrypt	=	"";
 		public	static	string	iskrypt	=	"1";
 		public	static	string	wizard	=	"";
+		public	static	string	scriptpass	=	"";
 
 
 		/// <summary>
@@ -85,13 +86,8 @@ namespace JupiterPro
 			// 
 			cmpListaKlientow1.SetParent(this);
 			cmpListaFirm1.SetParent(this);
-			cmpListaRozliczen1.SetParent(this);
 			cmpDaneKlienta1.ReadOnly = true;
 			cmpDaneFirmy1.ReadOnly = true;
-			cmpListaRozliczen1.FD = cmpDaneFirmy1.firma;
-			cmpListaRozliczen1.KD = cmpDaneKlienta1.klient;
-			cmpListaRozliczen1.comboBox1.SelectedIndex = 0;
-			cmpListaRozliczen1.comboBox2.SelectedIndex = 0;
 
 			// arrange main window
 			WindowState = FormWindowState.Maximized;
@@ -526,7 +522,7 @@ namespace JupiterPro
 		[STAThread]
 		static void Main() 
 		{
-			Wspolne.SetParams( "SOFTWARE\\Kestrel\\Jupiter 2008 Pro", dbName, false, false );
+			Wspolne.SetParams( "SOFTWARE\\Kestrel\\Jupiter 2008 Pro" );
 
 			// verify serial number
 			TSerialNumber SerialNumber = new TSerialNumber();
@@ -827,12 +823,12 @@ namespace JupiterPro
 
 		private void mnuPlikImportujRozliczenie_Click(object sender, System.EventArgs e)
 		{
-			cmpListaRozliczen1.ImportRozl();
+			cmpListaRozliczen1.ImportujRozliczenie();
 		}
 
 		private void mnuPlikEksportujRozliczenie_Click(object sender, System.EventArgs e)
 		{
-			cmpListaRozliczen1.ExportRozl();
+			cmpListaRozliczen1.ExportujRozliczenie();
 		}
 
 		private void mnuPomocOpinia_Click(object sender, System.EventArgs e)
@@ -853,7 +849,6 @@ namespace JupiterPro
 		{
 			mnuRozliczeniaPIT11.Checked	=	true;
 			mnuRozliczeniaPIT40.Checked	=	false;
-			cmpListaRozliczen1.comboBox2.SelectedIndex	=	0;
 			SetApp("PIT11");
 		}
 
@@ -861,9 +856,6 @@ namespace JupiterPro
 		{
 			mnuRozliczeniaPIT40.Checked	=	true;
 			mnuRozliczeniaPIT11.Checked	=	false;
-			// Index 1 exists only in the company list. The PIT menus are enabled only in company
-			// mode, so this handler never runs against the one-entry list.
-			cmpListaRozliczen1.comboBox2.SelectedIndex	=	1;
 			SetApp("PIT40");
 		}
 
@@ -890,9 +882,6 @@ namespace JupiterPro
 				// The list view must have at least five columns. This column names the other party
 				// of a return.
 				cmpListaRozliczen1.lvRozlicz.Columns[4].Text	=	"Firma";
-				// The data source is replaced on every switch, so comboBox2 holds one entry for
-				// persons and two for companies.
-				cmpListaRozliczen1.comboBox2.DataSource			=	new string[]{ "Zeznania roczne" };
 				SetApp("Jupiter");
 			}
 			else
@@ -913,7 +902,6 @@ namespace JupiterPro
 				cmpDaneKlienta1.Visible	=	false;
 
 				cmpListaRozliczen1.lvRozlicz.Columns[4].Text	=	"Podatnik";
-				cmpListaRozliczen1.comboBox2.DataSource			=	new string[]{ "PIT-11", "PIT-40" };
 				// Company mode always starts on PIT-11, to match the checked menu item set above.
 				SetApp("PIT11");
 			}
@@ -921,7 +909,9 @@ namespace JupiterPro
 
 		private void mnuPlikZapiszEdeklaracje_Click(object sender, System.EventArgs e)
 		{
-			cmpListaRozliczen1.ZapiszEdeklaracje();
+			EDeklaracje	ed	=	new EDeklaracje();
+			ed.id_rozl	=	cmpListaRozliczen1.lvRozlicz.SelectedItems[0].Tag.ToString();
+			ed.ZapiszEdeklaracje();
 		}
 
 		private void mnuNarzedziaPrzypomnij_Click(object sender, System.EventArgs e)

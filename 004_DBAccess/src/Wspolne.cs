@@ -23,8 +23,8 @@ namespace DBAccess
         /// Tried before any dialog. GetConnection clears both after a failure other than error 17,
         /// and from then on it always asks through Logowanie.
         /// </summary>
-        private static string defaultUser = "sa";
-        private static string defaultPwd = "";
+        public static string defaultUser = "sa";
+        public static string defaultPwd = "";
         private static string regConnString = null;
         private static SqlConnection sqlConn = null;
 
@@ -42,8 +42,8 @@ namespace DBAccess
         /// -1 means CheckVersion has not read the version yet, and 0 means the read failed.
         /// UpgradeBazy relies on both being at most 0 in those cases.
         /// </summary>
-        private static int dbVerHi = -1;
-        private static int dbVerLo = -1;
+        public static int dbVerHi = -1;
+        public static int dbVerLo = -1;
 
         public static bool DEMO = true;
         public static string sTrybRoboczy = "";
