@@ -249,7 +249,8 @@ namespace JupiterPro
             string query = "SELECT t_nazwa,str(id)as id, c_pro FROM tMODUL_ROZLICZEN " +
                 "where convert(varchar,dt_obowiazuje_od,102)<@data";
             SqlCommand myCommand = new SqlCommand(query, con);
-            myCommand.Parameters.Add("@data", SqlDbType.VarChar).Value = dt.ToString("yyyy-MM-dd HH:mm tt");
+            // yyyy.MM.dd like SQL style 102 on the left, so text order is date order.
+            myCommand.Parameters.Add("@data", SqlDbType.VarChar).Value = dt.ToString("yyyy.MM.dd");
             SqlDataReader myReader = null;
             try
             {

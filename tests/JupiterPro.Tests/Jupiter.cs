@@ -55,7 +55,7 @@ namespace JupiterPro.Tests
         static void Kopiuj(string z, string dokad)
         {
             if (Path.GetFullPath(z) == Path.GetFullPath(dokad)) return;
-            foreach (string f in new[] { "motorx.ocx", "SQLBackupRestore.exe", "libEC2XadesDll.so", "Pomoc.chm", "PomocExpert.chm" })
+            foreach (string f in new[] { "motorx.ocx", "SQLBackupRestore.exe", "libEC2XadesDll.so", "Pomoc.chm", "PomocExpert.chm", "opinia_o_programie.html" })
                 if (File.Exists(Path.Combine(z, f))) File.Copy(Path.Combine(z, f), Path.Combine(dokad, f), true);
             foreach (string d in new[] { "skrypty", "xsl", "external_pages" })
             {
