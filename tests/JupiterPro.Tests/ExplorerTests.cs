@@ -82,13 +82,15 @@ namespace JupiterPro.Tests
         }
 
         [Fact]
-        public void Module_kind_person_and_return_fill_the_lists_and_the_details_panes()
+        public void Module_kind_person_and_return_fill_the_lists_and_the_details_panes_and_the_annual_return_opens()
         {
             Explorer e = Jupiter.Explorer();
             int[] k = Jupiter.Procedura("spKlient", new[] { "@idkout", "@idaout" }, "@simie", "Ewa", "@snazwisko", "Eksplorator",
                 "@cplec", "k", "@snip", "123-456-78-90", "@smiejscowosc", "Kraków");
             int r = Jupiter.Procedura("spRozliczenie", new[] { "@idout" }, "@idklient", k[0], "@idfirma", -1,
                 "@iskryptv", 201, "@irok", 2013, "@snazwa", "PIT-37 Eksploratora", "@c_charakter", "p", "@tdane", "<dane/>")[0];
+            int d = Jupiter.Procedura("spEDEKLARACJA", new[] { "@idout" }, "@id_rozliczenia", r, "@sakcja", "utworz",
+                "@snazwa", "PIT-37", "@tdane", "<Deklaracja/>")[0];
             try
             {
                 // J02: the PIT module lists its main kinds, in the menu too
@@ -120,12 +122,21 @@ namespace JupiterPro.Tests
                 zwroty.Items.Cast<TreeListViewItem>().First().Selected = true;
                 Application.DoEvents();
                 Assert.Contains("rozliczenie roczne", Pole<cmpWebBrowser>(e, "cmpWebBrowser1").Controls[0].Text);
+
+                // J06: the annual return opens into its e-declaration and closes again
+                TreeListViewItem roczne = zwroty.Items.Cast<TreeListViewItem>().First();
+                Assert.Equal(new[] { "PIT-37" }, roczne.Items.Cast<TreeListViewItem>().Select(i => i.Text));
+                roczne.Expand();
+                Assert.Equal(3, roczne.ImageIndex);
+                Assert.True(zwroty.Items.Cast<TreeListViewItem>().First().IsExpanded);
+                roczne.Collapse();
+                Assert.Equal(2, roczne.ImageIndex);
             }
             finally
             {
                 e.Close();
-                Jupiter.Wykonaj("DELETE FROM tRozliczenia WHERE id=@r; DELETE FROM tKlient WHERE id=@k; DELETE FROM tadres WHERE id=@a",
-                    "@r", r, "@k", k[0], "@a", k[1]);
+                Jupiter.Wykonaj("DELETE FROM tEDEKLARACJE WHERE id=@d; DELETE FROM tRozliczenia WHERE id=@r; DELETE FROM tKlient WHERE id=@k; DELETE FROM tadres WHERE id=@a",
+                    "@d", d, "@r", r, "@k", k[0], "@a", k[1]);
             }
         }
 
