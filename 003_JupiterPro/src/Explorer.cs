@@ -1725,7 +1725,8 @@ namespace JupiterPro
 		{
             // The EXPERT mode opens its own help file.
             string chmFile = (Explorer.bEXPERT ? "PomocExpert.chm" : "Pomoc.chm");
-            Help.ShowHelp(this, Application.StartupPath + "\\" + chmFile);
+            // The viewer gets the path as it is (under Mono no backslash mapping), so it is joined for the system.
+            Help.ShowHelp(this, System.IO.Path.Combine(Application.StartupPath, chmFile));
 		}//Pomoc_Click
 
 		/// <summary>

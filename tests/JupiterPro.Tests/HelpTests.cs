@@ -41,7 +41,7 @@ namespace JupiterPro.Tests
                 {
                     Klik(e, "menuPomoc_tematy_Click", null);
                     string plik = Path.Combine(Application.StartupPath, expert ? "PomocExpert.chm" : "Pomoc.chm");
-                    Assert.Equal(plik, Czytaj(log).Replace('\\', '/'));
+                    Assert.Equal(plik, Czytaj(log));
                     Assert.True(File.Exists(plik));
                     File.Delete(log);
                 }
