@@ -58,7 +58,7 @@ namespace JupiterPro.Tests
         public void Context_date_lists_the_modules_in_force_then_and_expert_only_ones_only_in_expert()
         {
             Jupiter.Start();
-            Jupiter.Wykonaj("INSERT INTO tMODUL_ROZLICZEN (id, t_nazwa, c_pro, dt_obowiazuje_od) VALUES (90, 'CIT', NULL, '2013-02-01')");
+            Jupiter.Wykonaj("DELETE FROM tMODUL_ROZLICZEN WHERE id = 90; INSERT INTO tMODUL_ROZLICZEN (id, t_nazwa, c_pro, dt_obowiazuje_od) VALUES (90, 'CIT', NULL, '2013-02-01')");
             Explorer e = null;
             try
             {
