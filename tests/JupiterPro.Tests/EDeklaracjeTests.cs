@@ -142,6 +142,19 @@ namespace JupiterPro.Tests
             Assert.Contains("<NumerReferencyjny>" + numer + "</NumerReferencyjny>", Assert.Single(pokazane));
         }
 
+        [Fact]
+        public void The_combined_PIT_11_made_from_the_selected_returns_is_created_through_the_wizard()
+        {
+            Paka.RCollection rl = new Paka.RCollection(Paka.RCollection.CollectionType.bulk);
+            for (int i = 0; i < 2; i++)
+                rl.Add(new Paka.Rozliczenie(Rozliczenie(202, "PIT-11", "PIT11(20)").ToString(), Wspolne.GetConnection()));
+            // stored as cmpListaRozliczen.ZapiszRozliczenieZbiorcze stores it, at the kind's version
+            int id = Zapisz(Wspolne.GetWersja(16, new DateTime(2013, 12, 31)), "PIT-11 rozliczenie zbiorcze", rl.GetBulkMotorData("PIT_11Z(21)"));
+            Assert.Empty(Kreator(id, Pit11, w => Klik(w, "btnAkcja_Click")));
+            Assert.Equal("utworzona", Pole(id, "sStatusElfina"));
+            Assert.Contains("<P_1>100000.00</P_1>", Pole(id, "tDeklaracjaUtworzona"));
+        }
+
         int Podpisana()
         {
             int id = Rozliczenie(202, "PIT-11", "PIT11(20)");
@@ -166,11 +179,16 @@ namespace JupiterPro.Tests
                 + "<var name=\"p_nip\" type=\"text\">5260250274</var><var name=\"p_nazwa\" type=\"text\">Firma Próbna</var><var name=\"imie\" type=\"text\">Jan</var>"
                 + "<var name=\"nazwisko\" type=\"text\">Próbny</var><var name=\"pesel\" type=\"text\">80010112345</var><var name=\"data_ur\" type=\"text\">1980-01-01</var>"
                 + "<var name=\"us_kod\" type=\"text\">1471</var><var name=\"przychod\" type=\"money\">50000.00</var></decldata></rozldecldata></rozl>";
+            return Zapisz(wersja, nazwa + " Próbny Jan", dane);
+        }
+
+        int Zapisz(int wersja, string nazwa, string dane)
+        {
             SqlCommand cmd = new SqlCommand("spRozliczenie", Wspolne.GetConnection());
             cmd.CommandType = CommandType.StoredProcedure;
             foreach (object[] p in new object[][] { new object[] { "@id", DBNull.Value }, new object[] { "@idklient", -1 }, new object[] { "@idfirma", -1 },
                 new object[] { "@imotorv", -1 }, new object[] { "@iskryptv", wersja }, new object[] { "@swizzard", "" }, new object[] { "@irok", 2013 },
-                new object[] { "@snazwa", nazwa + " Próbny Jan" }, new object[] { "@skomentarz", "" }, new object[] { "@c_charakter", "p" }, new object[] { "@tdane", dane } })
+                new object[] { "@snazwa", nazwa }, new object[] { "@skomentarz", "" }, new object[] { "@c_charakter", "p" }, new object[] { "@tdane", dane } })
                 cmd.Parameters.AddWithValue((string)p[0], p[1]);
             SqlParameter idout = cmd.Parameters.Add("@idout", SqlDbType.Int);
             idout.Direction = ParameterDirection.Output;
