@@ -31,13 +31,13 @@ INSERT INTO tDEKLARACJA_ZALACZNIK (id_deklaracja, id_zalacznik, ilosc_zal) VALUE
 
 -- wersje formularzy: skrypty silnika w skrypty\ (id > 158: e-deklaracja możliwa)
 INSERT INTO tWersja_Rozliczen (id, id_rodzaj, t_nazwa, t_skrypt, t_skrypt_pass, sRokAplikacji,
-    dt_obowiazuje_od) VALUES
-    (200, 16, 'PIT-11', 'pit11_2013.xml', '-', '2013', '2012-01-01'),
-    (201, 1, 'rozliczenie roczne', 'roczne_2013.xml', '-', '2013', '2012-01-01'),
-    (202, 17, 'PIT-11', 'pit11_2013.xml', '-', '2013', '2012-01-01'),
-    (203, 18, 'PIT-8C', 'pit8c_2013.xml', '-', '2013', '2012-01-01'),
-    (204, 29, 'VAT-7', 'vat7_2013.xml', '-', '2013', '2012-01-01'),
-    (205, 30, 'VAT-7K', 'vat7_2013.xml', '-', '2013', '2012-01-01');
+    dt_obowiazuje_od, t_xslt, c_podpis_cyfrowy) VALUES
+    (200, 16, 'PIT-11', 'pit11_2013.xml', '-', '2013', '2012-01-01', 'PIT11(20).xsl', 't'),
+    (201, 1, 'rozliczenie roczne', 'roczne_2013.xml', '-', '2013', '2012-01-01', 'PIT37(19).xsl', NULL),
+    (202, 17, 'PIT-11', 'pit11_2013.xml', '-', '2013', '2012-01-01', 'PIT11(20).xsl', 't'),
+    (203, 18, 'PIT-8C', 'pit8c_2013.xml', '-', '2013', '2012-01-01', 'PIT8C(4).xsl', 't'),
+    (204, 29, 'VAT-7', 'vat7_2013.xml', '-', '2013', '2012-01-01', 'VAT7(13).xsl', 't'),
+    (205, 30, 'VAT-7K', 'vat7_2013.xml', '-', '2013', '2012-01-01', 'VAT7(13).xsl', 't');
 
 INSERT INTO twojewodztwa (id, sNazwa) VALUES
     (1, 'dolnośląskie'), (2, 'kujawsko-pomorskie'), (3, 'lubelskie'), (4, 'lubuskie'),
