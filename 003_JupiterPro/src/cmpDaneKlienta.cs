@@ -264,12 +264,12 @@ namespace JupiterPro
 			// 
 			Pole(tabPage1, "Imię:", elImie, "elImie", 0, 0, 30, 1);
 			Pole(tabPage1, "Nazwisko:", elNazwisko, "elNazwisko", 1, 0, 81, 2);
-			Pole(tabPage1, "Nazwisko rodowe:", elNazwiskoRodowe, "elNazwiskoRodowe", 0, 1, 81, 3);
+			Pole(tabPage1, "Nazw. rodowe:", elNazwiskoRodowe, "elNazwiskoRodowe", 0, 1, 81, 3);
 			Pole(tabPage1, "Płeć:", scPlec, "scPlec", 1, 1, 0, 4);
 			Pole(tabPage1, "Imię ojca:", elImieOjca, "elImieOjca", 0, 2, 30, 5);
 			Pole(tabPage1, "Imię matki:", elImieMatki, "elImieMatki", 1, 2, 30, 6);
 			Pole(tabPage1, "Data urodzenia:", dcDUrodz, "dcDUrodz", 0, 3, 0, 7);
-			Pole(tabPage1, "Miejsce urodzenia:", elMiejsceUrodz, "elMiejsceUrodz", 1, 3, 56, 8);
+			Pole(tabPage1, "Miejsce urodz.:", elMiejsceUrodz, "elMiejsceUrodz", 1, 3, 56, 8);
 			Pole(tabPage1, "PESEL:", peselc, "peselc", 0, 4, 0, 9);
 			Pole(tabPage1, "NIP:", nipc, "nipc", 1, 4, 0, 10);
 			Pole(tabPage1, "Identyfikator:", rdPesel, "rdPesel", 0, 5, 0, 11);
@@ -281,7 +281,7 @@ namespace JupiterPro
 			this.rdNip.TabIndex = 12;
 			this.rdNip.Text = "NIP";
 			this.tabPage1.Controls.Add(this.rdNip);
-			Pole(tabPage1, "Urząd skarbowy:", cmbUS, "cmbUS", 0, 6, 0, 13);
+			Pole(tabPage1, "Urząd skarb.:", cmbUS, "cmbUS", 0, 6, 0, 13);
 			this.cmbUS.Width = 376;
 			// 
 			// tabPage2: the address, laid out as in cmpDaneFirmy
@@ -306,8 +306,8 @@ namespace JupiterPro
 			// 
 			// tabPage3: the identity document and the comment
 			// 
-			Pole(tabPage3, "Rodzaj dokumentu:", elRodzajDokumentu, "elRodzajDokumentu", 0, 0, 30, 1);
-			Pole(tabPage3, "Numer dokumentu:", elNumerDokumentu, "elNumerDokumentu", 1, 0, 30, 2);
+			Pole(tabPage3, "Dokument:", elRodzajDokumentu, "elRodzajDokumentu", 0, 0, 30, 1);
+			Pole(tabPage3, "Numer dok.:", elNumerDokumentu, "elNumerDokumentu", 1, 0, 30, 2);
 			Pole(tabPage3, "Obywatelstwo:", elObywatelstwo, "elObywatelstwo", 0, 1, 30, 3);
 			Pole(tabPage3, "Uwagi:", txtUwagi, "txtUwagi", 0, 2, 0, 4);
 			this.txtUwagi.Location = new System.Drawing.Point(2, 84);
