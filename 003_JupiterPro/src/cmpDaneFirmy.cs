@@ -1185,9 +1185,9 @@ namespace JupiterPro
 			elNazwaSkr.EditColor = elNazwaSkr.Value.Trim().Length == 0 ? clrWrong : clrOK;
 			if( elNazwaSkr.EditColor == clrWrong ) wrong++;
 
-			// The NIP must be exactly 10 characters once dashes are removed. For example,
-			// "123-456-78-90" gives 10 and passes. No checksum is tested here.
-			nipc.EditColor = nipc.Value.Replace("-","").Length != 10 ? clrWrong : clrOK;
+			// The NIP must be 10 digits once dashes are removed, with a valid check digit, since
+			// SaveData stores what nipc.GetNIP() returns and that is null for any other value.
+			nipc.EditColor = nipc.GetNIP() == null ? clrWrong : clrOK;
 			if( nipc.EditColor == clrWrong ) wrong++;
 
 			// REGON may be left empty only for the sole-proprietorship legal form. Every other
