@@ -813,6 +813,18 @@ namespace JupiterPro
             else
                 return;
 
+            // The annual return (rodzaj 1, as OknoMotoru treats it) takes its attachments next.
+            if (Expl.id_rodzaju == 1)
+            {
+                PodajZalaczniki pZal = new PodajZalaczniki();
+                pZal.rodzaj_in = Expl.id_rodzaju;
+                pZal.Process();
+                if (pZal.ShowDialog() != DialogResult.OK)
+                    return;
+                zal = pZal.zalaczniki;
+                ind_wspol = pZal.indywidualnie_wspolnie;
+            }
+
             // The script version is resolved again for the end date chosen in the dialog, since it
             // may differ from the explorer's date used in the check at the top.
             int id_wersji = DBAccess.Wspolne.GetWersja(Expl.id_rodzaju, dt_do);
