@@ -75,3 +75,7 @@ INSERT INTO tOPP (s_krs, s_nazwa) VALUES
     ('0000037904', 'Fundacja Dzieciom "Zdążyć z Pomocą"'),
     ('0000136833', 'Polska Akcja Humanitarna'),
     ('0000198645', 'Caritas Polska');
+
+-- kategorie finansowe: kody, które skrypty PIT-11 i PIT-8C importują (finansowe||<kod>)
+INSERT INTO tKATEGORIE_FINANSOWE (s_nazwa, c_typ) VALUES
+    ('przychod', 'm'), ('koszty', 'm'), ('skladki', 'm'), ('zaliczka', 'm');
