@@ -95,6 +95,31 @@ namespace JupiterPro.Tests
             cmd.ExecuteNonQuery();
             return wyjscia.Select(w => Convert.ToInt32(cmd.Parameters[w].Value)).ToArray();
         }
+
+        /// <summary>A return of 2013 saved through spRozliczenie as the program saves one, with no person or company; its id.</summary>
+        public static int Rozliczenie(int wersja, string nazwa, string dane)
+        {
+            return Procedura("spRozliczenie", new[] { "@idout" }, "@id", null, "@idklient", -1, "@idfirma", -1, "@imotorv", -1, "@iskryptv", wersja,
+                "@swizzard", "", "@irok", 2013, "@snazwa", nazwa, "@skomentarz", "", "@c_charakter", "p", "@tdane", dane)[0];
+        }
+
+        /// <summary>Removes a return as cmpListaRozliczen does, with its data, e-declarations and the links of a combined one.</summary>
+        public static void UsunRozliczenie(int id)
+        {
+            Wykonaj("DELETE from tDaneRozliczenia where id_rozl=@id_rozl ;DELETE from tEDEKLARACJE where id_rozliczenia=@id_rozl ;DELETE from tPOWIAZANIA_ROZLICZEN where id_zbiorcze=@id_rozl ;DELETE from tRozliczenia where id=@id_rozl ;",
+                "@id_rozl", id.ToString());
+        }
+
+        /// <summary>Shows the window modally, runs the steps on it once it is up and closes it if they left it open.</summary>
+        public static DialogResult Pokaz(Form f, Action<Form> kroki)
+        {
+            using (Timer t = new Timer { Interval = 100 })
+            {
+                t.Tick += delegate { t.Stop(); kroki(f); if (f.Visible) f.Close(); };
+                t.Start();
+                return f.ShowDialog();
+            }
+        }
     }
 
     /// <summary>
