@@ -1,13 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Data;
-using System.Data.SqlClient;
-using System.IO;
-using System.Linq;
-using System.Windows.Forms;
-using DBAccess;
-using JupiterPro;
-using Microsoft.Win32;
 using Xunit;
 
 namespace JupiterPro.Tests
@@ -19,54 +9,24 @@ namespace JupiterPro.Tests
     [Collection("Jupiter2003")]
     public class BrowserTests
     {
-        const string Klucz = "SOFTWARE\\Elfin\\JupiterPro";
-
-        static BrowserTests()
-        {
-            // The program reads xsl\ beside its executable, which under the test host is the host's folder.
-            string xsl = Path.Combine(Application.StartupPath, "xsl");
-            Directory.CreateDirectory(xsl);
-            foreach (string f in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "xsl")))
-                File.Copy(f, Path.Combine(xsl, Path.GetFileName(f)), true);
-        }
-
-        public BrowserTests()
-        {
-            RegistryKey rk = Registry.LocalMachine.CreateSubKey(Klucz);
-            if (rk.GetValue("dbname") == null) rk.SetValue("dbname", "127.0.0.1,1433");
-            rk.Close();
-            Wspolne.SetParams(Klucz);
-            Wspolne.EnterOwnPassword();
-        }
-
         [Fact]
         public void Details_panes_show_the_seeded_person_company_and_return()
         {
-            List<string> okna = new List<string>();
-            Timer timer = new Timer { Interval = 100 };
-            timer.Tick += delegate
-            {
-                foreach (Form okno in Application.OpenForms.Cast<Form>().Where(o => o.Modal).ToArray())
-                {
-                    okna.Add(okno.Text);
-                    okno.DialogResult = DialogResult.Cancel;
-                }
-            };
-            timer.Start();
-
-            int[] k = Procedura("spKlient", new[] { "@idkout", "@idaout" }, "@simie", "Jan", "@snazwisko", "Próbny",
+            Jupiter.Start();
+            Okna okna = new Okna();
+            int[] k = Jupiter.Procedura("spKlient", new[] { "@idkout", "@idaout" }, "@simie", "Jan", "@snazwisko", "Próbny",
                 "@cplec", "m", "@snip", "123-456-78-90", "@smiejscowosc", "Kraków");
-            int[] f = Procedura("spFirma", new[] { "@idfout", "@idaout" }, "@snazwa", "Próbna Spółka z o.o.",
+            int[] f = Jupiter.Procedura("spFirma", new[] { "@idfout", "@idaout" }, "@snazwa", "Próbna Spółka z o.o.",
                 "@snazwaskr", "Próbna Sp.", "@snip", "987-654-32-10", "@cformaprawna", "op");
-            int r = Procedura("spRozliczenie", new[] { "@idout" }, "@idklient", k[0], "@idfirma", -1,
+            int r = Jupiter.Procedura("spRozliczenie", new[] { "@idout" }, "@idklient", k[0], "@idfirma", -1,
                 "@iskryptv", 201, "@irok", 2013, "@snazwa", "PIT-37 Próbny", "@c_charakter", "p", "@tdane", "<dane/>")[0];
-            int e = Procedura("spEDEKLARACJA", new[] { "@idout" }, "@id_rozliczenia", r, "@sakcja", "utworz",
+            int e = Jupiter.Procedura("spEDEKLARACJA", new[] { "@idout" }, "@id_rozliczenia", r, "@sakcja", "utworz",
                 "@snazwa", "PIT-37", "@tdane", "<Deklaracja/>")[0];
             try
             {
-                Procedura("spEDEKLARACJA", new string[0], "@id_edeklaracji", e, "@sakcja", "wyslij",
+                Jupiter.Procedura("spEDEKLARACJA", new string[0], "@id_edeklaracji", e, "@sakcja", "wyslij",
                     "@snumerreferencyjny", "ab12cd", "@istatusnumer", 301, "@sstatusopis", "Dokument w trakcie przetwarzania");
-                Wykonaj("INSERT INTO tFirmaKlient (id_klient, id_firma, sPowiazanie) VALUES (@k, @f, 'właściciel')", "@k", k[0], "@f", f[0]);
+                Jupiter.Wykonaj("INSERT INTO tFirmaKlient (id_klient, id_firma, sPowiazanie) VALUES (@k, @f, 'właściciel')", "@k", k[0], "@f", f[0]);
                 cmpWebBrowser pane = new cmpWebBrowser();
 
                 pane.ShowOsobaDetails(k[0]);
@@ -83,39 +43,15 @@ namespace JupiterPro.Tests
                 Assert.Contains("Składający\tJan Próbny", pane.Controls[0].Text);
                 Assert.Contains("Stan\tprzetwarzana", pane.Controls[0].Text);
                 Assert.Contains("Numer referencyjny\tab12cd", pane.Controls[0].Text);
-                Assert.Empty(okna);
+                Assert.Empty(okna.Pokazane);
             }
             finally
             {
-                timer.Dispose();
-                Wykonaj("DELETE FROM tFirmaKlient WHERE id_klient=@k; DELETE FROM tEDEKLARACJE WHERE id_rozliczenia=@r; " +
+                okna.Dispose();
+                Jupiter.Wykonaj("DELETE FROM tFirmaKlient WHERE id_klient=@k; DELETE FROM tEDEKLARACJE WHERE id_rozliczenia=@r; " +
                     "DELETE FROM tRozliczenia WHERE id=@r; DELETE FROM tKlient WHERE id=@k; DELETE FROM tFirma WHERE id=@f; " +
                     "DELETE FROM tadres WHERE id IN (@ka, @fa)", "@k", k[0], "@r", r, "@f", f[0], "@ka", k[1], "@fa", f[1]);
             }
-        }
-
-        /// <summary>Runs a stored procedure with the given name/value pairs; returns its int outputs.</summary>
-        static int[] Procedura(string nazwa, string[] wyjscia, params object[] parametry)
-        {
-            SqlCommand cmd = Polecenie(nazwa, parametry);
-            cmd.CommandType = CommandType.StoredProcedure;
-            SqlParameter[] w = wyjscia.Select(n => cmd.Parameters.Add(n, SqlDbType.Int)).ToArray();
-            foreach (SqlParameter p in w) p.Direction = ParameterDirection.Output;
-            cmd.ExecuteNonQuery();
-            return w.Select(p => Convert.ToInt32(p.Value)).ToArray();
-        }
-
-        static void Wykonaj(string sql, params object[] parametry)
-        {
-            Polecenie(sql, parametry).ExecuteNonQuery();
-        }
-
-        static SqlCommand Polecenie(string sql, object[] parametry)
-        {
-            SqlCommand cmd = new SqlCommand(sql, Wspolne.GetConnection());
-            for (int i = 0; i < parametry.Length; i += 2)
-                cmd.Parameters.AddWithValue((string)parametry[i], parametry[i + 1]);
-            return cmd;
         }
     }
 }
