@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Windows.Forms;
 using DBAccess;
-using Microsoft.Win32;
 using Xunit;
 
 namespace JupiterPro.Tests
@@ -17,34 +16,18 @@ namespace JupiterPro.Tests
     [Collection("Jupiter2003")]
     public class DataClassesTests : IDisposable
     {
-        const string Klucz = "SOFTWARE\\Elfin\\JupiterPro";
-        readonly Timer okna = new Timer();
-        string pokazane = "";
+        readonly Okna okna = new Okna();
 
         public DataClassesTests()
         {
-            RegistryKey rk = Registry.LocalMachine.CreateSubKey(Klucz);
-            if (rk.GetValue("dbname") == null) rk.SetValue("dbname", "127.0.0.1,1433");
-            rk.Close();
-            Wspolne.SetParams(Klucz);
-            Wspolne.EnterOwnPassword();
-            // A message box (HandleException) would stop the test: it is closed and its title kept.
-            okna.Interval = 100;
-            okna.Tick += delegate
-            {
-                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
-                {
-                    pokazane += f.Text + ";";
-                    f.DialogResult = DialogResult.Cancel;
-                }
-            };
-            okna.Start();
+            Jupiter.Start();
         }
 
+        // A message box (HandleException) is closed and kept: none may show.
         public void Dispose()
         {
             okna.Dispose();
-            Assert.Equal("", pokazane);
+            Assert.Empty(okna.Pokazane);
         }
 
         static KlientData Osoba(string imie, string pesel)
@@ -61,10 +44,8 @@ namespace JupiterPro.Tests
 
         static void Usun(string tabela, int id)
         {
-            SqlCommand cmd = new SqlCommand("DELETE FROM tFirmaKlient WHERE id_" + (tabela == "tKlient" ? "klient" : "firma") + "=@id; " +
-                "DELETE FROM " + tabela + " WHERE id=@id", Wspolne.GetConnection());
-            cmd.Parameters.AddWithValue("@id", id);
-            cmd.ExecuteNonQuery();
+            Jupiter.Wykonaj("DELETE FROM tFirmaKlient WHERE id_" + (tabela == "tKlient" ? "klient" : "firma") + "=@id; " +
+                "DELETE FROM " + tabela + " WHERE id=@id", "@id", id);
         }
 
         [Fact]
@@ -159,23 +140,13 @@ namespace JupiterPro.Tests
         public void Upo_value_is_read_back_for_a_return_with_a_stored_upo()
         {
             SqlConnection cn = Wspolne.GetConnection();
-            SqlCommand cmd = new SqlCommand("spRozliczenie", cn);
-            cmd.CommandType = System.Data.CommandType.StoredProcedure;
-            cmd.Parameters.AddWithValue("@id", DBNull.Value);
-            cmd.Parameters.AddWithValue("@snazwa", "UPO test");
-            cmd.Parameters.AddWithValue("@tdane", "<rozl/>");
-            SqlParameter idout = cmd.Parameters.Add("@idout", System.Data.SqlDbType.Int);
-            idout.Direction = System.Data.ParameterDirection.Output;
-            cmd.ExecuteNonQuery();
-            int id = Convert.ToInt32(idout.Value);
+            int id = Jupiter.Rozliczenie(-1, "UPO test", "<rozl/>");
             try
             {
-                cmd = new SqlCommand("INSERT INTO tEDEKLARACJE (id_rozliczenia, sId_edekl, sStatusElfina, sNazwa, cTrybRoboczy, tTrescUPO) " +
-                    "VALUES (@id, 'PIT37', 'złożona', 'PIT-37', 't', @upo)", cn);
-                cmd.Parameters.AddWithValue("@id", id);
-                cmd.Parameters.AddWithValue("@upo", "<Potwierdzenie xmlns=\"http://e-deklaracje.mf.gov.pl/Repozytorium/Definicje/UPO.xsd\">" +
+                Jupiter.Wykonaj("INSERT INTO tEDEKLARACJE (id_rozliczenia, sId_edekl, sStatusElfina, sNazwa, cTrybRoboczy, tTrescUPO) " +
+                    "VALUES (@id, 'PIT37', 'złożona', 'PIT-37', 't', @upo)", "@id", id, "@upo",
+                    "<Potwierdzenie xmlns=\"http://e-deklaracje.mf.gov.pl/Repozytorium/Definicje/UPO.xsd\">" +
                     "<NumerReferencyjny>0a1b2c3d</NumerReferencyjny><DataWplyniecia>2013-04-30T10:00:00</DataWplyniecia></Potwierdzenie>");
-                cmd.ExecuteNonQuery();
 
                 Paka.Rozliczenie rozl = new Paka.Rozliczenie(id.ToString(), cn);
                 Assert.True(rozl.IsReady());
@@ -187,9 +158,7 @@ namespace JupiterPro.Tests
             }
             finally
             {
-                cmd = new SqlCommand("DELETE FROM tEDEKLARACJE WHERE id_rozliczenia=@id; DELETE FROM tRozliczenia WHERE id=@id", cn);
-                cmd.Parameters.AddWithValue("@id", id);
-                cmd.ExecuteNonQuery();
+                Jupiter.UsunRozliczenie(id);
             }
         }
     }
