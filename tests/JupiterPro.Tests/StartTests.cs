@@ -3,11 +3,11 @@ using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using DBAccess;
 using Microsoft.Win32;
 using Xunit;
+using static JupiterPro.Tests.ExplorerTests;
 
 namespace JupiterPro.Tests
 {
@@ -19,35 +19,9 @@ namespace JupiterPro.Tests
     [Collection("Jupiter2003")]
     public class StartTests
     {
-        static readonly string Klucz = "SOFTWARE\\Elfin\\" + Application.ProductName;
-
         public StartTests()
         {
-            RegistryKey rk = Registry.LocalMachine.CreateSubKey(Klucz);
-            if (rk.GetValue("dbname") == null) rk.SetValue("dbname", "127.0.0.1,1433");
-            rk.Close();
-            Wspolne.SetParams(Klucz);
-        }
-
-        /// <summary>Shows the dialog modally and runs the given steps on it once it is up.</summary>
-        static DialogResult Pokaz(Form f, Action<Form> kroki)
-        {
-            Timer t = new Timer { Interval = 100 };
-            t.Tick += delegate { t.Stop(); kroki(f); if (f.Visible) f.Close(); };
-            t.Start();
-            return f.ShowDialog();
-        }
-
-        static T Pole<T>(object o, string nazwa)
-        {
-            return (T)o.GetType().GetField(nazwa, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
-        }
-
-        static object Skalar(string sql, params object[] p)
-        {
-            SqlCommand cmd = new SqlCommand(sql, Wspolne.GetConnection());
-            for (int i = 0; i < p.Length; i += 2) cmd.Parameters.AddWithValue((string)p[i], p[i + 1]);
-            return cmd.ExecuteScalar();
+            Jupiter.Start();
         }
 
         [Fact]
@@ -66,7 +40,7 @@ namespace JupiterPro.Tests
         /// handle per key, so none is kept open across the dialogs.</summary>
         static void Ustaw(string nazwa, object wartosc)
         {
-            RegistryKey rk = Registry.LocalMachine.CreateSubKey(Klucz);
+            RegistryKey rk = Registry.LocalMachine.CreateSubKey(Jupiter.Klucz);
             if (wartosc == null) rk.DeleteValue(nazwa, false); else rk.SetValue(nazwa, wartosc);
             rk.Close();
         }
@@ -81,7 +55,7 @@ namespace JupiterPro.Tests
                 Reminder r = new Reminder();
                 Assert.True(r.bShow);
                 // shown: the next reminder counts from today
-                Pokaz(r, f => { });
+                Jupiter.Pokaz(r, f => { });
                 Assert.False(new Reminder().bShow);
                 Ustaw("PrzypomnijDni", 0);
                 Ustaw("DataPrzypomnienia", "2000-01-01");
@@ -90,7 +64,7 @@ namespace JupiterPro.Tests
                 Reminder opcje = new Reminder();
                 opcje.bExpert = true;
                 opcje.SetDemo(true);
-                DialogResult wynik = Pokaz(opcje, f =>
+                DialogResult wynik = Jupiter.Pokaz(opcje, f =>
                 {
                     Pole<RadioButton>(f, "rbPro").Checked = true;
                     Pole<CheckBox>(f, "chkTrybRoboczy").Checked = true;
@@ -114,7 +88,7 @@ namespace JupiterPro.Tests
         static Tuple<DialogResult, string> ZmienHaslo(string stare, string nowe, string powtorz)
         {
             ZmienHasloDlg dlg = new ZmienHasloDlg();
-            DialogResult wynik = Pokaz(dlg, f =>
+            DialogResult wynik = Jupiter.Pokaz(dlg, f =>
             {
                 Pole<TextBox>(f, "txtStare").Text = stare;
                 Pole<TextBox>(f, "txtNowe").Text = nowe;
@@ -157,7 +131,7 @@ namespace JupiterPro.Tests
             string plik = Path.GetTempFileName();
             File.WriteAllText(plik, tresc);
             ImportFromCsvFrm frm = new ImportFromCsvFrm { rodzaj = rodzaj, id_rodzaju_rozliczenia = 16, id_platnika = id_platnika };
-            Pokaz(frm, f =>
+            Jupiter.Pokaz(frm, f =>
             {
                 Pole<TextBox>(f, "txtPlik").Text = plik;
                 Pole<Button>(f, "btnWczytaj").PerformClick();
@@ -191,17 +165,17 @@ namespace JupiterPro.Tests
         public void Imported_persons_and_amounts_are_what_the_serial_returns_read()
         {
             string pesel = "44051401458";
-            object firma = Skalar("INSERT INTO tFirma (sNazwa, sNazwa_skr, cAktywny) VALUES ('Test', 'Test', 't'); SELECT max(id) FROM tFirma");
-            string[] nowe = new[] { "przychod", "koszty" }.Where(k => Convert.ToInt32(Skalar("SELECT count(*) FROM tKATEGORIE_FINANSOWE WHERE s_nazwa=@k", "@k", k)) == 0).ToArray();
-            foreach (string k in nowe) Skalar("INSERT INTO tKATEGORIE_FINANSOWE (s_nazwa, c_typ) VALUES (@k, 'm')", "@k", k);
+            object firma = Jupiter.Skalar("INSERT INTO tFirma (sNazwa, sNazwa_skr, cAktywny) VALUES ('Test', 'Test', 't'); SELECT max(id) FROM tFirma");
+            string[] nowe = new[] { "przychod", "koszty" }.Where(k => Convert.ToInt32(Jupiter.Skalar("SELECT count(*) FROM tKATEGORIE_FINANSOWE WHERE s_nazwa=@k", "@k", k)) == 0).ToArray();
+            foreach (string k in nowe) Jupiter.Skalar("INSERT INTO tKATEGORIE_FINANSOWE (s_nazwa, c_typ) VALUES (@k, 'm')", "@k", k);
             try
             {
                 string osoba = "Nazwisko;Imię;Pesel;Województwo\nTestowy;Jan;" + pesel + ";mazowieckie\n";
                 Assert.Equal("zaimportowano", Importuj("osobowe", -1, osoba, true).Rows[0]["Uwagi"]);
                 // the same PESEL again updates the person
                 Importuj("osobowe", -1, osoba.Replace(";Jan;", ";Janusz;"), true);
-                Assert.Equal(1, Convert.ToInt32(Skalar("SELECT count(*) FROM tKlient WHERE sPESEL=@p", "@p", pesel)));
-                Assert.Equal("Janusz", Skalar("SELECT sImie FROM tKlient WHERE sPESEL=@p", "@p", pesel));
+                Assert.Equal(1, Convert.ToInt32(Jupiter.Skalar("SELECT count(*) FROM tKlient WHERE sPESEL=@p", "@p", pesel)));
+                Assert.Equal("Janusz", Jupiter.Skalar("SELECT sImie FROM tKlient WHERE sPESEL=@p", "@p", pesel));
 
                 DataTable dt = Importuj("finansowe", Convert.ToInt32(firma),
                     "Pesel;OkresOd;OkresDo;przychod;koszty\n" +
@@ -211,11 +185,9 @@ namespace JupiterPro.Tests
                     pesel + ";2013-01-01;2013-12-31;abc;1\n", true);
                 Assert.Equal(new object[] { "zaimportowano", "zaimportowano", "nie znaleziono osoby", "zła kwota: przychod" },
                     dt.Rows.Cast<DataRow>().Select(r => r["Uwagi"]).ToArray());
-                SqlCommand cmd = new SqlCommand("spGetSumKsiegowe", Wspolne.GetConnection()) { CommandType = CommandType.StoredProcedure };
-                cmd.Parameters.AddWithValue("@id_klient", Skalar("SELECT id FROM tKlient WHERE sPESEL=@p", "@p", pesel));
-                cmd.Parameters.AddWithValue("@id_firma", firma);
-                cmd.Parameters.AddWithValue("@id_deklaracji", 16);
-                cmd.Parameters.AddWithValue("@rok", 2013);
+                SqlCommand cmd = Jupiter.Polecenie("spGetSumKsiegowe", "@id_klient", Jupiter.Skalar("SELECT id FROM tKlient WHERE sPESEL=@p", "@p", pesel),
+                    "@id_firma", firma, "@id_deklaracji", 16, "@rok", 2013);
+                cmd.CommandType = CommandType.StoredProcedure;
                 using (SqlDataReader dr = cmd.ExecuteReader())
                 {
                     Assert.True(dr.Read());
@@ -229,11 +201,11 @@ namespace JupiterPro.Tests
             }
             finally
             {
-                Skalar("DELETE FROM tKSIEGOWE WHERE id_firma=@f; DELETE FROM tFirma WHERE id=@f", "@f", firma);
-                object adres = Skalar("SELECT idAdres FROM tKlient WHERE sPESEL=@p", "@p", pesel);
-                Skalar("DELETE FROM tKlient WHERE sPESEL=@p", "@p", pesel);
-                if (adres != null) Skalar("DELETE FROM tadres WHERE id=@a", "@a", adres);
-                foreach (string k in nowe) Skalar("DELETE FROM tKATEGORIE_FINANSOWE WHERE s_nazwa=@k", "@k", k);
+                Jupiter.Skalar("DELETE FROM tKSIEGOWE WHERE id_firma=@f; DELETE FROM tFirma WHERE id=@f", "@f", firma);
+                object adres = Jupiter.Skalar("SELECT idAdres FROM tKlient WHERE sPESEL=@p", "@p", pesel);
+                Jupiter.Skalar("DELETE FROM tKlient WHERE sPESEL=@p", "@p", pesel);
+                if (adres != null) Jupiter.Skalar("DELETE FROM tadres WHERE id=@a", "@a", adres);
+                foreach (string k in nowe) Jupiter.Skalar("DELETE FROM tKATEGORIE_FINANSOWE WHERE s_nazwa=@k", "@k", k);
             }
         }
     }
