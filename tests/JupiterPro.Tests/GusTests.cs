@@ -18,35 +18,14 @@ namespace JupiterPro.Tests
         /// <summary>Fills in the NIP, clicks the GUS button and returns the message boxes it showed.</summary>
         static List<string> Pobierz(string nip)
         {
-            List<string> komunikaty = new List<string>();
-            FirmaFrm frm = new FirmaFrm();
-            bool klikniety = false;
-            using (Timer timer = new Timer { Interval = 100 })
+            using (FirmaFrm frm = new FirmaFrm())
+            using (Okna okna = new Okna())
             {
-                timer.Tick += delegate
-                {
-                    Form f = Application.OpenForms.Cast<Form>().LastOrDefault(o => o.Modal && o.Visible);
-                    FieldInfo tekst = f == null ? null : f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                    if (tekst != null && f.DialogResult == DialogResult.None)
-                    {
-                        komunikaty.Add((string)tekst.GetValue(f));
-                        f.DialogResult = DialogResult.OK;
-                    }
-                    else if (f == frm && !klikniety)
-                    {
-                        klikniety = true;
-                        frm.BeginInvoke((MethodInvoker)delegate
-                        {
-                            frm.cmpDaneFirmy.nipc.SetNIP(nip);
-                            ((Button)frm.Controls.Find("btnGUS", true)[0]).PerformClick();
-                            frm.DialogResult = DialogResult.Cancel;
-                        });
-                    }
-                };
-                timer.Start();
-                frm.ShowDialog();
+                frm.Show();
+                frm.cmpDaneFirmy.nipc.SetNIP(nip);
+                ((Button)frm.Controls.Find("btnGUS", true)[0]).PerformClick();
+                return okna.Pokazane;
             }
-            return komunikaty;
         }
 
         [Fact]
