@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using DBAccess;
-using Microsoft.Win32;
 using Xunit;
 
 namespace JupiterPro.Tests
@@ -23,7 +20,6 @@ namespace JupiterPro.Tests
     [Collection("Jupiter2003")]
     public class EDeklaracjeTests : IDisposable
     {
-        const string Klucz = "SOFTWARE\\Elfin\\JupiterPro";
         const string Pit11 = "PIT11(20).xsl";
         readonly List<int> rozliczenia = new List<int>();
 
@@ -46,17 +42,12 @@ namespace JupiterPro.Tests
 
         public EDeklaracjeTests()
         {
-            RegistryKey rk = Registry.LocalMachine.CreateSubKey(Klucz);
-            if (rk.GetValue("dbname") == null) rk.SetValue("dbname", "127.0.0.1,1433");
-            rk.Close();
-            Wspolne.SetParams(Klucz);
-            Wspolne.EnterOwnPassword();
+            Jupiter.Start();
         }
 
         public void Dispose()
         {
-            foreach (int id in rozliczenia)
-                Wykonaj("DELETE from tEDEKLARACJE where id_rozliczenia=@id; DELETE from tRozliczenia where id=@id", "@id", id);
+            rozliczenia.ForEach(Jupiter.UsunRozliczenie);
         }
 
         [Fact]
@@ -66,7 +57,7 @@ namespace JupiterPro.Tests
             EDeklaracjaWizz wiz = null;
             Assert.Empty(Kreator(id, Pit11, w => { wiz = w; Klik(w, "btnAkcja_Click"); }));
             Assert.Equal("utworzona", Pole(id, "sStatusElfina"));
-            Assert.Equal("utworzona", ((Label)Element(wiz, "lblStatus")).Text);
+            Assert.Equal("utworzona", ExplorerTests.Pole<Label>(wiz, "lblStatus").Text);
             string xml = Pole(id, "tDeklaracjaUtworzona");
             Assert.Contains("<KodFormularza kodSystemowy=\"PIT-11 (20)\"", xml);
             Assert.Contains("<etd:PESEL>80010112345</etd:PESEL>", xml);
@@ -75,10 +66,7 @@ namespace JupiterPro.Tests
         [Fact]
         public void Sign_puts_an_xml_signature_with_the_certificate_and_stores_it_podpisana()
         {
-            int id = Rozliczenie(202, "PIT-11", "PIT11(20)");
-            Kreator(id, Pit11, w => Klik(w, "btnAkcja_Click"));
-            Assert.Empty(Kreator(id, Pit11, w => Klik(w, "btnAkcja_Click")));
-            Assert.Equal("podpisana", Pole(id, "sStatusElfina"));
+            int id = Podpisana();
             string podpisany = Encoding.UTF8.GetString(Convert.FromBase64String(Pole(id, "tDeklaracjaWysylka")));
             Assert.Contains("<etd:PESEL>80010112345</etd:PESEL>", podpisany);
             Assert.Matches("<ds:SignatureValue>[A-Za-z0-9+/=\\s]{300,}</ds:SignatureValue>", podpisany);
@@ -118,11 +106,11 @@ namespace JupiterPro.Tests
         {
             int id = Podpisana();
             string zmieniony = Encoding.UTF8.GetString(Convert.FromBase64String(Pole(id, "tDeklaracjaWysylka"))).Replace("Próbny", "Inny");
-            Wykonaj("UPDATE tEDEKLARACJE SET tDeklaracjaWysylka=@t WHERE id_rozliczenia=@id", "@t", Convert.ToBase64String(Encoding.UTF8.GetBytes(zmieniony)), "@id", id);
+            Jupiter.Wykonaj("UPDATE tEDEKLARACJE SET tDeklaracjaWysylka=@t WHERE id_rozliczenia=@id", "@t", Convert.ToBase64String(Encoding.UTF8.GetBytes(zmieniony)), "@id", id);
             EDeklaracjaWizz wiz = null;
             List<string> pokazane = Kreator(id, Pit11, w => { wiz = w; Klik(w, "btnAkcja_Click"); });
             Assert.Contains("Dokument z niepoprawnym podpisem", Assert.Single(pokazane));
-            Assert.Contains("Błąd wysyłki podpisanego pliku", ((Label)Element(wiz, "lblInfo")).Text);
+            Assert.Contains("Błąd wysyłki podpisanego pliku", ExplorerTests.Pole<Label>(wiz, "lblInfo").Text);
             Assert.Equal("podpisana", Pole(id, "sStatusElfina"));
         }
 
@@ -159,7 +147,7 @@ namespace JupiterPro.Tests
         {
             int id = Rozliczenie(202, "PIT-11", "PIT11(20)");
             Kreator(id, Pit11, w => Klik(w, "btnAkcja_Click"));
-            Kreator(id, Pit11, w => Klik(w, "btnAkcja_Click"));
+            Assert.Empty(Kreator(id, Pit11, w => Klik(w, "btnAkcja_Click")));
             Assert.Equal("podpisana", Pole(id, "sStatusElfina"));
             return id;
         }
@@ -167,7 +155,7 @@ namespace JupiterPro.Tests
         static void Autoryzuj(EDeklaracjaWizz w, string kwota)
         {
             Klik(w, "btnBezPodpisu_Click");
-            ((TextBox)Element(w, "txtKwota")).Text = kwota;
+            ExplorerTests.Pole<TextBox>(w, "txtKwota").Text = kwota;
             Klik(w, "btnAkcja_Click");
         }
 
@@ -184,16 +172,7 @@ namespace JupiterPro.Tests
 
         int Zapisz(int wersja, string nazwa, string dane)
         {
-            SqlCommand cmd = new SqlCommand("spRozliczenie", Wspolne.GetConnection());
-            cmd.CommandType = CommandType.StoredProcedure;
-            foreach (object[] p in new object[][] { new object[] { "@id", DBNull.Value }, new object[] { "@idklient", -1 }, new object[] { "@idfirma", -1 },
-                new object[] { "@imotorv", -1 }, new object[] { "@iskryptv", wersja }, new object[] { "@swizzard", "" }, new object[] { "@irok", 2013 },
-                new object[] { "@snazwa", nazwa }, new object[] { "@skomentarz", "" }, new object[] { "@c_charakter", "p" }, new object[] { "@tdane", dane } })
-                cmd.Parameters.AddWithValue((string)p[0], p[1]);
-            SqlParameter idout = cmd.Parameters.Add("@idout", SqlDbType.Int);
-            idout.Direction = ParameterDirection.Output;
-            cmd.ExecuteNonQuery();
-            rozliczenia.Add(Convert.ToInt32(idout.Value));
+            rozliczenia.Add(Jupiter.Rozliczenie(wersja, nazwa, dane));
             return rozliczenia.Last();
         }
 
@@ -204,10 +183,8 @@ namespace JupiterPro.Tests
         /// </summary>
         static List<string> Kreator(int id, string xslt, Action<EDeklaracjaWizz> akcja)
         {
-            SqlCommand cmd = new SqlCommand("select nazwa_skryptu, okres, sStatusElfina, c_podpis_cyfrowy, t_xslt, cTrybRoboczy, id_edeklaracji from vRozliczenia where id=@id", Wspolne.GetConnection());
-            cmd.Parameters.AddWithValue("@id", id);
             object[] w = new object[7];
-            using (SqlDataReader dr = cmd.ExecuteReader())
+            using (SqlDataReader dr = Jupiter.Polecenie("select nazwa_skryptu, okres, sStatusElfina, c_podpis_cyfrowy, t_xslt, cTrybRoboczy, id_edeklaracji from vRozliczenia where id=@id", "@id", id).ExecuteReader())
             {
                 dr.Read();
                 dr.GetValues(w);
@@ -215,59 +192,29 @@ namespace JupiterPro.Tests
             string status = w[2] is DBNull ? "nowa" : (string)w[2];
             List<string> pokazane = new List<string>();
             using (EDeklaracjaWizz wiz = new EDeklaracjaWizz())
-            using (Timer start = new Timer { Interval = 100 })
-            using (Timer odpowiedzi = new Timer { Interval = 100 })
+            using (new Okna(f =>
+            {
+                if (f == wiz) return true;
+                pokazane.Add(f is XMLOutput ? ((XMLOutput)f).test_output.Text : Okna.Tekst(f));
+                f.DialogResult = DialogResult.OK;
+                return true;
+            }))
             {
                 wiz.PrepareWizzard(id.ToString(), w[6] is DBNull ? "-1" : w[6].ToString(), w[4] is DBNull ? xslt : (string)w[4], (string)w[0], w[1].ToString(),
                     status, w[3] is DBNull ? "" : (string)w[3], new DateTime(2014, 1, 1), w[5] is DBNull ? "nie" : "tak");
-                start.Tick += delegate
-                {
-                    start.Stop();
-                    akcja(wiz);
-                    wiz.DialogResult = DialogResult.OK;
-                };
-                int tykniecia = 0;
-                odpowiedzi.Tick += delegate
-                {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f != wiz).ToArray())
-                    {
-                        FieldInfo tekst = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                        pokazane.Add(f is XMLOutput ? ((XMLOutput)f).test_output.Text : tekst == null ? f.Text : (string)tekst.GetValue(f));
-                        f.DialogResult = DialogResult.OK;
-                    }
-                    if (++tykniecia > 300)
-                        wiz.DialogResult = DialogResult.Cancel;
-                };
-                start.Start();
-                odpowiedzi.Start();
-                wiz.ShowDialog();
+                Jupiter.Pokaz(wiz, f => { akcja(wiz); wiz.DialogResult = DialogResult.OK; });
             }
             return pokazane;
         }
 
         static void Klik(EDeklaracjaWizz w, string obsluga)
         {
-            typeof(EDeklaracjaWizz).GetMethod(obsluga, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(w, new object[] { null, EventArgs.Empty });
-        }
-
-        static Control Element(EDeklaracjaWizz w, string nazwa)
-        {
-            return (Control)typeof(EDeklaracjaWizz).GetField(nazwa, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(w);
+            ExplorerTests.Klik(w, obsluga, null);
         }
 
         static string Pole(int id, string kolumna)
         {
-            SqlCommand cmd = new SqlCommand("select " + kolumna + " from tEDEKLARACJE where id_rozliczenia=@id", Wspolne.GetConnection());
-            cmd.Parameters.AddWithValue("@id", id);
-            return Convert.ToString(cmd.ExecuteScalar());
-        }
-
-        static void Wykonaj(string sql, params object[] parametry)
-        {
-            SqlCommand cmd = new SqlCommand(sql, Wspolne.GetConnection());
-            for (int i = 0; i < parametry.Length; i += 2)
-                cmd.Parameters.AddWithValue((string)parametry[i], parametry[i + 1]);
-            cmd.ExecuteNonQuery();
+            return Convert.ToString(Jupiter.Skalar("select " + kolumna + " from tEDEKLARACJE where id_rozliczenia=@id", "@id", id));
         }
     }
 }
