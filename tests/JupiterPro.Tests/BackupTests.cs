@@ -1,11 +1,7 @@
 using System;
-using System.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
-using System.Windows.Forms;
 using DBAccess;
-using Microsoft.Win32;
 using Xunit;
 
 namespace JupiterPro.Tests
@@ -18,23 +14,14 @@ namespace JupiterPro.Tests
     [Collection("Jupiter2003")]
     public class BackupTests
     {
-        const string Klucz = "SOFTWARE\\Elfin\\JupiterPro";
+        const string Nazwisko = "Sprzed-Kopii";
         string wynik;
 
         public BackupTests()
         {
-            RegistryKey rk = Registry.LocalMachine.CreateSubKey(Klucz);
-            if (rk.GetValue("dbname") == null) rk.SetValue("dbname", "127.0.0.1,1433");
-            rk.Close();
-            Wspolne.SetParams(Klucz);
-            Wspolne.EnterOwnPassword();
             // a login dialog or message box (the stand-in down) is cancelled, not waited on
-            using (Timer t = new Timer())
-            {
-                t.Tick += delegate { foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray()) f.DialogResult = DialogResult.Cancel; };
-                t.Start();
-                Assert.NotNull(Wspolne.GetConnection());
-            }
+            using (new Okna())
+                Jupiter.Start();
         }
 
         [Fact]
@@ -45,16 +32,16 @@ namespace JupiterPro.Tests
             Assert.Contains("zapisana", wynik);
             try
             {
-                Polecenie("insert into tKlient (sImie, sNazwisko) values (@imie, @nazwisko)").ExecuteNonQuery();
-                Assert.Equal(1, (int)Polecenie("select count(*) from tKlient where sNazwisko = @nazwisko").ExecuteScalar());
+                Jupiter.Wykonaj("insert into tKlient (sImie, sNazwisko) values ('Jan', @nazwisko)", "@nazwisko", Nazwisko);
+                Assert.Equal(1, (int)Jupiter.Skalar("select count(*) from tKlient where sNazwisko = @nazwisko", "@nazwisko", Nazwisko));
 
                 Assert.Equal(0, Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, plik.Replace(" ", "#"), "sa", "restore", Wspolne.GetPassword()));
                 Assert.Contains("odtworzona", wynik);
-                Assert.Equal(0, (int)Polecenie("select count(*) from tKlient where sNazwisko = @nazwisko").ExecuteScalar());
+                Assert.Equal(0, (int)Jupiter.Skalar("select count(*) from tKlient where sNazwisko = @nazwisko", "@nazwisko", Nazwisko));
             }
             finally
             {
-                Polecenie("delete from tKlient where sNazwisko = @nazwisko").ExecuteNonQuery();
+                Jupiter.Wykonaj("delete from tKlient where sNazwisko = @nazwisko", "@nazwisko", Nazwisko);
                 File.Delete(plik);
             }
         }
@@ -64,7 +51,7 @@ namespace JupiterPro.Tests
         {
             Assert.Equal(1, Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, "1", "sa", "upgrade"));
             Assert.Contains("nie została zmieniona", wynik);
-            Assert.Equal("3.2", (string)Polecenie("select sVer from tDBVer").ExecuteScalar());
+            Assert.Equal("3.2", (string)Jupiter.Skalar("select sVer from tDBVer"));
         }
 
         /// <summary>Starts the tool beside the program with the arguments as its callers join them; waits for it.</summary>
@@ -82,14 +69,6 @@ namespace JupiterPro.Tests
                 p.WaitForExit();
                 return p.ExitCode;
             }
-        }
-
-        static SqlCommand Polecenie(string sql)
-        {
-            SqlCommand cmd = new SqlCommand(sql, Wspolne.GetConnection());
-            cmd.Parameters.AddWithValue("@imie", "Jan");
-            cmd.Parameters.AddWithValue("@nazwisko", "Sprzed-Kopii");
-            return cmd;
         }
     }
 }
