@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Forms;
 using Microsoft.Win32;
 using SerialNumbers;
 using Xunit;
@@ -11,7 +10,7 @@ public class SerialNumberTests
     {
         string[] names = { "SerialNumber", "NIP" }, values = { serial, nip };
         object[] old = new object[2];
-        using (RegistryKey rk = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Elfin\\" + Application.ProductName))
+        using (RegistryKey rk = Registry.LocalMachine.CreateSubKey(JupiterPro.Tests.Jupiter.Klucz))
         {
             for (int i = 0; i < 2; i++)
             {
