@@ -9,23 +9,18 @@ namespace JupiterPro.Tests
     public class WspolneTests
     {
         [Theory]
-        [InlineData(1, "2012-12-31", "2012")]
-        [InlineData(2, "2013-05-31", "II kwartał 2013")]
-        [InlineData(2, "2013-12-31", "IV kwartał 2013")]
-        [InlineData(3, "2013-02-28", "Luty 2013")]
-        [InlineData(4, "2013-05-10", "2013-05-10")]
-        [InlineData(5, "2013-03-31", "2013-01-01-2013-03-31")]
-        [InlineData(7, "2013-03-31", "")]
-        public void GetOkresString_labels_the_period_by_its_type(int rodzaj, string od_do, string oczekiwany)
+        [InlineData(1, "2013-01-01", "2012-12-31", "2012")]
+        [InlineData(2, "2013-01-01", "2013-05-31", "II kwartał 2013")]
+        [InlineData(2, "2013-01-01", "2013-12-31", "IV kwartał 2013")]
+        [InlineData(3, "2013-01-01", "2013-02-28", "Luty 2013")]
+        [InlineData(4, "2013-01-01", "2013-05-10", "2013-05-10")]
+        [InlineData(5, "2013-01-01", "2013-03-31", "2013-01-01-2013-03-31")]
+        [InlineData(7, "2013-01-01", "2013-03-31", "")]
+        [InlineData(1, null, null, "2011")]
+        public void GetOkresString_labels_the_period_by_its_type_or_falls_back_to_the_stored_year(int rodzaj, string od, string od_do, string oczekiwany)
         {
-            DateTime o_do = DateTime.Parse(od_do);
-            Assert.Equal(oczekiwany, Wspolne.GetOkresString(2011, rodzaj, new DateTime(2013, 1, 1), o_do));
-        }
-
-        [Fact]
-        public void GetOkresString_of_a_year_without_dates_falls_back_to_the_stored_year()
-        {
-            Assert.Equal("2011", Wspolne.GetOkresString(2011, 1, DateTime.MinValue, DateTime.MinValue));
+            DateTime o_od = od == null ? DateTime.MinValue : DateTime.Parse(od), o_do = od_do == null ? DateTime.MinValue : DateTime.Parse(od_do);
+            Assert.Equal(oczekiwany, Wspolne.GetOkresString(2011, rodzaj, o_od, o_do));
         }
 
         [Theory]
