@@ -52,6 +52,15 @@ namespace JupiterPro.Tests
             return e;
         }
 
+        /// <summary>Sets (or, with null, removes) a value of the program's key; Mono shares one
+        /// handle per key, so none is kept open across the dialogs.</summary>
+        public static void Ustaw(string nazwa, object wartosc)
+        {
+            RegistryKey rk = Registry.LocalMachine.CreateSubKey(Klucz);
+            if (wartosc == null) rk.DeleteValue(nazwa, false); else rk.SetValue(nazwa, wartosc);
+            rk.Close();
+        }
+
         static void Kopiuj(string z, string dokad)
         {
             if (Path.GetFullPath(z) == Path.GetFullPath(dokad)) return;

@@ -1,6 +1,7 @@
 using System;
 using Microsoft.Win32;
 using SerialNumbers;
+using JupiterPro.Tests;
 using Xunit;
 
 public class SerialNumberTests
@@ -8,21 +9,16 @@ public class SerialNumberTests
     // Writes the licence values under the program's key for one reading, then puts back what was there.
     static TSerialNumber Read(string serial, string nip)
     {
-        string[] names = { "SerialNumber", "NIP" }, values = { serial, nip };
-        object[] old = new object[2];
-        using (RegistryKey rk = Registry.LocalMachine.CreateSubKey(JupiterPro.Tests.Jupiter.Klucz))
+        object[] old;
+        using (RegistryKey rk = Registry.LocalMachine.CreateSubKey(Jupiter.Klucz))
+            old = new[] { rk.GetValue("SerialNumber"), rk.GetValue("NIP") };
+        Jupiter.Ustaw("SerialNumber", serial);
+        Jupiter.Ustaw("NIP", nip);
+        try { return new TSerialNumber(); }
+        finally
         {
-            for (int i = 0; i < 2; i++)
-            {
-                old[i] = rk.GetValue(names[i]);
-                if (values[i] == null) rk.DeleteValue(names[i], false); else rk.SetValue(names[i], values[i]);
-            }
-            try { return new TSerialNumber(); }
-            finally
-            {
-                for (int i = 0; i < 2; i++)
-                    if (old[i] == null) rk.DeleteValue(names[i], false); else rk.SetValue(names[i], old[i]);
-            }
+            Jupiter.Ustaw("SerialNumber", old[0]);
+            Jupiter.Ustaw("NIP", old[1]);
         }
     }
 

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DBAccess;
-using Microsoft.Win32;
 using Xunit;
 using static JupiterPro.Tests.ExplorerTests;
 
@@ -36,29 +35,20 @@ namespace JupiterPro.Tests
             Assert.False(about.Visible);
         }
 
-        /// <summary>Sets (or, with null, removes) a value of the program's key; Mono shares one
-        /// handle per key, so none is kept open across the dialogs.</summary>
-        static void Ustaw(string nazwa, object wartosc)
-        {
-            RegistryKey rk = Registry.LocalMachine.CreateSubKey(Jupiter.Klucz);
-            if (wartosc == null) rk.DeleteValue(nazwa, false); else rk.SetValue(nazwa, wartosc);
-            rk.Close();
-        }
-
         [Fact]
         public void Backup_reminder_is_due_once_the_set_days_have_passed_and_options_set_the_working_mode()
         {
             try
             {
-                Ustaw("PrzypomnijDni", 7);
-                Ustaw("DataPrzypomnienia", DateTime.Today.AddDays(-7).ToString("yyyy-MM-dd"));
+                Jupiter.Ustaw("PrzypomnijDni", 7);
+                Jupiter.Ustaw("DataPrzypomnienia", DateTime.Today.AddDays(-7).ToString("yyyy-MM-dd"));
                 Reminder r = new Reminder();
                 Assert.True(r.bShow);
                 // shown: the next reminder counts from today
                 Jupiter.Pokaz(r, f => { });
                 Assert.False(new Reminder().bShow);
-                Ustaw("PrzypomnijDni", 0);
-                Ustaw("DataPrzypomnienia", "2000-01-01");
+                Jupiter.Ustaw("PrzypomnijDni", 0);
+                Jupiter.Ustaw("DataPrzypomnienia", "2000-01-01");
                 Assert.False(new Reminder().bShow);
 
                 Reminder opcje = new Reminder();
@@ -79,7 +69,7 @@ namespace JupiterPro.Tests
             }
             finally
             {
-                foreach (string v in new[] { "PrzypomnijDni", "DataPrzypomnienia", "TrybRoboczy" }) Ustaw(v, null);
+                foreach (string v in new[] { "PrzypomnijDni", "DataPrzypomnienia", "TrybRoboczy" }) Jupiter.Ustaw(v, null);
                 Wspolne.sTrybRoboczy = "";
             }
         }

@@ -1,6 +1,5 @@
 using System;
 using DBAccess;
-using Microsoft.Win32;
 using Xunit;
 
 namespace JupiterPro.Tests
@@ -27,8 +26,7 @@ namespace JupiterPro.Tests
         public void Wrong_own_password_is_refused_and_the_login_dialog_lets_the_user_in()
         {
             Jupiter.Start();
-            RegistryKey rk = Registry.LocalMachine.CreateSubKey(Jupiter.Klucz);
-            rk.SetValue("haslo", "zle-haslo");
+            Jupiter.Ustaw("haslo", "zle-haslo");
             try
             {
                 Wspolne.CloseConnection();
@@ -53,8 +51,7 @@ namespace JupiterPro.Tests
             }
             finally
             {
-                rk.DeleteValue("haslo");
-                rk.Close();
+                Jupiter.Ustaw("haslo", null);
                 Wspolne.EnterOwnPassword();
             }
         }
