@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
-using Microsoft.Win32;
 using Xunit;
 using static JupiterPro.Tests.ExplorerTests;
 
@@ -37,13 +36,6 @@ namespace JupiterPro.Tests
         static IEnumerable<Control> Wszystkie(Control c)
         {
             return c.Controls.Cast<Control>().SelectMany(d => new[] { d }.Concat(Wszystkie(d)));
-        }
-
-        static void Ustaw(string nazwa, object wartosc)
-        {
-            RegistryKey rk = Registry.LocalMachine.CreateSubKey(Jupiter.Klucz);
-            if (wartosc == null) rk.DeleteValue(nazwa, false); else rk.SetValue(nazwa, wartosc);
-            rk.Close();
         }
 
         [Fact]
@@ -101,17 +93,17 @@ namespace JupiterPro.Tests
             finally
             {
                 e.Close();
-                Ustaw("PrzypomnijDni", null);
-                Ustaw("DataPrzypomnienia", null);
-                Ustaw("TrybRoboczy", null);
+                Jupiter.Ustaw("PrzypomnijDni", null);
+                Jupiter.Ustaw("DataPrzypomnienia", null);
+                Jupiter.Ustaw("TrybRoboczy", null);
             }
         }
 
         [Fact]
         public void Backup_reminder_shows_when_the_window_shows_and_is_due()
         {
-            Ustaw("PrzypomnijDni", 7);
-            Ustaw("DataPrzypomnienia", DateTime.Today.AddDays(-8).ToString("yyyy-MM-dd"));
+            Jupiter.Ustaw("PrzypomnijDni", 7);
+            Jupiter.Ustaw("DataPrzypomnienia", DateTime.Today.AddDays(-8).ToString("yyyy-MM-dd"));
             Explorer e = null;
             try
             {
@@ -125,8 +117,8 @@ namespace JupiterPro.Tests
             finally
             {
                 if (e != null) e.Close();
-                Ustaw("PrzypomnijDni", null);
-                Ustaw("DataPrzypomnienia", null);
+                Jupiter.Ustaw("PrzypomnijDni", null);
+                Jupiter.Ustaw("DataPrzypomnienia", null);
             }
         }
 
