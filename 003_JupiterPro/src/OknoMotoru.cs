@@ -1735,7 +1735,7 @@ namespace JupiterPro
     {
       // Window size and position are kept in the registry under the product name and this form's
       // name.
-      formSettings = new FormSettingStore("Software\\\\Elfin\\\\"+Application.ProductName+"\\",this.Name);//rejestracja informacji o okienku
+      formSettings = new FormSettingStore("Software\\Elfin\\"+Application.ProductName+"\\",this.Name);//rejestracja informacji o okienku
       formSettings.ApplySettings(this);
     }
   }

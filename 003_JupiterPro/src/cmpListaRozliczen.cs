@@ -369,7 +369,7 @@ namespace JupiterPro
         {
             e.Cancel = true;
             ((OknoMotoru)sender).Dispose();
-            Expl.OdswierzKlientow(id_klienta);
+            if (id_klienta > 0) Expl.OdswierzKlientow(id_klienta); else Expl.OdswierzFirmy(id_firmy);
             Expl.SetMenus();
             this.Enabled = true;
             // zaznaczamy na liscie wybrane rozliczenie
@@ -483,7 +483,7 @@ namespace JupiterPro
 
         /// <summary>
         /// Deletion order matters: dependent rows (data, e-declarations, links where this return is
-        /// the combined one) go first and the return itself goes last, all in one batch.
+        /// the combined one or a source) go first and the return itself goes last, all in one batch.
         /// </summary>
         protected void DeleteRozliczenie(String id_rozl)
         {
@@ -491,7 +491,7 @@ namespace JupiterPro
             if (cn == null) return;
             String sql = "DELETE from tDaneRozliczenia where id_rozl=@id_rozl ;";
             sql += "DELETE from tEDEKLARACJE where id_rozliczenia=@id_rozl ;";
-            sql += "DELETE from tPOWIAZANIA_ROZLICZEN where id_zbiorcze=@id_rozl ;";
+            sql += "DELETE from tPOWIAZANIA_ROZLICZEN where id_zbiorcze=@id_rozl or id_rozliczenie=@id_rozl ;";
             sql += "DELETE from tRozliczenia where id=@id_rozl ;";
 
             try
@@ -1044,8 +1044,8 @@ namespace JupiterPro
 
             //okresl rodzaj i rok pliku
             string root = "jpi";
-            // The year is the first four characters of the period text, capped at AppYear. An
-            // empty period uses AppYear.
+            // The year is the four digits the period text starts with ("2013", a date) or ends with
+            // ("II kwartał 2013", "Marzec 2013"), capped at AppYear. An empty period uses AppYear.
             string rok = this.lvRozlicz.SelectedItems[0].SubItems[1].Text.Trim();
             if (rok.Equals(""))
             {
@@ -1053,7 +1053,7 @@ namespace JupiterPro
             }
             else
             {
-                rok = rok.Substring(0, 4);
+                rok = Char.IsDigit(rok[0]) ? rok.Substring(0, 4) : rok.Substring(rok.Length - 4);
                 if (Convert.ToInt32(rok) > Wspolne.AppYear) rok = Wspolne.AppYear.ToString();
             }
             // Only years from 2006 on are supported. The extension is "jpi" plus the last two
@@ -1062,28 +1062,29 @@ namespace JupiterPro
                 root = root + rok.Substring(2);
             else
             {
-                // This return leaves the wait cursor set and the engine window created.
                 MessageBox.Show("Zapis do pliku rozliczeń wykonanych wcześniej niż w roku 2006 nie jest obsługiwany");
-                return;
+                rok = null;
             }
 
             SaveFileDialog.FileName = this.OknoMotoru.sNazwaRozliczenia;
             SaveFileDialog.DefaultExt = root;
             SaveFileDialog.Filter = "Pliki rozliczeń|*." + root;
 
-            if (DialogResult.OK == SaveFileDialog.ShowDialog())
+            // wh stays null when the password dialog is cancelled, which ends like a cancelled save.
+            WprowadzHaslo wh = null;
+            if (rok != null && DialogResult.OK == SaveFileDialog.ShowDialog())
             {
                 // zapytac o haslo
-                WprowadzHaslo wh = new WprowadzHaslo();
+                wh = new WprowadzHaslo();
                 if (wh.ShowDialog() == DialogResult.OK)
                 {
                     haslo = wh.haslo;
                 }
                 else
-                {
-                    this.Cursor = Cursors.Default;
-                    return;
-                }
+                    wh = null;
+            }
+            if (wh != null)
+            {
 
                 // The file keeps both the engine's user data and its export data, plus the
                 // e-declarations stored for the return.
@@ -1141,13 +1142,12 @@ namespace JupiterPro
 
                     answerfile.Save(SaveFileDialog.FileName, haslo);
                     // For a file name containing "elfin.support", a plain XML copy is also written
-                    // next to it. Only a ".jpi12" extension is renamed, so other years overwrite
-                    // the same path.
+                    // next to it.
                     if (SaveFileDialog.FileName.IndexOf("elfin.support") > -1)
                     {
                         XmlDocument tdoc = new XmlDocument();
                         tdoc.LoadXml(answerfile.AllData.OuterXml.ToString());
-                        tdoc.Save(SaveFileDialog.FileName.Replace("jpi12", "xml"));
+                        tdoc.Save(Path.ChangeExtension(SaveFileDialog.FileName, "xml"));
                     }
                 }
             }
@@ -1170,6 +1170,8 @@ namespace JupiterPro
             // entity currently selected in the list.
             int id_klienta = -1;
             int id_firmy = -1;
+            // The person running an "OF" payer's business; the taxpayer stays in id_klienta.
+            int id_platnika = -1;
             this.Cursor = Cursors.WaitCursor;
 
             string fullname, root, filetype, nazwa_pliku;
@@ -1352,8 +1354,8 @@ namespace JupiterPro
 
                 if (!Wspolne.IsNullOrEmpty(PlatnikRodzaj) && PlatnikRodzaj.Equals("OF"))
                 {
-                    id_klienta = this.CheckOsoba(PlatnikNIP, null);
-                    if (id_klienta.Equals(-1))
+                    id_platnika = this.CheckOsoba(PlatnikNIP, null);
+                    if (id_platnika.Equals(-1))
                     {
                         XmlNode node = extract_file.Export;
                         string msg = "Próbujesz zaimportować dane osoby prowadzącej jednoosobową działalność gospodarczą, której nie ma w bazie danych.\n";
@@ -1398,8 +1400,8 @@ namespace JupiterPro
 
                         if (kl_frm.ShowDialog(this) == DialogResult.OK)
                         {
-                            id_klienta = this.CheckOsoba(PlatnikNIP, null);
-                            Expl.OdswierzKlientow(id_klienta);
+                            id_platnika = this.CheckOsoba(PlatnikNIP, null);
+                            Expl.OdswierzKlientow(id_platnika);
                         }
                         else
                         {
@@ -1505,10 +1507,9 @@ namespace JupiterPro
                     if (this.OknoMotoru.OpenUserData(extract_file.rozl.OuterXml) == 0)
                     {
                         MessageBox.Show("Błąd podczas otwierania rozliczenia", "Uwaga");
-                        this.Cursor = Cursors.Default;
-                        return;
                     }
-                    this.OknoMotoru.Zapisz();
+                    else
+                        this.OknoMotoru.Zapisz();
                 }
                 else
                 {
@@ -1520,18 +1521,15 @@ namespace JupiterPro
                 {
                     Expl.OdswierzKlientow(id_klienta);
                 }
-                if (id_klienta > 0)
+                if (id_firmy > 0)
                 {
                     Expl.OdswierzFirmy(id_firmy);
                 }
             }
             catch (Exception e)
             {
-                // Any failure after the header is shown in full, and the engine window is not
-                // disposed on this path.
+                // Any failure after the header is shown in full; the engine window is disposed below.
                 MessageBox.Show(e.ToString());
-                this.Cursor = Cursors.Default;
-                return;
             }
                 
             if (this.OknoMotoru != null)
@@ -2077,9 +2075,9 @@ namespace JupiterPro
             PodajNazwe pn = new PodajNazwe();
             pn.textBox1.Text = lvRozlicz.SelectedItems[0].SubItems[2].Text;
             string tag = Convert.ToString(lvRozlicz.SelectedItems[0].Tag);
-            // The update runs whatever way the name dialog was closed. It saves both the name and
-            // the comment text.
-            pn.ShowDialog(this);
+            // The update saves both the name and the comment text, only after OK.
+            if (pn.ShowDialog(this) != DialogResult.OK)
+                return;
             SqlConnection cn = DBAccess.Wspolne.GetConnection();
             if (cn == null)
             {

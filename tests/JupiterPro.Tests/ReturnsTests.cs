@@ -78,6 +78,42 @@ namespace JupiterPro.Tests
             return Kliknij(f, "btnOK");
         }
 
+        /// <summary>The period, attachment and name dialogs of a new return answered with OK; name: the return's name.</summary>
+        static bool Nowy(Form f, string nazwa)
+        {
+            if (f is PodajOkres) return Kliknij(f, "button1");
+            if (f is PodajZalaczniki) return Kliknij(f, "btnOk");
+            return Nazwa(f, nazwa);
+        }
+
+        static void Wpisz(OknoMotoru okno, string pole, string wartosc)
+        {
+            Wszystkie(okno).OfType<TextBox>().First(t => (string)t.Tag == pole).Text = wartosc;
+        }
+
+        /// <summary>A new return of the list's kind saved under the given name (J15, J17); the engine window stays open.</summary>
+        static OknoMotoru Zapisany(cmpListaRozliczen lista, string nazwa, string pole = null, string wartosc = null)
+        {
+            using (new Okna(f => Nowy(f, nazwa)))
+            {
+                Przycisk(lista, "toolBarButton1");
+                if (pole != null) Wpisz(Explorer.OknoMotoru, pole, wartosc);
+                Explorer.OknoMotoru.Zapisz();
+            }
+            return Explorer.OknoMotoru;
+        }
+
+        static void Zaznacz(cmpListaRozliczen lista, params string[] nazwy)
+        {
+            foreach (ListViewItem i in lista.lvRozlicz.Items) i.Selected = nazwy.Contains(i.SubItems[2].Text);
+        }
+
+        int Ile(string warunek, params object[] p)
+        {
+            return Convert.ToInt32(Jupiter.Skalar("SELECT count(*) FROM tRozliczenia WHERE (idKlient=@k OR idFirma=@f) AND " + warunek,
+                new object[] { "@k", osoba[0], "@f", firma[0] }.Concat(p).ToArray()));
+        }
+
         /// <summary>J15 then J17: a new annual return with an attachment, saved under a name.</summary>
         [Fact]
         public void New_annual_return_takes_period_and_attachments_and_saves()
@@ -106,6 +142,203 @@ namespace JupiterPro.Tests
                 Assert.Equal(" Nowa deklaracja: rozliczenie roczne", okna.Pokazane[0]);
                 Assert.Equal(3, okna.Pokazane.Count);
             }
+        }
+
+        /// <summary>J15 for a company, J18 save as, J22 close: two returns listed, the list usable again, the placement kept.</summary>
+        [Fact]
+        public void Company_return_saved_as_a_copy_and_closed()
+        {
+            cmpListaRozliczen lista = Lista(30, true);
+            OknoMotoru okno = Zapisany(lista, "VAT-7K IV");
+            Assert.Equal(new DateTime(2013, 10, 1), okno.DataOd);
+            using (new Okna(f => Nazwa(f, "VAT-7K kopia")))
+                Pole<MenuItem>(okno, "menuPlikZapiszJako").PerformClick();
+            Assert.Equal(2, Ile("idFirma=@f AND sNazwa LIKE 'VAT-7K %'"));
+            okno.Left = 37;
+            using (Okna okna = new Okna())
+            {
+                Pole<MenuItem>(okno, "menuPlikZamknij").PerformClick();
+                Assert.Empty(okna.Pokazane);
+            }
+            Assert.Null(Explorer.OknoMotoru);
+            Assert.True(lista.Enabled);
+            Assert.Equal(new[] { "VAT-7K IV", "VAT-7K kopia" }, lista.lvRozlicz.Items.Cast<ListViewItem>().Select(i => i.SubItems[2].Text).ToArray());
+            Assert.Equal("IV kwartał 2013", lista.lvRozlicz.Items.Cast<ListViewItem>().First().SubItems[1].Text);
+            using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\Elfin\\" + Application.ProductName + "\\OknoMotoru"))
+                Assert.Equal(37, k.GetValue("Left"));
+        }
+
+        /// <summary>J16, J19, J22: an edited return opens with its data, asks to save on close; Nowy starts a blank one.</summary>
+        [Fact]
+        public void Saved_return_opens_with_its_data_and_new_starts_blank()
+        {
+            cmpListaRozliczen lista = Lista(30, true);
+            Zapisany(lista, "VAT-7K dane", "sprzedaz", "1000").Close();
+            Zaznacz(lista, "VAT-7K dane");
+            Przycisk(lista, "toolBarButton2");
+            OknoMotoru okno = Explorer.OknoMotoru;
+            Assert.Contains("<var name=\"nalezny\"", okno.MotorGetUserData());
+            Assert.Equal("230.00", Wszystkie(okno).OfType<TextBox>().First(t => (string)t.Tag == "nalezny").Text);
+            Wpisz(okno, "sprzedaz", "2000");
+            using (Okna okna = new Okna(f => { f.DialogResult = DialogResult.No; return true; }))
+            {
+                Pole<MenuItem>(okno, "menuPlikNowy").PerformClick();
+                Assert.Equal(new[] { "Czy chcesz zapisać dane rozliczenia?" }, okna.Pokazane);
+            }
+            Assert.Equal(-1, okno.IdRozliczenia);
+            Assert.Equal("", Wszystkie(okno).OfType<TextBox>().First(t => (string)t.Tag == "sprzedaz").Text);
+            Wpisz(okno, "sprzedaz", "10");
+            using (new Okna(f => { if (f is PodajNazwe) return Nazwa(f, "VAT-7K nowy"); f.DialogResult = DialogResult.Yes; return true; }))
+                okno.Close();
+            Assert.Equal(1, Ile("sNazwa='VAT-7K nowy'"));
+            Assert.Equal(1, Ile("sNazwa='VAT-7K dane'"));
+        }
+
+        /// <summary>J16 on a return with an e-declaration: "Nie" opens a read-only preview, "Tak" a copy saved as new.</summary>
+        [Fact]
+        public void Return_with_e_declaration_opens_as_preview_or_copy()
+        {
+            cmpListaRozliczen lista = Lista(30, true);
+            OknoMotoru okno = Zapisany(lista, "VAT-7K wysłany");
+            int id = okno.IdRozliczenia;
+            okno.Close();
+            Jupiter.Procedura("spEDEKLARACJA", new[] { "@idout" }, "@id_rozliczenia", id, "@sakcja", "utworz", "@snazwa", "VAT-7K", "@tdane", "<Deklaracja/>");
+            foreach (DialogResult odpowiedz in new[] { DialogResult.No, DialogResult.Yes })
+            {
+                Zaznacz(lista, "VAT-7K wysłany");
+                using (new Okna(f => { if (f is PodajNazwe) return Nazwa(f, "VAT-7K kopia"); f.DialogResult = odpowiedz; return true; }))
+                {
+                    Przycisk(lista, "toolBarButton2");
+                    okno = Explorer.OknoMotoru;
+                    Assert.Equal(odpowiedz == DialogResult.No, !Pole<MenuItem>(okno, "menuPlikZapisz").Enabled);
+                    Assert.Equal(odpowiedz == DialogResult.No ? id : -1, okno.IdRozliczenia);
+                    if (odpowiedz == DialogResult.Yes) okno.Zapisz();
+                    okno.Close();
+                }
+            }
+            Assert.Equal(1, Ile("sNazwa='VAT-7K kopia'"));
+        }
+
+        /// <summary>J20, J21 and J23: the open return prints, the annual one switches views, selected returns print in a batch.</summary>
+        [Fact]
+        public void Returns_print_one_and_in_a_batch()
+        {
+            string katalog = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "wydruki_" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("MOTORX_PRINT_DIR", katalog);
+            try
+            {
+                cmpListaRozliczen lista = Lista(1);
+                OknoMotoru okno = Zapisany(lista, "PIT-37 A");
+                Pole<MenuItem>(okno, "menuPlikDrukuj").PerformClick();
+                Assert.Single(System.IO.Directory.GetFiles(katalog));
+                Pole<MenuItem>(okno, "menuWidokFormularze").PerformClick();
+                Assert.True(Pole<MenuItem>(okno, "menuWidokFormularze").Checked);
+                Pole<MenuItem>(okno, "menuWidokRozliczenie").PerformClick();
+                Assert.True(Pole<MenuItem>(okno, "menuWidokRozliczenie").Checked);
+                okno.Close();
+                Zapisany(lista, "PIT-37 B").Close();
+                Zaznacz(lista, "PIT-37 A", "PIT-37 B");
+                Pole<MenuItem>(e, "menuPlik_drukuj").PerformClick();
+                Assert.Equal(3, System.IO.Directory.GetFiles(katalog).Length);
+                Assert.Null(Explorer.OknoMotoru);
+                Assert.True(lista.Enabled);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MOTORX_PRINT_DIR", null);
+            }
+        }
+
+        /// <summary>J24 then J25: a quarterly return goes to a .jpi13 file under a password and comes back for the company.</summary>
+        [Fact]
+        public void Return_exported_to_a_file_with_password_and_imported()
+        {
+            string plik = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".jpi13");
+            cmpListaRozliczen lista = Lista(30, true);
+            Zapisany(lista, "VAT-7K plik", "sprzedaz", "500").Close();
+            Zaznacz(lista, "VAT-7K plik");
+            Func<Form, bool> odpowiedz = f =>
+            {
+                if (f is WprowadzHaslo) { Pole<TextBox>(f, "tbHaslo").Text = Pole<TextBox>(f, "tbPowtorz").Text = "tajne"; return Kliknij(f, "btnOK"); }
+                if (f is PodajHaslo) { Pole<TextBox>(f, "tbHaslo").Text = "tajne"; return Kliknij(f, "btnOK"); }
+                if (f is PodajNazwe) return Kliknij(f, "btnOK");
+                FileDialog d = Pole<FileDialog>(lista, f.Text.Contains("Open") || f.Text.Contains("Otw") ? "OpenFileDialog" : "SaveFileDialog");
+                Pole<ComboBox>(d, "fileNameComboBox").Text = plik;
+                Pole<Button>(d, "openSaveButton").PerformClick();
+                return true;
+            };
+            try
+            {
+                using (Okna okna = new Okna(odpowiedz))
+                    Pole<MenuItem>(e, "menuPlik_zapisz").PerformClick();
+                Assert.True(System.IO.File.Exists(plik));
+                Assert.True(lista.Enabled);
+                Jupiter.Wykonaj("DELETE FROM tRozliczenia WHERE idFirma=@f", "@f", firma[0]);
+                using (Okna okna = new Okna(odpowiedz))
+                    Pole<MenuItem>(e, "menuPlik_otworz").PerformClick();
+                Assert.Equal(1, Ile("idFirma=@f AND dtOkresDo='2013-12-31'"));
+                Assert.Equal("VAT-7K plik", lista.lvRozlicz.Items.Cast<ListViewItem>().Single().SubItems[2].Text.Substring(0, 11));
+                Assert.Equal(500m, Convert.ToDecimal(Jupiter.Skalar("SELECT m_wartosc FROM tDaneRozliczenia d JOIN tRozliczenia r ON r.id=d.id_rozl WHERE r.idFirma=@f AND d.s_nazwa='sprzedaz'", "@f", firma[0])));
+            }
+            finally
+            {
+                System.IO.File.Delete(plik);
+            }
+        }
+
+        /// <summary>J26: the name and comment change after OK only.</summary>
+        [Fact]
+        public void Rename_changes_name_and_comment_only_after_OK()
+        {
+            cmpListaRozliczen lista = Lista(1);
+            Zapisany(lista, "PIT-37 stara").Close();
+            Zaznacz(lista, "PIT-37 stara");
+            using (new Okna(f => { ((PodajNazwe)f).textBox1.Text = "anulowana"; return false; }))
+                Pole<MenuItem>(lista, "menuItem1").PerformClick();
+            Zaznacz(lista, "PIT-37 stara");
+            using (new Okna(f => Nazwa(f, "PIT-37 nowa")))
+                Pole<MenuItem>(lista, "menuItem1").PerformClick();
+            Assert.Equal(1, Ile("sNazwa='PIT-37 nowa' AND sKomentarz='komentarz'"));
+            Assert.Equal("PIT-37 nowa", lista.lvRozlicz.Items.Cast<ListViewItem>().First().SubItems[2].Text);
+        }
+
+        /// <summary>J27: deleting asks first and removes the return with its data, e-declarations and links both ways.</summary>
+        [Fact]
+        public void Delete_removes_return_with_its_rows_and_links()
+        {
+            cmpListaRozliczen lista = Lista(1);
+            OknoMotoru okno = Zapisany(lista, "PIT-37 do usunięcia");
+            int id = okno.IdRozliczenia;
+            okno.Close();
+            Jupiter.Procedura("spEDEKLARACJA", new[] { "@idout" }, "@id_rozliczenia", id, "@sakcja", "utworz", "@snazwa", "PIT-37", "@tdane", "<Deklaracja/>");
+            Jupiter.Wykonaj("INSERT INTO tPOWIAZANIA_ROZLICZEN (id_rozliczenie, id_zbiorcze) VALUES (@r, -5), (-5, @r)", "@r", id);
+            foreach (bool tak in new[] { false, true })
+            {
+                Zaznacz(lista, "PIT-37 do usunięcia");
+                using (Okna okna = new Okna(f => { f.DialogResult = tak ? DialogResult.Yes : DialogResult.No; return true; }))
+                    Przycisk(lista, "toolBarButton3");
+                Assert.Equal(tak ? 0 : 1, Ile("id=@r", "@r", id));
+            }
+            Assert.Equal(0, Convert.ToInt32(Jupiter.Skalar("SELECT (SELECT count(*) FROM tDaneRozliczenia WHERE id_rozl=@r) + (SELECT count(*) FROM tEDEKLARACJE WHERE id_rozliczenia=@r) + " +
+                "(SELECT count(*) FROM tPOWIAZANIA_ROZLICZEN WHERE id_rozliczenie=@r OR id_zbiorcze=@r)", "@r", id)));
+            Assert.Empty(lista.lvRozlicz.Items);
+        }
+
+        /// <summary>J28: the period filter narrows the list.</summary>
+        [Fact]
+        public void Filter_narrows_the_list_by_period()
+        {
+            cmpListaRozliczen lista = Lista(30, true);
+            Zapisany(lista, "VAT-7K 2013").Close();
+            Jupiter.Wykonaj("UPDATE tRozliczenia SET dtOkresOd='2012-10-01', dtOkresDo='2012-12-31' WHERE idFirma=@f", "@f", firma[0]);
+            Zapisany(lista, "VAT-7K 2013").Close();
+            Assert.Equal(2, lista.lvRozlicz.Items.Count);
+            foreach (string okres in new[] { "2012", "" })
+                using (new Okna(f => { Pole<TextBox>(f, "tbOkres").Text = okres; return Kliknij(f, "button1"); }))
+                {
+                    Przycisk(lista, "toolBarButton4");
+                    Assert.Equal(okres == "" ? 2 : 1, lista.lvRozlicz.Items.Count);
+                }
         }
     }
 }
