@@ -1453,6 +1453,7 @@ namespace JupiterPro
       this.axMotorX1.TabIndex = 4;
       this.axMotorX1.EventImport += new AxMotorXLib._DMotorXEvents_EventImportEventHandler(this.axMotorX1_EventImport);
       this.axMotorX1.EventGetExVar += new AxMotorXLib._DMotorXEvents_EventGetExVarEventHandler(this.axMotorX1_EventGetExVar);
+      this.axMotorX1.EventErrorInfo += new AxMotorXLib._DMotorXEvents_EventErrorInfoEventHandler(this.axMotorX1_EventErrorInfo);
       // 
       // OknoMotoru
       // 

@@ -1,0 +1,270 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Xml;
+using Microsoft.Win32;
+using Xunit;
+using static JupiterPro.Tests.Jupiter;
+
+namespace JupiterPro.Tests
+{
+    /// <summary>
+    /// The engine window opened as cmpListaRozliczen opens it for a new return, with the shipped scripts:
+    /// the engine asks MotorEvents for data through its fields and action buttons (jobs.md J34-J46).
+    /// A seeded person (owner of a seeded company) and a second company.
+    /// </summary>
+    [Collection("Jupiter2003")]
+    public class MotorEventsTests : IDisposable
+    {
+        readonly int[] k, f, f2;
+
+        public MotorEventsTests()
+        {
+            Start();
+            k = Procedura("spKlient", new[] { "@idkout", "@idaout" }, "@simie", "Jan", "@snazwisko", "Silnikowy",
+                "@spesel", "80010112345", "@snip", "1234563218", "@cidentyfikatorpodatkowy", "p", "@cplec", "m",
+                "@skodus", "1471", "@smiejscowosc", "Kraków", "@sulica", "Długa", "@sdom", "5", "@skodpocztowy", "30-001");
+            f = Procedura("spFirma", new[] { "@idfout", "@idaout" }, "@snazwa", "Silnikowa Spółka z o.o.", "@snazwaskr", "Silnikowa",
+                "@snip", "5261040828", "@sregon", "123456785", "@cformaprawna", "op", "@skodus", "1207",
+                "@simiereprezentant", "Anna", "@snazwiskoreprezentant", "Sporządzająca");
+            f2 = Procedura("spFirma", new[] { "@idfout", "@idaout" }, "@snazwa", "Druga Silnikowa S.A.", "@snazwaskr", "Druga",
+                "@snip", "7740001454", "@cformaprawna", "op", "@skodus", "3064");
+            Wykonaj("INSERT INTO tFirmaKlient (id_klient, id_firma, sPowiazanie) VALUES (@k, @f, 'właściciel')", "@k", k[0], "@f", f[0]);
+        }
+
+        public void Dispose()
+        {
+            if (Explorer.OknoMotoru != null) Explorer.OknoMotoru.Dispose();
+            foreach (Form p in Application.OpenForms.OfType<PomocFrm>().ToArray()) p.Dispose();
+            Wykonaj("DELETE FROM tDaneRozliczenia WHERE id_rozl IN (SELECT id FROM tRozliczenia WHERE idFirma IN (@f, @f2) OR idKlient=@k); " +
+                "DELETE FROM tRozliczenia WHERE idFirma IN (@f, @f2) OR idKlient=@k; DELETE FROM tFirmaKlient WHERE id_klient=@k; " +
+                "DELETE FROM tKlient WHERE id=@k; DELETE FROM tFirma WHERE id IN (@f, @f2); DELETE FROM tadres WHERE id IN (@ka, @fa, @f2a)",
+                "@k", k[0], "@f", f[0], "@f2", f2[0], "@ka", k[1], "@fa", f[1], "@f2a", f2[1]);
+        }
+
+        /// <summary>As cmpListaRozliczen.NoweRozliczenie: the window for a new return of the version, shown, engine started.</summary>
+        static OknoMotoru Okno(int wersja, int rodzaj, int klient, int firma, string kod = "R", int miesiac = 1)
+        {
+            OknoMotoru o = Explorer.OknoMotoru = new OknoMotoru();
+            o.readOnly = 0;
+            o.DataKontekstowa = new DateTime(2013, 12, 31);
+            o.DataOd = new DateTime(2013, miesiac, 1);
+            o.DataDo = kod == "M" ? o.DataOd.AddMonths(1).AddDays(-1) : new DateTime(2013, 12, 31);
+            o.KodOkresu = kod;
+            o.IdRozliczenia = -1;
+            o.IdKlienta = klient;
+            o.IdFirmy = firma;
+            o.IdRodzaju = rodzaj;
+            o.IdWersji = wersja;
+            o.RozliczenieNowe = "1";
+            T("show");
+            o.Show();
+            T("init");
+            o.InitMotor(null);
+            T("po init");
+            return o;
+        }
+
+        static void T(string s) { System.IO.File.AppendAllText("/tmp/mjtrace.txt", s + "\n"); }
+        static string Pole(OknoMotoru o, string nazwa)
+        {
+            T("pole " + nazwa);
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(o.MotorGetUserData());
+            return doc.SelectSingleNode("//var[@name='" + nazwa + "']").InnerText;
+        }
+
+        static T Znajdz<T>(Control c, Func<T, bool> warunek) where T : Control
+        {
+            foreach (Control d in c.Controls)
+            {
+                if (d is T && warunek((T)d)) return (T)d;
+                T t = Znajdz(d, warunek);
+                if (t != null) return t;
+            }
+            return null;
+        }
+
+        /// <summary>Clicks the engine's action button (or "Dalej >") with the label.</summary>
+        static void Akcja(OknoMotoru o, string etykieta)
+        {
+            Znajdz<Button>(o, b => b.Text == etykieta).PerformClick();
+        }
+
+        /// <summary>Selects the list row holding the text and clicks the dialog's button of that field name.</summary>
+        static bool Wybierz(Form okno, string tekst, string przycisk)
+        {
+            ListView lv = Znajdz<ListView>(okno, l => true);
+            ListViewItem it = lv.Items.Cast<ListViewItem>().FirstOrDefault(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(s => s.Text.Contains(tekst)));
+            if (it == null) return false;
+            lv.SelectedItems.Clear();
+            it.Selected = true;
+            Klik(okno, przycisk);
+            return true;
+        }
+
+        static void Klik(Form okno, string przycisk)
+        {
+            ((Button)okno.GetType().GetField(przycisk, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(okno)).PerformClick();
+        }
+
+        [Fact]
+        public void J34_DaneOsobyFirmyISporzadzajacegoZBazy()
+        {
+            OknoMotoru o;
+            Okna okna;
+            using (okna = new Okna()) o = Okno(201, 1, k[0], -1);
+            Assert.Equal(new string[0], okna.Pokazane);
+            Assert.Equal("Silnikowy", Pole(o, "nazwisko"));
+            Assert.Equal("80010112345", Pole(o, "pesel"));
+            Assert.Equal("1234563218", Pole(o, "nip"));
+            Assert.Equal("Długa", Pole(o, "ulica"));
+            Assert.Equal("1471", Pole(o, "us_kod"));
+            o.Dispose();
+
+            o = Okno(204, 29, -1, f[0], "M", 3);
+            Assert.Equal("5261040828", Pole(o, "nip"));
+            Assert.Equal("Silnikowa Spółka z o.o.", Pole(o, "nazwa"));
+            Assert.Equal("123456785", Pole(o, "regon"));
+            Assert.Equal("Urząd Skarbowy Kraków-Podgórze", Pole(o, "us_nazwa"));
+            Assert.Equal("Sporządzająca", Pole(o, "spo_nazwisko"));
+        }
+
+        [Fact]
+        public void J35_WyborOsoby()
+        {
+            OknoMotoru o = Okno(202, 17, -1, f[0]);
+            Assert.Equal("", Pole(o, "nazwisko"));
+            using (Okna okna = new Okna(w => w is WybierzOsobe && Wybierz(w, "Silnikowy", "btnWybierz")))
+                Akcja(o, "Wybierz podatnika");
+            Assert.Equal("Jan", Pole(o, "imie"));
+            Assert.Equal("1471", Pole(o, "us_kod"));
+            Assert.Equal(k[0], o.IdKlienta);
+        }
+
+        [Fact]
+        public void J36_WyborFirmy()
+        {
+            OknoMotoru o = Okno(202, 17, -1, f[0]);
+            Okna okna;
+            using (okna = new Okna(w => w is WybierzFirme && Wybierz(w, "Druga", "btnWybierz")))
+                Akcja(o, "Wybierz płatnika");
+            Assert.Single(okna.Pokazane);
+            Assert.Equal("7740001454", Pole(o, "p_nip"));
+            Assert.Equal("Druga Silnikowa S.A.", Pole(o, "p_nazwa"));
+        }
+
+        [Fact]
+        public void J37_WlascicielJakoPodatnik()
+        {
+            OknoMotoru o = Okno(204, 29, -1, f[0], "M", 3);
+            Akcja(o, "Właściciel");
+            Assert.Equal("Jan", Pole(o, "wl_imie"));
+            Assert.Equal("80010112345", Pole(o, "wl_pesel"));
+        }
+
+        [Fact]
+        public void J38_ZmianaIdentyfikatoraPodatnika()
+        {
+            OknoMotoru o = Okno(201, 1, k[0], -1);
+            Assert.Equal("0", Pole(o, "_idnip"));
+            using (new Okna(w =>
+            {
+                if (!(w is KlientFrm)) return false;
+                ((KlientFrm)w).cmpDaneKlienta.rdNip.Checked = true;
+                Klik(w, "btnOK");
+                return true;
+            }))
+                Akcja(o, "Identyfikator podatnika");
+            Assert.Equal("1", Pole(o, "_idnip"));
+            Assert.Equal("n", Skalar("SELECT cIdentyfikatorPodatkowy FROM tKlient WHERE id=@k", "@k", k[0]));
+        }
+
+        [Fact]
+        public void J39_UrzadSkarbowyIRachunek()
+        {
+            OknoMotoru o = Okno(204, 29, -1, f[0], "M", 3);
+            Assert.Equal("10 1010 1270 0000 0000 0002 1207", Pole(o, "us_rachunek"));
+            using (new Okna(w => w is Urzedy && Wybierz(w, "Poznań-Wilda", "btnOK")))
+                Akcja(o, "Urząd skarbowy");
+            Assert.Equal("3064", Pole(o, "us_kod"));
+            Assert.Equal("Urząd Skarbowy Poznań-Wilda", Pole(o, "us_nazwa"));
+            Assert.Equal("10 1010 1469 0000 0000 0002 3064", Pole(o, "us_rachunek"));
+        }
+
+        [Fact]
+        public void J40_OppIDomyslnaOppWRejestrze()
+        {
+            OknoMotoru o = Okno(201, 1, k[0], -1);
+            using (new Okna(w => w is OPP && Wybierz(w, "Caritas", "btnOK")))
+                Akcja(o, "Wybierz OPP");
+            Assert.Equal("0000198645", Pole(o, "opp_krs"));
+            Assert.Equal("Caritas Polska", Pole(o, "opp_nazwa"));
+
+            string klucz = "SOFTWARE\\Elfin\\" + Application.ProductName + "\\opp";
+            try
+            {
+                o.me.Import("opp_domyslne", "", "", "0000030897", "Fundacja WOŚP", "Jan", "", "");
+                Assert.Equal("Fundacja WOŚP", Registry.CurrentUser.OpenSubKey(klucz).GetValue("nazwa"));
+                o.Dispose();
+                o = Okno(201, 1, k[0], -1);
+                Assert.Equal("0000030897", Pole(o, "opp_krs"));
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(klucz, false);
+            }
+        }
+
+        [Fact]
+        public void J41_Kraj()
+        {
+            OknoMotoru o = Okno(201, 1, k[0], -1);
+            using (new Okna(w => w is Kraje && Wybierz(w, "NIEMCY", "btnOK")))
+                Akcja(o, "Kraj");
+            Assert.Equal("DE", Pole(o, "zg_kod"));
+            Assert.Equal("NIEMCY", Pole(o, "zg_kraj"));
+        }
+
+        [Fact]
+        public void J42_NadwyzkaZPoprzedniegoVat7()
+        {
+            int r = Procedura("spRozliczenie", new[] { "@idout" }, "@idklient", -1, "@idfirma", f[0], "@iskryptv", 204, "@irok", 2013,
+                "@snazwa", "VAT-7", "@c_charakter", "p", "@tdane", "<rozl/>", "@dtokresod", new DateTime(2013, 2, 1),
+                "@dtokresdo", new DateTime(2013, 2, 28))[0];
+            Wykonaj("INSERT INTO tDaneRozliczenia (id_rozl, s_nazwa, c_typ, m_wartosc) VALUES (@r, 'exdo_przeniesienia', 'm', 150.5)", "@r", r);
+            Assert.Equal("150.50", Pole(Okno(204, 29, -1, f[0], "M", 3), "przeniesienie"));
+            Explorer.OknoMotoru.Dispose();
+            Assert.Equal("0.00", Pole(Okno(204, 29, -1, f[0], "M", 2), "przeniesienie"));
+        }
+
+        [Fact]
+        public void J44_PomocKontekstowaIStronaPartnera()
+        {
+            OknoMotoru o = Okno(201, 1, k[0], -1);
+            Akcja(o, "Pomoc");
+            PomocFrm p = Application.OpenForms.OfType<PomocFrm>().Single();
+            Assert.Equal("Rozliczenie roczne", p.Text);
+            Assert.Contains("Wybierz podatnika", Znajdz<Control>(p, c => c.Text.Contains("Wybierz podatnika")).Text);
+            Akcja(o, "Przekaż 1%");
+            p = Application.OpenForms.OfType<PomocFrm>().Last();
+            Assert.Equal("Przekaż 1% podatku", p.Text);
+            Assert.NotNull(Znajdz<Control>(p, c => c.Text.Contains("1%")));
+        }
+
+        [Fact]
+        public void J46_OkresStanIBledySilnika()
+        {
+            OknoMotoru o = Okno(204, 29, -1, f[0], "M", 3);
+            Assert.Equal("01-03-2013", Pole(o, "okres_od"));
+            Assert.Equal("31-03-2013", Pole(o, "okres_do"));
+            Assert.Equal("03", Pole(o, "miesiac"));
+            Assert.Equal("2013", Pole(o, "rok"));
+            Okna okna;
+            using (okna = new Okna())
+                Assert.Equal(0, o.OpenUserData(""));
+            Assert.Contains("właściwy rodzaj rozliczeń", okna.Pokazane.Single());
+        }
+    }
+}
