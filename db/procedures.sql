@@ -19,7 +19,7 @@
 -- jupiter, password jupiter, search_path dbo, public (so "dbo." may stay in statements).
 SET search_path = dbo, public;
 
--- Rozliczenie: @id NULL wstawia nowe (data utworzenia, cAktywny 't') i zwraca jego id w @idout;
+-- Rozliczenie: @id NULL wstawia nowe (data utworzenia i modyfikacji, cAktywny 't') i zwraca jego id w @idout;
 -- inaczej zmienia to rozliczenie, a parametry NULL zostawiają kolumny bez zmian.
 CREATE FUNCTION spRozliczenie(id int DEFAULT NULL, idklient int DEFAULT NULL,
     idfirma int DEFAULT NULL, imotorv int DEFAULT NULL, iskryptv int DEFAULT NULL,
@@ -30,8 +30,8 @@ RETURNS TABLE (idout int) LANGUAGE plpgsql AS $$
 BEGIN
     IF $1 IS NULL THEN
         INSERT INTO tRozliczenia AS r (idKlient, idFirma, iMotorV, iSkryptV, sWizzard, iRok, sNazwa,
-            sKomentarz, cCharakter, dtOkresOd, dtOkresDo, tDane)
-        VALUES ($2, $3, $4, $5, $6, $7, $8, $9, $10, $11, $12, $13) RETURNING r.id INTO idout;
+            sKomentarz, cCharakter, dtOkresOd, dtOkresDo, tDane, dtModyfikacji)
+        VALUES ($2, $3, $4, $5, $6, $7, $8, $9, $10, $11, $12, $13, now()) RETURNING r.id INTO idout;
     ELSE
         UPDATE tRozliczenia AS r SET idKlient = coalesce($2, r.idKlient),
             idFirma = coalesce($3, r.idFirma), iMotorV = coalesce($4, r.iMotorV),

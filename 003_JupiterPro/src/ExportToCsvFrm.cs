@@ -467,8 +467,8 @@ namespace JupiterPro
 
         /// <summary>
         /// Writes the header row and then every data row, with the delimiter placed only between
-        /// columns. Null cells are written as empty fields and other values are trimmed. Values are
-        /// not quoted, so a value that contains the delimiter shifts its row.
+        /// columns. Null cells are written as empty fields and other values are trimmed. A value that
+        /// contains the delimiter or a quote is enclosed in quotes ("" for a quote), as ImportFromCsvFrm reads it.
         /// </summary>
         public void CreateCSVFile(System.Data.DataTable dt,string strFilePath) 
         { 
@@ -496,7 +496,10 @@ namespace JupiterPro
                 { 
                     if(!System.Convert.IsDBNull(dr[i])) 
                     { 
-                        sw.Write(dr[i].ToString().Trim()); 
+                        string s = dr[i].ToString().Trim();
+                        if ((delimiter.Length > 0 && s.Contains(delimiter)) || s.Contains("\""))
+                            s = "\"" + s.Replace("\"", "\"\"") + "\"";
+                        sw.Write(s); 
                     } 
                     if(i<iColCount-1) 
                     { 
