@@ -263,8 +263,9 @@ namespace JupiterPro.Tests
                 if (f is PodajHaslo) { Pole<TextBox>(f, "tbHaslo").Text = "tajne"; return Kliknij(f, "btnOK"); }
                 if (f is PodajNazwe) return Kliknij(f, "btnOK");
                 FileDialog d = Pole<FileDialog>(lista, f.Text.Contains("Open") || f.Text.Contains("Otw") ? "OpenFileDialog" : "SaveFileDialog");
-                Pole<ComboBox>(d, "fileNameComboBox").Text = plik;
-                Pole<Button>(d, "openSaveButton").PerformClick();
+                BindingFlags b = BindingFlags.NonPublic | BindingFlags.Instance;
+                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", b).GetValue(d)).Text = plik;
+                ((Button)typeof(FileDialog).GetField("openSaveButton", b).GetValue(d)).PerformClick();
                 return true;
             };
             try
