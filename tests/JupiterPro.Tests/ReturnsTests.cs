@@ -14,11 +14,11 @@ namespace JupiterPro.Tests
     public class ReturnsTests : IDisposable
     {
         readonly int[] osoba, firma;
-        Explorer e;
+        readonly Explorer e;
 
         public ReturnsTests()
         {
-            Jupiter.Start();
+            e = Jupiter.Explorer();
             osoba = Jupiter.Procedura("spKlient", new[] { "@idkout", "@idaout" }, "@simie", "Jan", "@snazwisko", "Zwrotny",
                 "@cplec", "m", "@spesel", "80010112345", "@cidentyfikatorpodatkowy", "p", "@smiejscowosc", "Kraków");
             firma = Jupiter.Procedura("spFirma", new[] { "@idfout", "@idaout" }, "@snazwa", "Zwrotna Spółka z o.o.",
@@ -27,7 +27,7 @@ namespace JupiterPro.Tests
 
         public void Dispose()
         {
-            if (e != null) e.Close();
+            e.Close();
             Jupiter.Wykonaj("DELETE FROM tDaneRozliczenia WHERE id_rozl IN (SELECT id FROM tRozliczenia WHERE idKlient=@k OR idFirma=@f); " +
                 "DELETE FROM tEDEKLARACJE WHERE id_rozliczenia IN (SELECT id FROM tRozliczenia WHERE idKlient=@k OR idFirma=@f); " +
                 "DELETE FROM tRozliczenia WHERE idKlient=@k OR idFirma=@f; DELETE FROM tKlient WHERE id=@k; " +
@@ -54,7 +54,6 @@ namespace JupiterPro.Tests
         /// <summary>Explorer on the given kind (rodzaj), its list showing the seeded person's or company's returns.</summary>
         cmpListaRozliczen Lista(int rodzaj, bool dlaFirmy = false)
         {
-            e = Jupiter.Explorer();
             e.dt = new DateTime(2014, 3, 10);
             ListView rodzaje = Pole<ListView>(e, "lvRodzajlRozliczen");
             foreach (RadioButton modul in Pole<System.Collections.IList>(e, "listaModulow"))
@@ -274,12 +273,12 @@ namespace JupiterPro.Tests
                     Pole<MenuItem>(e, "menuPlik_zapisz").PerformClick();
                 Assert.True(System.IO.File.Exists(plik));
                 Assert.True(lista.Enabled);
-                Jupiter.Wykonaj("DELETE FROM tRozliczenia WHERE idFirma=@f", "@f", firma[0]);
+                Jupiter.Wykonaj("DELETE FROM tDaneRozliczenia WHERE id_rozl IN (SELECT id FROM tRozliczenia WHERE idFirma=@f); DELETE FROM tRozliczenia WHERE idFirma=@f", "@f", firma[0]);
                 using (Okna okna = new Okna(odpowiedz))
                     Pole<MenuItem>(e, "menuPlik_otworz").PerformClick();
-                Assert.Equal(1, Ile("idFirma=@f AND dtOkresDo='2013-12-31'"));
-                Assert.Equal("VAT-7K plik", lista.lvRozlicz.Items.Cast<ListViewItem>().Single().SubItems[2].Text.Substring(0, 11));
-                Assert.Equal(500m, Convert.ToDecimal(Jupiter.Skalar("SELECT m_wartosc FROM tDaneRozliczenia d JOIN tRozliczenia r ON r.id=d.id_rozl WHERE r.idFirma=@f AND d.s_nazwa='sprzedaz'", "@f", firma[0])));
+                Assert.Equal(1, Ile("idFirma=@f"));
+                Assert.Equal("IV kwartał 2013", lista.lvRozlicz.Items.Cast<ListViewItem>().Single().SubItems[1].Text);
+                Assert.Matches("name=\"nalezny\"[^>]*>115", (string)Jupiter.Skalar("SELECT tDane FROM tRozliczenia WHERE idFirma=@f", "@f", firma[0]));
             }
             finally
             {
