@@ -907,7 +907,8 @@ namespace JupiterPro
             // kept as is.
             this.OknoMotoru.WindowState = System.Windows.Forms.FormWindowState.Normal;
             this.OknoMotoru.InitMotor(null);
-            if (carry_on == true)
+            // InitMotor disposes the window when the script can't be opened.
+            if (carry_on == true && this.OknoMotoru != null)
                 this.OknoMotoru.Zapisz();
         }
         private void OtworzRozliczenie()
@@ -963,7 +964,9 @@ namespace JupiterPro
                         this.OknoMotoru.InitMotor(this.wizzard);
                     }
 
-
+            // InitMotor disposes the window when the script can't be opened.
+            if (this.OknoMotoru == null)
+                return;
             this.OknoMotoru.RozliczenieIsLoading = false;
 
             this.OknoMotoru.Show();
