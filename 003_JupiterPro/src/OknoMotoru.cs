@@ -1130,12 +1130,12 @@ namespace JupiterPro
 	      { 
           myCommand = new SqlCommand();
           myCommand.Connection=conn;
-          // Style 112 renders OkresOd as yyyymmdd, so comparing strings orders by date. For
-          // example, a start of 2013-03-01 is compared as '20130301'. Of the earlier settlements
+          // vRozliczenia gives OkresOd as text yyyy.mm.dd (style 102), which convert leaves as it
+          // is, so the start is written the same way, e.g. '2013.03.01'. Of the earlier settlements
           // of the same kind, firm and client, the highest id wins.
           myCommand.CommandText=
               "SELECT max(id) from vRozliczenia "+
-              "r where convert(varchar, r.OkresOd, 112) < '"+dt_od.ToString("yyyyMMdd")+"' and r.aktywny='t' and r.id_rodzaj =" +id_rodzaju+
+              "r where convert(varchar, r.OkresOd, 112) < '"+dt_od.ToString("yyyy.MM.dd")+"' and r.aktywny='t' and r.id_rodzaj =" +id_rodzaju+
               " and r.id_firma="+id_firmy+" and r.id_klient="+id_klienta;
           myReader  = myCommand.ExecuteReader();
           // max() returns one NULL row when nothing matches, so id_arch keeps its previous value

@@ -23,7 +23,7 @@ namespace JupiterPro.Tests
         {
             Start();
             k = Procedura("spKlient", new[] { "@idkout", "@idaout" }, "@simie", "Jan", "@snazwisko", "Silnikowy",
-                "@spesel", "80010112345", "@snip", "1234563218", "@cidentyfikatorpodatkowy", "p", "@cplec", "m",
+                "@spesel", "80010112340", "@snip", "1234563218", "@cidentyfikatorpodatkowy", "p", "@cplec", "m",
                 "@skodus", "1471", "@smiejscowosc", "Kraków", "@sulica", "Długa", "@sdom", "5", "@skodpocztowy", "30-001");
             f = Procedura("spFirma", new[] { "@idfout", "@idaout" }, "@snazwa", "Silnikowa Spółka z o.o.", "@snazwaskr", "Silnikowa",
                 "@snip", "5261040828", "@sregon", "123456785", "@cformaprawna", "op", "@skodus", "1207",
@@ -37,14 +37,15 @@ namespace JupiterPro.Tests
         {
             if (Explorer.OknoMotoru != null) Explorer.OknoMotoru.Dispose();
             foreach (Form p in Application.OpenForms.OfType<PomocFrm>().ToArray()) p.Dispose();
-            Wykonaj("DELETE FROM tDaneRozliczenia WHERE id_rozl IN (SELECT id FROM tRozliczenia WHERE idFirma IN (@f, @f2) OR idKlient=@k); " +
+            Wykonaj("DELETE FROM tKSIEGOWE WHERE id_klient=@k; DELETE FROM tEDEKLARACJE WHERE id_rozliczenia IN (SELECT id FROM tRozliczenia WHERE idFirma IN (@f, @f2) OR idKlient=@k); " +
+                "DELETE FROM tDaneRozliczenia WHERE id_rozl IN (SELECT id FROM tRozliczenia WHERE idFirma IN (@f, @f2) OR idKlient=@k); " +
                 "DELETE FROM tRozliczenia WHERE idFirma IN (@f, @f2) OR idKlient=@k; DELETE FROM tFirmaKlient WHERE id_klient=@k; " +
                 "DELETE FROM tKlient WHERE id=@k; DELETE FROM tFirma WHERE id IN (@f, @f2); DELETE FROM tadres WHERE id IN (@ka, @fa, @f2a)",
                 "@k", k[0], "@f", f[0], "@f2", f2[0], "@ka", k[1], "@fa", f[1], "@f2a", f2[1]);
         }
 
         /// <summary>As cmpListaRozliczen.NoweRozliczenie: the window for a new return of the version, shown, engine started.</summary>
-        static OknoMotoru Okno(int wersja, int rodzaj, int klient, int firma, string kod = "R", int miesiac = 1)
+        static OknoMotoru Okno(int wersja, int rodzaj, int klient, int firma, string kod = "R", int miesiac = 1, int id = -1)
         {
             OknoMotoru o = Explorer.OknoMotoru = new OknoMotoru();
             o.readOnly = 0;
@@ -52,7 +53,7 @@ namespace JupiterPro.Tests
             o.DataOd = new DateTime(2013, miesiac, 1);
             o.DataDo = kod == "M" ? o.DataOd.AddMonths(1).AddDays(-1) : new DateTime(2013, 12, 31);
             o.KodOkresu = kod;
-            o.IdRozliczenia = -1;
+            o.IdRozliczenia = id;
             o.IdKlienta = klient;
             o.IdFirmy = firma;
             o.IdRodzaju = rodzaj;
@@ -72,7 +73,9 @@ namespace JupiterPro.Tests
             T("pole " + nazwa);
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(o.MotorGetUserData());
-            return doc.SelectSingleNode("//var[@name='" + nazwa + "']").InnerText;
+            XmlNode n = doc.SelectSingleNode("//var[@name='" + nazwa + "']");
+            if (n == null) T(doc.OuterXml);
+            return n.InnerText;
         }
 
         static T Znajdz<T>(Control c, Func<T, bool> warunek) where T : Control
@@ -117,7 +120,7 @@ namespace JupiterPro.Tests
             using (okna = new Okna()) o = Okno(201, 1, k[0], -1);
             Assert.Equal(new string[0], okna.Pokazane);
             Assert.Equal("Silnikowy", Pole(o, "nazwisko"));
-            Assert.Equal("80010112345", Pole(o, "pesel"));
+            Assert.Equal("80010112340", Pole(o, "pesel"));
             Assert.Equal("1234563218", Pole(o, "nip"));
             Assert.Equal("Długa", Pole(o, "ulica"));
             Assert.Equal("1471", Pole(o, "us_kod"));
@@ -161,7 +164,7 @@ namespace JupiterPro.Tests
             OknoMotoru o = Okno(204, 29, -1, f[0], "M", 3);
             Akcja(o, "Właściciel");
             Assert.Equal("Jan", Pole(o, "wl_imie"));
-            Assert.Equal("80010112345", Pole(o, "wl_pesel"));
+            Assert.Equal("80010112340", Pole(o, "wl_pesel"));
         }
 
         [Fact]
@@ -169,14 +172,18 @@ namespace JupiterPro.Tests
         {
             OknoMotoru o = Okno(201, 1, k[0], -1);
             Assert.Equal("0", Pole(o, "_idnip"));
-            using (new Okna(w =>
+            bool zapisany = false;
+            Okna okna;
+            using (okna = new Okna(w =>
             {
-                if (!(w is KlientFrm)) return false;
+                if (!(w is KlientFrm) || zapisany) return false;
+                zapisany = true;
                 ((KlientFrm)w).cmpDaneKlienta.rdNip.Checked = true;
-                Klik(w, "btnOK");
+                w.BeginInvoke((Action)(() => Klik(w, "btnOK")));
                 return true;
             }))
                 Akcja(o, "Identyfikator podatnika");
+            Assert.Equal(new[] { "" }, okna.Pokazane);
             Assert.Equal("1", Pole(o, "_idnip"));
             Assert.Equal("n", Skalar("SELECT cIdentyfikatorPodatkowy FROM tKlient WHERE id=@k", "@k", k[0]));
         }
@@ -237,6 +244,26 @@ namespace JupiterPro.Tests
             Assert.Equal("150.50", Pole(Okno(204, 29, -1, f[0], "M", 3), "przeniesienie"));
             Explorer.OknoMotoru.Dispose();
             Assert.Equal("0.00", Pole(Okno(204, 29, -1, f[0], "M", 2), "przeniesienie"));
+        }
+
+        [Fact]
+        public void J45_DaneFinansoweIWartosciUpo()
+        {
+            Wykonaj("INSERT INTO tKSIEGOWE (id_klient, id_firma, id_deklaracji, s_kod, m_kwota, dtOkresOd, dtOkresDo) VALUES " +
+                "(@k, @f, 17, 'przychod', 5000, '2013-01-01', '2013-12-31'), (@k, @f, 17, 'koszty', 1335, '2013-01-01', '2013-12-31')", "@k", k[0], "@f", f[0]);
+            OknoMotoru o = Okno(202, 17, k[0], f[0]);
+            Akcja(o, "Dalej >");
+            Assert.Equal("5000.00", Pole(o, "przychod"));
+            Assert.Equal("3665.00", Pole(o, "dochod"));
+            o.Dispose();
+
+            int r = Procedura("spRozliczenie", new[] { "@idout" }, "@idklient", -1, "@idfirma", f[0], "@iskryptv", 204, "@irok", 2013,
+                "@snazwa", "VAT-7", "@c_charakter", "p", "@tdane", "<rozl/>")[0];
+            Wykonaj("INSERT INTO tEDEKLARACJE (id_rozliczenia, sId_edekl, sStatusElfina, sNazwa, cTrybRoboczy, tTrescUPO) VALUES (@r, 'VAT7', 'złożona', 'VAT-7', 't', " +
+                "'<Potwierdzenie><NumerReferencyjny>0a1b2c3d</NumerReferencyjny><DataWplyniecia>2013-04-30T10:00:00</DataWplyniecia></Potwierdzenie>')", "@r", r);
+            o = Okno(204, 29, -1, f[0], "M", 3, r);
+            Assert.Equal("0a1b2c3d", Pole(o, "upo_numer"));
+            Assert.Equal("2013-04-30T10:00:00", Pole(o, "upo_data"));
         }
 
         [Fact]
