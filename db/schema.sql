@@ -194,19 +194,19 @@ SELECT s.id_klient, k.sImie, k.sNazwisko, s.id_deklaracji, s.id_firma, s.s_kod, 
        s.dtOkresOd, s.dtOkresDo
 FROM tKSIEGOWE s JOIN tKlient k ON k.id = s.id_klient;
 
--- widoki do eksportu CSV i panelu szczegółów (nazwy kolumn jak w programie; PostgreSQL
--- zmienia na małe tylko litery ASCII, więc "Imię" to imię)
+-- widoki do eksportu CSV i panelu szczegółów (nazwy kolumn jak w programie, w cudzysłowie, by
+-- PostgreSQL ich nie zmieniał na małe litery: nagłówek eksportu to kolumny, które czyta import)
 CREATE VIEW vKLIENCI AS
-SELECT k.id, k.sImie AS Imię, k.sNazwisko AS Nazwisko, k.sNazwiskoRodowe AS NazwiskoRodowe,
-       k.sImieOjca AS ImięOjca, k.sImieMatki AS ImięMatki, k.sDataUrodz AS DataUrodzenia,
-       k.sMiejsceUrodz AS MiejsceUrodzenia, k.sRodzajDokumentu AS RodzajDokumentu,
-       k.sNumerDokumentu AS NumerDokumentu, k.cPlec AS Płeć,
-       k.sKodKraju AS KodKrajuDokumentu, k.sNIP AS NIP, k.sPESEL AS Pesel,
-       a.sUlica AS Ulica, a.sDom AS Dom, a.sLokal AS Lokal, a.sKodpocztowy AS KodPocztowy,
-       a.sMiejscowosc AS Miejscowość, a.sPoczta AS Poczta, a.sPowiat AS Powiat,
-       a.sGmina AS Gmina, w.sNazwa AS Województwo, a.sKraj AS Kraj,
-       a.sTelefon AS Telefon, a.sFaks AS Faks, a.sEmail AS Email,
-       u.s_nazwa AS NazwaUS, k.sKomentarz AS Komentarz
+SELECT k.id, k.sImie AS "Imię", k.sNazwisko AS "Nazwisko", k.sNazwiskoRodowe AS "NazwiskoRodowe",
+       k.sImieOjca AS "ImięOjca", k.sImieMatki AS "ImięMatki", k.sDataUrodz AS "DataUrodzenia",
+       k.sMiejsceUrodz AS "MiejsceUrodzenia", k.sRodzajDokumentu AS "RodzajDokumentu",
+       k.sNumerDokumentu AS "NumerDokumentu", k.cPlec AS "Płeć",
+       k.sKodKraju AS "KodKrajuDokumentu", k.sNIP AS "NIP", k.sPESEL AS "Pesel",
+       a.sUlica AS "Ulica", a.sDom AS "Dom", a.sLokal AS "Lokal", a.sKodpocztowy AS "KodPocztowy",
+       a.sMiejscowosc AS "Miejscowość", a.sPoczta AS "Poczta", a.sPowiat AS "Powiat",
+       a.sGmina AS "Gmina", w.sNazwa AS "Województwo", a.sKraj AS "Kraj",
+       a.sTelefon AS "Telefon", a.sFaks AS "Faks", a.sEmail AS "Email",
+       u.s_nazwa AS "NazwaUS", k.sKomentarz AS "Komentarz"
 FROM tKlient k
 LEFT JOIN tadres a ON a.id = k.idAdres
 LEFT JOIN twojewodztwa w ON w.id = a.idWojew
@@ -214,13 +214,13 @@ LEFT JOIN tUSK_DANE_PODSTAWOWE u ON u.s_kod_urzedu = k.sKodUS
 WHERE k.cAktywny = 't';
 
 CREATE VIEW vFIRMY AS
-SELECT f.id, f.sNazwa_skr AS "nazwa skrócona", f.sNazwa_skr AS NazwaSkrócona,
-       f.sNazwa AS Nazwa, f.sNIP AS NIP, f.sREGON AS Regon,
-       a.sUlica AS Ulica, a.sDom AS Dom, a.sLokal AS Lokal, a.sKodpocztowy AS KodPocztowy,
-       a.sMiejscowosc AS Miejscowość, a.sPoczta AS Poczta, a.sPowiat AS Powiat,
-       a.sGmina AS Gmina, w.sNazwa AS Województwo, a.sKraj AS Kraj,
-       a.sTelefon AS Telefon, a.sFaks AS Faks, a.sEmail AS Email,
-       u.s_nazwa AS NazwaUS, f.sKomentarz AS Komentarz
+SELECT f.id, f.sNazwa_skr AS "nazwa skrócona", f.sNazwa_skr AS "NazwaSkrócona",
+       f.sNazwa AS "Nazwa", f.sNIP AS "NIP", f.sREGON AS "Regon",
+       a.sUlica AS "Ulica", a.sDom AS "Dom", a.sLokal AS "Lokal", a.sKodpocztowy AS "KodPocztowy",
+       a.sMiejscowosc AS "Miejscowość", a.sPoczta AS "Poczta", a.sPowiat AS "Powiat",
+       a.sGmina AS "Gmina", w.sNazwa AS "Województwo", a.sKraj AS "Kraj",
+       a.sTelefon AS "Telefon", a.sFaks AS "Faks", a.sEmail AS "Email",
+       u.s_nazwa AS "NazwaUS", f.sKomentarz AS "Komentarz"
 FROM tFirma f
 LEFT JOIN tadres a ON a.id = f.idAdres
 LEFT JOIN twojewodztwa w ON w.id = a.idWojew
