@@ -260,6 +260,35 @@ namespace JupiterPro.Tests
         }
 
         [Fact]
+        public void J43_DaneMFZPliku()
+        {
+            string plik = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mf_" + Guid.NewGuid().ToString("N") + ".mfexp");
+            System.IO.File.WriteAllText(plik, "<eksport><firmy><firma><wielkosc nazwa=\"nazwa\">Sklep</wielkosc>" +
+                "<wielkosc nazwa=\"rodzaj działalności\">handel</wielkosc><wielkosc nazwa=\"przychody\">1200</wielkosc>" +
+                "<wielkosc nazwa=\"koszty\">200</wielkosc></firma></firmy></eksport>");
+            OknoMotoru o = Okno(201, 1, k[0], -1);
+            try
+            {
+                using (new Okna(w =>
+                {
+                    if (w is WybierzMF) return Wybierz(w, "Sklep", "button1");
+                    ComboBox nazwa = Znajdz<ComboBox>(w, c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                    if (nazwa == null) return false;
+                    nazwa.Text = plik;
+                    w.BeginInvoke((Action)(() => Znajdz<Button>(w, b => b.Text.Replace("&", "") == "Open").PerformClick()));
+                    return true;
+                }))
+                    Akcja(o, "Dane z pliku MF");
+                Assert.Equal("1200.00", Pole(o, "mf_przychody"));
+                Assert.Equal("200.00", Pole(o, "mf_koszty"));
+            }
+            finally
+            {
+                System.IO.File.Delete(plik);
+            }
+        }
+
+        [Fact]
         public void J44_PomocKontekstowaIStronaPartnera()
         {
             OknoMotoru o = Okno(201, 1, k[0], -1);
