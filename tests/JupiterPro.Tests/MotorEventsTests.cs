@@ -237,6 +237,15 @@ namespace JupiterPro.Tests
             Assert.Equal("150.50", Pole(Okno(204, 29, -1, f[0], "M", 3), "przeniesienie"));
             Explorer.OknoMotoru.Dispose();
             Assert.Equal("0.00", Pole(Okno(204, 29, -1, f[0], "M", 2), "przeniesienie"));
+            Explorer.OknoMotoru.Dispose();
+
+            r = Procedura("spRozliczenie", new[] { "@idout" }, "@idklient", k[0], "@idfirma", -1, "@iskryptv", 201, "@irok", 2012,
+                "@snazwa", "PIT-37 za 2012", "@c_charakter", "p", "@tdane", "<rozl/>")[0];
+            Wykonaj("INSERT INTO tDaneRozliczenia (id_rozl, s_nazwa, c_typ, m_wartosc) VALUES (@r, 'exstrata', 'm', 300)", "@r", r);
+            OknoMotoru o = Okno(201, 1, k[0], -1);
+            using (new Okna(w => w is WybierzRozliczenie && Wybierz(w, "PIT-37 za 2012", "btnOK")))
+                Akcja(o, "Rozliczenie za 2012");
+            Assert.Equal("300.00", Pole(o, "strata_2012"));
         }
 
         [Fact]
