@@ -171,7 +171,7 @@ namespace JupiterPro.Tests
             using (new Okna(w =>
             {
                 if (!(w is KlientFrm)) return false;
-                if (proby++ > 0) return proby < 10;
+                if (proby++ > 0) return proby < 50;
                 ((KlientFrm)w).cmpDaneKlienta.rdNip.Checked = true;
                 w.BeginInvoke((Action)(() => Klik(w, "btnOK")));
                 return true;
