@@ -171,7 +171,7 @@ namespace JupiterPro.Tests
             using (new Okna(w =>
             {
                 if (!(w is KlientFrm)) return false;
-                if (proby++ > 0) return proby < 10;
+                if (proby++ > 0) return proby < 50;
                 ((KlientFrm)w).cmpDaneKlienta.rdNip.Checked = true;
                 w.BeginInvoke((Action)(() => Klik(w, "btnOK")));
                 return true;
@@ -237,6 +237,15 @@ namespace JupiterPro.Tests
             Assert.Equal("150.50", Pole(Okno(204, 29, -1, f[0], "M", 3), "przeniesienie"));
             Explorer.OknoMotoru.Dispose();
             Assert.Equal("0.00", Pole(Okno(204, 29, -1, f[0], "M", 2), "przeniesienie"));
+            Explorer.OknoMotoru.Dispose();
+
+            r = Procedura("spRozliczenie", new[] { "@idout" }, "@idklient", k[0], "@idfirma", -1, "@iskryptv", 201, "@irok", 2012,
+                "@snazwa", "PIT-37 za 2012", "@c_charakter", "p", "@tdane", "<rozl/>")[0];
+            Wykonaj("INSERT INTO tDaneRozliczenia (id_rozl, s_nazwa, c_typ, m_wartosc) VALUES (@r, 'exstrata', 'm', 300)", "@r", r);
+            OknoMotoru o = Okno(201, 1, k[0], -1);
+            using (new Okna(w => w is WybierzRozliczenie && Wybierz(w, "PIT-37 za 2012", "btnOK")))
+                Akcja(o, "Rozliczenie za 2012");
+            Assert.Equal("300.00", Pole(o, "strata_2012"));
         }
 
         [Fact]
@@ -257,6 +266,35 @@ namespace JupiterPro.Tests
             o = Okno(204, 29, -1, f[0], "M", 3, r);
             Assert.Equal("0a1b2c3d", Pole(o, "upo_numer"));
             Assert.Equal("2013-04-30T10:00:00", Pole(o, "upo_data"));
+        }
+
+        [Fact]
+        public void J43_DaneMFZPliku()
+        {
+            string plik = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mf_" + Guid.NewGuid().ToString("N") + ".mfexp");
+            System.IO.File.WriteAllText(plik, "<eksport><firmy><firma><wielkosc nazwa=\"nazwa\">Sklep</wielkosc>" +
+                "<wielkosc nazwa=\"rodzaj działalności\">handel</wielkosc><wielkosc nazwa=\"przychody\">1200</wielkosc>" +
+                "<wielkosc nazwa=\"koszty\">200</wielkosc></firma></firmy></eksport>");
+            OknoMotoru o = Okno(201, 1, k[0], -1);
+            try
+            {
+                using (new Okna(w =>
+                {
+                    if (w is WybierzMF) return Wybierz(w, "Sklep", "button1");
+                    ComboBox nazwa = Znajdz<ComboBox>(w, c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                    if (nazwa == null) return false;
+                    nazwa.Text = plik;
+                    w.BeginInvoke((Action)(() => Znajdz<Button>(w, b => b.Text.Replace("&", "") == "Open").PerformClick()));
+                    return true;
+                }))
+                    Akcja(o, "Dane z pliku MF");
+                Assert.Equal("1200.00", Pole(o, "mf_przychody"));
+                Assert.Equal("200.00", Pole(o, "mf_koszty"));
+            }
+            finally
+            {
+                System.IO.File.Delete(plik);
+            }
         }
 
         [Fact]
