@@ -59,7 +59,8 @@ namespace JupiterPro.Tests
         /// <summary>Explorer with EXPERT switched on through Narzędzia > Opcje; PIT-11 and the company chosen in its lists.</summary>
         static Explorer Ekspert(int firma)
         {
-            Explorer e = Jupiter.Explorer();
+            Explorer e;
+            using (new Okna()) e = Jupiter.Explorer(); // a backup reminder that falls due is put off
             Kliknij(e, "menuNarzedzia_opcje", Odpowiedz<Reminder>(r =>
             {
                 Pole<RadioButton>(r, "rbExpert").Checked = true;
