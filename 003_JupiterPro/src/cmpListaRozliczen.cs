@@ -2078,6 +2078,10 @@ namespace JupiterPro
             PodajNazwe pn = new PodajNazwe();
             pn.textBox1.Text = lvRozlicz.SelectedItems[0].SubItems[2].Text;
             string tag = Convert.ToString(lvRozlicz.SelectedItems[0].Tag);
+            // The list has no comment column, so the stored comment is read for the dialog.
+            SqlCommand kom = new SqlCommand("SELECT sKomentarz FROM tRozliczenia WHERE id=@id", DBAccess.Wspolne.GetConnection());
+            kom.Parameters.AddWithValue("@id", Convert.ToInt32(tag));
+            pn.textBox2.Text = Convert.ToString(kom.ExecuteScalar());
             // The update saves both the name and the comment text, only after OK.
             if (pn.ShowDialog(this) != DialogResult.OK)
                 return;

@@ -286,7 +286,7 @@ namespace JupiterPro.Tests
             }
         }
 
-        /// <summary>J26: the name and comment change after OK only.</summary>
+        /// <summary>J26: the name changes after OK only; the comment offered is the stored one.</summary>
         [Fact]
         public void Rename_changes_name_and_comment_only_after_OK()
         {
@@ -296,7 +296,7 @@ namespace JupiterPro.Tests
             using (new Okna(f => { ((PodajNazwe)f).textBox1.Text = "anulowana"; return false; }))
                 Pole<MenuItem>(lista, "menuItem1").PerformClick();
             Zaznacz(lista, "PIT-37 stara");
-            using (new Okna(f => Nazwa(f, "PIT-37 nowa")))
+            using (new Okna(f => { ((PodajNazwe)f).textBox1.Text = "PIT-37 nowa"; return Kliknij(f, "btnOK"); }))
                 Pole<MenuItem>(lista, "menuItem1").PerformClick();
             Assert.Equal(1, Ile("sNazwa='PIT-37 nowa' AND sKomentarz='komentarz'"));
             Assert.Equal("PIT-37 nowa", lista.lvRozlicz.Items.Cast<ListViewItem>().First().SubItems[2].Text);
