@@ -22,7 +22,7 @@ namespace JupiterPro.Tests
             osoba = Jupiter.Procedura("spKlient", new[] { "@idkout", "@idaout" }, "@simie", "Jan", "@snazwisko", "Zwrotny",
                 "@cplec", "m", "@spesel", "80010112345", "@cidentyfikatorpodatkowy", "p", "@smiejscowosc", "Kraków");
             firma = Jupiter.Procedura("spFirma", new[] { "@idfout", "@idaout" }, "@snazwa", "Zwrotna Spółka z o.o.",
-                "@snazwaskr", "Zwrotna Sp.", "@snip", "987-654-32-10", "@cformaprawna", "op");
+                "@snazwaskr", "Zwrotna Sp.", "@snip", "987-654-" + new Random().Next(10, 99) + "-" + new Random().Next(10, 99), "@cformaprawna", "op");
         }
 
         public void Dispose()
