@@ -22,7 +22,7 @@ namespace JupiterPro.Tests
             osoba = Jupiter.Procedura("spKlient", new[] { "@idkout", "@idaout" }, "@simie", "Jan", "@snazwisko", "Zwrotny",
                 "@cplec", "m", "@spesel", "80010112345", "@cidentyfikatorpodatkowy", "p", "@smiejscowosc", "Kraków");
             firma = Jupiter.Procedura("spFirma", new[] { "@idfout", "@idaout" }, "@snazwa", "Zwrotna Spółka z o.o.",
-                "@snazwaskr", "Zwrotna Sp.", "@snip", "987-654-32-10", "@cformaprawna", "op");
+                "@snazwaskr", "Zwrotna Sp.", "@snip", "987-654-" + new Random().Next(10, 99) + "-" + new Random().Next(10, 99), "@cformaprawna", "op");
         }
 
         public void Dispose()
@@ -286,7 +286,7 @@ namespace JupiterPro.Tests
             }
         }
 
-        /// <summary>J26: the name and comment change after OK only.</summary>
+        /// <summary>J26: the name changes after OK only; the comment offered is the stored one.</summary>
         [Fact]
         public void Rename_changes_name_and_comment_only_after_OK()
         {
@@ -296,7 +296,7 @@ namespace JupiterPro.Tests
             using (new Okna(f => { ((PodajNazwe)f).textBox1.Text = "anulowana"; return false; }))
                 Pole<MenuItem>(lista, "menuItem1").PerformClick();
             Zaznacz(lista, "PIT-37 stara");
-            using (new Okna(f => Nazwa(f, "PIT-37 nowa")))
+            using (new Okna(f => { ((PodajNazwe)f).textBox1.Text = "PIT-37 nowa"; return Kliknij(f, "btnOK"); }))
                 Pole<MenuItem>(lista, "menuItem1").PerformClick();
             Assert.Equal(1, Ile("sNazwa='PIT-37 nowa' AND sKomentarz='komentarz'"));
             Assert.Equal("PIT-37 nowa", lista.lvRozlicz.Items.Cast<ListViewItem>().First().SubItems[2].Text);
