@@ -236,7 +236,8 @@ namespace MotorX
 		}
 
 		/// <summary>
-		/// Takes back what GetUserData gave, into the loaded script; the host is not asked.
+		/// Takes back what GetUserData gave, into the loaded script; the host is asked again only for
+		/// the fields from UPO_Start to UPO_End (the UPO of the stored return is not user data).
 		/// </summary>
 		public int OpenUserData(string a_sData)
 		{
@@ -250,6 +251,13 @@ namespace MotorX
 			}
 			foreach (XmlElement v in doc.SelectNodes("rozl/rozldecldata/decldata/var"))
 				if (wartosci.ContainsKey(v.GetAttribute("name"))) wartosci[v.GetAttribute("name")] = v.InnerText;
+			bool upo = false;
+			foreach (XmlElement pole in pola)
+			{
+				if (pole.GetAttribute("exvar") == "UPO_Start") upo = true;
+				if (upo) Pobierz(pole);
+				if (pole.GetAttribute("exvar") == "UPO_End") upo = false;
+			}
 			int n = doc.SelectNodes("rozl/wizpgqueue/pgref").Count;
 			if (n > 0) strona = Math.Min(n, strony.Count) - 1;
 			Przelicz();

@@ -183,7 +183,9 @@ namespace JupiterPro.Tests
                         dt.Rows.Cast<DataRow>().Select(r => r[0] + "|" + r[2] + "|" + r[3] + "|" + (r[4] == DBNull.Value ? "" : ((decimal)r[4]).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture))));
                     Assert.Equal("PIT-11_seria", dt.Rows[0][1]);
 
-                    // printing: the latest return of each employee, one printout each
+                    Jupiter.Wykonaj("INSERT INTO tEDEKLARACJE (id_rozliczenia, sId_edekl, sStatusElfina, sNazwa, cTrybRoboczy, tTrescUPO) SELECT id, 'PIT11', 'złożona', 'PIT-11', 't', " +
+                        "'<Potwierdzenie><NumerReferencyjny>0a1b2c3d</NumerReferencyjny></Potwierdzenie>' FROM tRozliczenia WHERE idFirma=@f AND sNazwa='PIT-11 Seryjna Jan'", "@f", d.Item1);
+                    // printing: the latest return of each employee, one printout each, with the signer and the stored UPO
                     Kliknij(e, "menuNarzedzia_seryjne_drukuj", Odpowiedz<RozliczenieSeryjne>(f =>
                     {
                         Assert.Equal(2, Pole<ListView>(f, "lstOsoby").Items.Count);
@@ -195,6 +197,8 @@ namespace JupiterPro.Tests
                 Assert.Equal(2, teksty.Length);
                 Assert.Contains("Nazwisko: Seryjna", teksty[0]);
                 Assert.Contains("Przychód: 3000.50", teksty[0]);
+                Assert.Contains("Sporządzający - nazwisko: Kadrowa", teksty[0]);
+                Assert.Contains("UPO - numer referencyjny: 0a1b2c3d", teksty[0]);
                 Assert.Contains("Nazwisko: Seryjny", teksty[1]);
             }
             finally
