@@ -5,7 +5,7 @@ set -e
 cd "$(dirname "$0")"
 ROOT=$PWD
 
-if ! command -v mono >/dev/null || ! command -v psql >/dev/null; then
+if ! command -v mono >/dev/null || ! command -v psql >/dev/null || ! command -v xchm >/dev/null; then
     apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-devel libgdiplus xvfb xauth postgresql xchm xmlsec1 libssl-dev gcc >/dev/null
 fi
 

@@ -180,10 +180,9 @@ namespace JupiterPro
 		{
 			lstOsoby.Items.Clear();
 
-			// The period filter compares dates converted to text in style 120, which starts with
-			// yyyy-mm-dd. Comparing those strings gives the same order as comparing the dates.
+			// The period filter compares the yyyy-mm-dd part of the dates converted to text in style 120.
 			string sSql = "WHERE id_deklaracji=" + Convert.ToString(id_rodzaju) + " and id_firma=" + Convert.ToString(id_firmy) +
-				" and convert(varchar, dtOkresOd, 120)>='" + data_od.ToString("yyyy-MM-dd") + "' and convert(varchar, dtOkresDo, 120)<='" + data_do.ToString("yyyy-MM-dd") + "'";
+				" and convert(varchar(10), dtOkresOd, 120)>='" + data_od.ToString("yyyy-MM-dd") + "' and convert(varchar(10), dtOkresDo, 120)<='" + data_do.ToString("yyyy-MM-dd") + "'";
 			System.Data.SqlClient.SqlCommand comm = new System.Data.SqlClient.SqlCommand();
 			if (txtNazwisko_search.Text.Trim().Length > 0) sSql += " AND " + GetSqlCondParam(comm, txtNazwisko_search.Text, "sNazwisko", cmbNazwisko.SelectedIndex, "@nazwisko");
 			if (txtImie_search.Text.Trim().Length > 0) sSql += " AND " + GetSqlCondParam(comm, txtImie_search.Text, "sImie", cmbImie.SelectedIndex, "@imie");

@@ -46,7 +46,7 @@ namespace DBAccess
         public static int dbVerLo = -1;
 
         public static bool DEMO = true;
-        public static string sTrybRoboczy = "";
+        public static string sTrybRoboczy = "nie";
 
         #region miesiące, kwartały, daty
 
@@ -422,7 +422,7 @@ namespace DBAccess
             if (rk == null) return;
             defaultUser = "sa";
             defaultPwd = (string)rk.GetValue("haslo", "");
-            sTrybRoboczy = (string)rk.GetValue("TrybRoboczy", "");
+            sTrybRoboczy = (string)rk.GetValue("TrybRoboczy", "nie");
             rk.Close();
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlClient;
+using System.Windows.Forms;
 
 namespace SQLBackupRestore
 {
@@ -7,7 +8,7 @@ namespace SQLBackupRestore
     /// Archiwizacja bazy danych, uruchamiana przez JupiterPro (Plik > Archiwum) i Wspolne.UpgradeBazy:
     /// SQLBackupRestore serwer baza plik login backup|restore [hasło] ('#' w pliku zamiast spacji),
     /// SQLBackupRestore serwer baza wersja login upgrade.
-    /// Wynik: wiersz na konsoli i kod wyjścia (0 - powodzenie).
+    /// Wynik: komunikat dla użytkownika (na konsoli, gdy wywołujący ją czyta) i kod wyjścia (0 - powodzenie).
     /// </summary>
     class Program
     {
@@ -16,15 +17,13 @@ namespace SQLBackupRestore
             string tryb = args.Length < 5 ? "" : args[4].ToLower();
             if (tryb != "backup" && tryb != "restore" && tryb != "upgrade")
             {
-                Console.WriteLine("Użycie: SQLBackupRestore serwer baza plik login backup|restore [hasło]");
-                return 2;
+                return Wynik("Użycie: SQLBackupRestore serwer baza plik login backup|restore [hasło]", 2);
             }
             string baza = args[1];
             if (tryb == "upgrade")
             {
                 // Nie ma w programie starszych wersji bazy, z których można by ją aktualizować.
-                Console.WriteLine("Brak aktualizacji bazy " + baza + " z wersji 3." + args[2] + " - baza nie została zmieniona.");
-                return 1;
+                return Wynik("Brak aktualizacji bazy " + baza + " z wersji 3." + args[2] + " - baza nie została zmieniona.", 1);
             }
             string plik = args[2].Replace("#", " ");
 
@@ -43,15 +42,23 @@ namespace SQLBackupRestore
             }
             catch (SqlException sex)
             {
-                Console.WriteLine((tryb == "backup" ? "Archiwizacja" : "Odtwarzanie") + " bazy " + baza + " nie powiodło się: " + sex.Message);
-                return 1;
+                return Wynik((tryb == "backup" ? "Archiwizacja" : "Odtwarzanie") + " bazy " + baza + " nie powiodło się: " + sex.Message, 1);
             }
             finally
             {
                 conn.Close();
             }
-            Console.WriteLine((tryb == "backup" ? "Baza " + baza + " zapisana do " : "Baza " + baza + " odtworzona z ") + plik);
-            return 0;
+            return Wynik((tryb == "backup" ? "Baza " + baza + " zapisana do " : "Baza " + baza + " odtworzona z ") + plik, 0);
+        }
+
+        /// <summary>Tells the outcome: to the caller that reads the output, else to the user in a message box.</summary>
+        static int Wynik(string tekst, int kod)
+        {
+            if (Console.IsOutputRedirected)
+                Console.WriteLine(tekst);
+            else
+                MessageBox.Show(tekst, "SQLBackupRestore", MessageBoxButtons.OK, kod == 0 ? MessageBoxIcon.Information : MessageBoxIcon.Error);
+            return kod;
         }
     }
 }

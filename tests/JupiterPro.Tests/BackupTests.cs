@@ -28,6 +28,8 @@ namespace JupiterPro.Tests
         public void Backup_then_restore_brings_the_database_back_without_the_person_added_since()
         {
             string plik = Path.Combine(Path.GetTempPath(), "kopia bazy.bac");
+            Assert.Equal(1, Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, Path.Combine(Path.GetTempPath(), "brak", "kopia.bac"), "sa", "backup", Wspolne.GetPassword()));
+            Assert.Contains("nie powiodło się", wynik);
             Assert.Equal(0, Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, plik.Replace(" ", "#"), "sa", "backup", Wspolne.GetPassword()));
             Assert.Contains("zapisana", wynik);
             try

@@ -161,6 +161,8 @@ namespace JupiterPro.Tests
                 try
                 {
                     ImportujPracownikow(e, nazwiska, d.Item2, e.dt.Year - 1);
+                    // one person's data ends on the period's last day only
+                    Jupiter.Wykonaj("DELETE FROM tKSIEGOWE WHERE id_klient=(SELECT id FROM tKlient WHERE sPESEL=@p) AND dtOkresOd=@od", "@p", d.Item2[2], "@od", new DateTime(e.dt.Year - 1, 1, 1));
                     Okna okna = Kliknij(e, "menuNarzedzia_seryjne_generuj", Odpowiedz<RozliczenieSeryjne>(f =>
                     {
                         ListView lista = Pole<ListView>(f, "lstOsoby");

@@ -15,14 +15,14 @@ namespace JupiterPro.Tests
     /// </summary>
     public class GusTests
     {
-        /// <summary>Fills in the NIP, clicks the GUS button and returns the message boxes it showed.</summary>
+        /// <summary>Types the NIP, clicks the GUS button and returns the message boxes it showed.</summary>
         static List<string> Pobierz(string nip)
         {
             using (FirmaFrm frm = new FirmaFrm())
             using (Okna okna = new Okna())
             {
                 frm.Show();
-                frm.cmpDaneFirmy.nipc.SetNIP(nip);
+                frm.cmpDaneFirmy.nipc.Value = nip;
                 ((Button)frm.Controls.Find("btnGUS", true)[0]).PerformClick();
                 return okna.Pokazane;
             }
@@ -38,9 +38,10 @@ namespace JupiterPro.Tests
         }
 
         [Fact]
-        public void Unknown_NIP_gives_no_data_found()
+        public void Unknown_or_invalid_NIP_gives_no_data_found()
         {
             Assert.Equal("Nie znaleziono danych", Pobierz("3334445554").Single());
+            Assert.Equal("Nie znaleziono danych", Pobierz("123").Single());
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -88,6 +89,8 @@ namespace JupiterPro.Tests
                 using (new Okna(f => { wersja = Pole<Label>(f, "lblWersja").Text; motor = Pole<Label>(f, "lblMotor").Text; return false; }))
                     Klik(e, "menuPomoc_informacje_Click", null);
                 Assert.Equal("Wersja programu: " + Application.ProductVersion, wersja);
+                // what Application.ProductVersion reads when JupiterPro.exe runs: the plain version
+                Assert.Equal(typeof(Explorer).Assembly.GetName().Version.ToString(), typeof(Explorer).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>().InformationalVersion);
                 Assert.Equal("Wersja silnika formularzy: " + FileVersionInfo.GetVersionInfo(Path.Combine(Application.StartupPath, "motorx.ocx")).FileVersion, motor);
                 Assert.Matches(@"^\d+\.\d+\.\d+\.\d+$", motor.Substring(motor.LastIndexOf(' ') + 1));
             }

@@ -254,7 +254,10 @@ namespace JupiterPro.Tests
         {
             string plik = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".jpi13");
             cmpListaRozliczen lista = Lista(30, true);
-            Zapisany(lista, "VAT-7K plik", "sprzedaz", "500").Close();
+            OknoMotoru zapisany = Zapisany(lista, "VAT-7K plik", "sprzedaz", "500");
+            zapisany.Close();
+            // its e-declaration, made as EDeklaracjaWizz makes one of a return's only form
+            Jupiter.Procedura("spEDEKLARACJA", new[] { "@idout" }, "@id_rozliczenia", zapisany.IdRozliczenia, "@sakcja", "utworz", "@tdane", "<Deklaracja/>");
             Zaznacz(lista, "VAT-7K plik");
             Func<Form, bool> odpowiedz = f =>
             {
@@ -273,12 +276,13 @@ namespace JupiterPro.Tests
                     Pole<MenuItem>(e, "menuPlik_zapisz").PerformClick();
                 Assert.True(System.IO.File.Exists(plik));
                 Assert.True(lista.Enabled);
-                Jupiter.Wykonaj("DELETE FROM tDaneRozliczenia WHERE id_rozl IN (SELECT id FROM tRozliczenia WHERE idFirma=@f); DELETE FROM tRozliczenia WHERE idFirma=@f", "@f", firma[0]);
+                Jupiter.Wykonaj("DELETE FROM tDaneRozliczenia WHERE id_rozl IN (SELECT id FROM tRozliczenia WHERE idFirma=@f); DELETE FROM tEDEKLARACJE WHERE id_rozliczenia IN (SELECT id FROM tRozliczenia WHERE idFirma=@f); DELETE FROM tRozliczenia WHERE idFirma=@f", "@f", firma[0]);
                 using (Okna okna = new Okna(odpowiedz))
                     Pole<MenuItem>(e, "menuPlik_otworz").PerformClick();
                 Assert.Equal(1, Ile("idFirma=@f"));
                 Assert.Equal("IV kwartał 2013", lista.lvRozlicz.Items.Cast<ListViewItem>().Single().SubItems[1].Text);
                 Assert.Matches("name=\"nalezny\"[^>]*>115", (string)Jupiter.Skalar("SELECT tDane FROM tRozliczenia WHERE idFirma=@f", "@f", firma[0]));
+                Assert.Equal("VAT-7", Jupiter.Skalar("SELECT e.sNazwa FROM tEDEKLARACJE e JOIN tRozliczenia r ON r.id=e.id_rozliczenia WHERE r.idFirma=@f", "@f", firma[0]));
             }
             finally
             {

@@ -51,9 +51,14 @@ namespace JupiterPro.Tests
                 Jupiter.Ustaw("DataPrzypomnienia", "2000-01-01");
                 Assert.False(new Reminder().bShow);
 
+                // never saved: test mode, as the options show it
+                Jupiter.Ustaw("TrybRoboczy", null);
+                Wspolne.EnterOwnPassword();
+                Assert.Equal("nie", Wspolne.sTrybRoboczy);
                 Reminder opcje = new Reminder();
                 opcje.bExpert = true;
                 opcje.SetDemo(true);
+                Assert.False(Pole<CheckBox>(opcje, "chkTrybRoboczy").Checked);
                 DialogResult wynik = Jupiter.Pokaz(opcje, f =>
                 {
                     Pole<RadioButton>(f, "rbPro").Checked = true;
@@ -63,14 +68,14 @@ namespace JupiterPro.Tests
                 Assert.Equal(DialogResult.OK, wynik);
                 Assert.False(opcje.bExpert);
                 Assert.Equal("tak", Wspolne.sTrybRoboczy);
-                Wspolne.sTrybRoboczy = "";
+                Wspolne.sTrybRoboczy = "nie";
                 Wspolne.EnterOwnPassword();
                 Assert.Equal("tak", Wspolne.sTrybRoboczy);
             }
             finally
             {
                 foreach (string v in new[] { "PrzypomnijDni", "DataPrzypomnienia", "TrybRoboczy" }) Jupiter.Ustaw(v, null);
-                Wspolne.sTrybRoboczy = "";
+                Wspolne.sTrybRoboczy = "nie";
             }
         }
 

@@ -113,7 +113,7 @@ namespace Paka
 				{
 					bool robocza = (string)e["cTrybRoboczy"] == "t";
 					XmlElement ed = doc.CreateElement("Edeklaracja");
-					ed.SetAttribute("kod", (string)e["sId_edekl"]);
+					ed.SetAttribute("kod", Kod(e));
 					ed.SetAttribute("tryb", robocza ? "roboczy" : "testowy");
 					Dodaj(ed, "StatusElfina", e["sStatusElfina"]);
 					Dodaj(ed, "DataUtworzenia", e["dtUtworzenia"]);
@@ -129,6 +129,30 @@ namespace Paka
 				}
 				return root;
 			}
+		}
+
+		/// <summary>
+		/// The name of the decldata the e-declaration was made from, which the import reads back as
+		/// kod: EDeklaracjaWizz names an annual return's part after its arkusz_xsl (with " wspólne" or
+		/// " małżonka"); an e-declaration with no name comes from the return's one form.
+		/// </summary>
+		private string Kod(Hashtable e)
+		{
+			if ((string)e["sId_edekl"] != "" || dane == null)
+				return (string)e["sId_edekl"];
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml(dane);
+			foreach (XmlElement d in doc.SelectNodes("rozl/rozldecldata/decldata[var/@name='arkusz_xsl']"))
+			{
+				string nazwa = d.SelectSingleNode("var[@name='arkusz_xsl']").InnerText.Split('(')[0];
+				if (d.GetAttribute("name").IndexOf("wsp") > 0)
+					nazwa += " wspólne";
+				if (d.GetAttribute("name").IndexOf("mal") > 0)
+					nazwa += " małżonka";
+				if ((string)e["sNazwa"] == "" || (string)e["sNazwa"] == nazwa)
+					return d.GetAttribute("name");
+			}
+			return "";
 		}
 
 		private static XmlElement Dodaj(XmlElement rodzic, string nazwa, object tekst)

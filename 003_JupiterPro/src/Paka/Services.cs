@@ -21,7 +21,7 @@ namespace Paka
 			{
 				string url = ConfigurationManager.AppSettings["GUSUrl"];
 				string sid = new WebClient().UploadString(url + "/Zaloguj", ConfigurationManager.AppSettings["GUSKey"]);
-				HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url + "/DaneSzukaj?nip=" + Uri.EscapeDataString(nip));
+				HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url + "/DaneSzukaj?nip=" + Uri.EscapeDataString(nip ?? ""));
 				request.Headers["sid"] = sid;
 				using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
 				using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
