@@ -13,6 +13,7 @@
         <CelZlozenia><xsl:value-of select="$d/var[@name='fCel_zlozenia']"/></CelZlozenia>
         <Rok><xsl:value-of select="$d/var[@name='rok']"/></Rok>
         <Miesiac><xsl:value-of select="$d/var[@name='miesiac']"/></Miesiac>
+        <Kwartal><xsl:value-of select="$d/var[@name='kwartal']"/></Kwartal>
         <KodUrzedu><xsl:value-of select="$d/var[@name='us_kod']"/></KodUrzedu>
       </Naglowek>
       <Podmiot1 rola="Podatnik">

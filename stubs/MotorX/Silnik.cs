@@ -2,6 +2,7 @@
 // callers (shared/notes/motorx.md §4). It reads plain XML form scripts:
 //   <script name version> <page name/>* <action label exvar|import [var] [fill="field .."]/>*
 //     <decl name> <var name type="text|money|int" [page] [input=label shown] [value] [exvar] [import="a1|a2|.."] [calc]/>* </decl>+
+//   (an import part {name} is the value of field name)
 //     <export> <var name type ref|calc|value/>* </export> </script>
 // asks the host for the exvar/import fields through the event sink (the answer comes back by
 // SetEventResult), computes calc fields with DataTable.Compute and shows the fields as labelled
@@ -32,6 +33,7 @@ namespace MotorX
 		Dictionary<string, string> wartosci = new Dictionary<string, string>();
 		Dictionary<string, string> typy = new Dictionary<string, string>();
 		Dictionary<string, TextBox> edycje = new Dictionary<string, TextBox>();
+		HashSet<string> wpisane = new HashSet<string>();
 		List<string> strony = new List<string>();
 		int strona, flagi;
 		bool aktywne = true, stronyTylkoDoOdczytu, odswiezanie;
@@ -80,6 +82,7 @@ namespace MotorX
 		{
 			if (skrypt == null) return;
 			wartosci.Clear();
+			wpisane.Clear();
 			foreach (XmlElement pole in pola) wartosci[pole.GetAttribute("name")] = pole.GetAttribute("value");
 			strona = skrypt.SelectSingleNode("script/page") == null ? strony.Count - 1 : 0;
 			Wypelnij(strony[0]);
@@ -107,10 +110,12 @@ namespace MotorX
 			Odswiez();
 		}
 
+		/// <summary>Asks the host for the field; an empty answer keeps what the user typed there.</summary>
 		void Pobierz(XmlElement pole)
 		{
-			if (pole.HasAttribute("exvar")) Ustaw(pole.GetAttribute("name"), Zapytaj(pole.GetAttribute("exvar")));
-			if (pole.HasAttribute("import")) Ustaw(pole.GetAttribute("name"), Importuj(pole.GetAttribute("import")));
+			string nazwa = pole.GetAttribute("name");
+			string odp = pole.HasAttribute("exvar") ? Zapytaj(pole.GetAttribute("exvar")) : pole.HasAttribute("import") ? Importuj(pole.GetAttribute("import")) : null;
+			if (odp != null && (odp != "" || !wpisane.Contains(nazwa))) Ustaw(nazwa, odp);
 		}
 
 		string Zapytaj(string token)
@@ -123,7 +128,7 @@ namespace MotorX
 		string Importuj(string zapytanie)
 		{
 			string[] a = new string[10];
-			string[] czesci = zapytanie.Split('|');
+			string[] czesci = Regex.Replace(zapytanie, @"\{(\w+)\}", m => wartosci.ContainsKey(m.Groups[1].Value) ? wartosci[m.Groups[1].Value] : m.Value).Split('|');
 			for (int i = 0; i < 10; i++) a[i] = i < czesci.Length ? czesci[i] : "";
 			wynik = "";
 			zdarzenia.EventImport(a[0], a[1], a[2], a[3], a[4], a[5], a[6], a[7], a[8], a[9]);
@@ -383,6 +388,7 @@ namespace MotorX
 		{
 			if (odswiezanie) return;
 			TextBox tb = (TextBox)sender;
+			wpisane.Add((string)tb.Tag);
 			Ustaw((string)tb.Tag, tb.Text);
 			Przelicz();
 			Odswiez();

@@ -119,9 +119,18 @@ namespace JupiterPro.Tests
             Assert.Equal("1234563218", Pole(o, "nip"));
             Assert.Equal("Długa", Pole(o, "ulica"));
             Assert.Equal("1471", Pole(o, "us_kod"));
+            Assert.Equal("Kraków", Pole(o, "gmina"));
+            Assert.Equal("0", Pole(o, "firma_jest"));
+            Assert.Equal("1", Pole(o, "dzialalnosc"));
+            o.Dispose();
+
+            o = Okno(202, 17, k[0], f[0]);
+            Assert.Equal("Silnikowa", Pole(o, "p_nazwa_skr"));
+            Assert.Equal("0", Pole(o, "pit11_zapisany"));
             o.Dispose();
 
             o = Okno(204, 29, -1, f[0], "M", 3);
+            Assert.Equal("1234563218", Pole(o, "wl_nip"));
             Assert.Equal("5261040828", Pole(o, "nip"));
             Assert.Equal("Silnikowa Spółka z o.o.", Pole(o, "nazwa"));
             Assert.Equal("123456785", Pole(o, "regon"));
@@ -205,11 +214,11 @@ namespace JupiterPro.Tests
             string klucz = "SOFTWARE\\Elfin\\" + Application.ProductName + "\\opp";
             try
             {
-                o.me.Import("opp_domyslne", "", "", "0000030897", "Fundacja WOŚP", "Jan", "", "");
-                Assert.Equal("Fundacja WOŚP", Registry.CurrentUser.OpenSubKey(klucz).GetValue("nazwa"));
+                Akcja(o, "Zapamiętaj OPP jako domyślną");
+                Assert.Equal("Caritas Polska", Registry.CurrentUser.OpenSubKey(klucz).GetValue("nazwa"));
                 o.Dispose();
                 o = Okno(201, 1, k[0], -1);
-                Assert.Equal("0000030897", Pole(o, "opp_krs"));
+                Assert.Equal("0000198645", Pole(o, "opp_krs"));
             }
             finally
             {
@@ -318,11 +327,29 @@ namespace JupiterPro.Tests
             Assert.Equal("01-03-2013", Pole(o, "okres_od"));
             Assert.Equal("31-03-2013", Pole(o, "okres_do"));
             Assert.Equal("03", Pole(o, "miesiac"));
+            Assert.Equal("", Pole(o, "kwartal"));
             Assert.Equal("2013", Pole(o, "rok"));
             Okna okna;
             using (okna = new Okna())
                 Assert.Equal(0, o.OpenUserData(""));
             Assert.Contains("właściwy rodzaj rozliczeń", okna.Pokazane.Single());
+            o.Dispose();
+
+            o = Okno(204, 30, -1, f[0], "K", 10);
+            Assert.Equal("", Pole(o, "miesiac"));
+            Assert.Equal("4", Pole(o, "kwartal"));
+            o.Dispose();
+
+            // the annual return: the wizard hidden and shown again; a typed amount the program has nothing for stays
+            o = Okno(201, 1, k[0], -1);
+            Assert.Equal("31-12-2013", Pole(o, "data_wypelnienia"));
+            Akcja(o, "Ukryj kreator");
+            Assert.True(ExplorerTests.Pole<MenuItem>(o, "menuWidokFormularze").Checked);
+            Akcja(o, "Pokaż kreator");
+            Assert.True(ExplorerTests.Pole<MenuItem>(o, "menuWidokRozliczenie").Checked);
+            Znajdz<TextBox>(o, t => (string)t.Tag == "pit11_koszty").Text = "250";
+            Akcja(o, "Dalej >");
+            Assert.Equal("250.00", Pole(o, "pit11_koszty"));
         }
     }
 }

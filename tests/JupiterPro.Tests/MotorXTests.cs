@@ -65,7 +65,7 @@ namespace JupiterPro.Tests
             odpowiedzi["OkresOD"] = "01-03-2013";
             odpowiedzi["do_przeniesienia"] = "20,50";
             AxMotorX ax = Motor("vat7_2013.xml");
-            Assert.Equal(new[] { "OkresOD", "OkresDO", "OkresMiesiac", "OkresRok", "firmaNIP" }, pytania.GetRange(0, 5));
+            Assert.Equal(new[] { "OkresOD", "OkresDO", "Okres_Rodzaj", "Miesiac", "Kwartal", "OkresRok", "firmaNIP" }, pytania.GetRange(0, 7));
             Assert.Contains("do_przeniesienia", pytania);
             string dane = ax.GetUserData();
             Assert.Equal("5261040828", Pole(dane, "nip"));

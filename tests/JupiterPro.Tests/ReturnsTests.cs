@@ -135,6 +135,7 @@ namespace JupiterPro.Tests
                 Assert.Equal("rozliczenie roczne", okno.Text);
                 Assert.Equal(new DateTime(2013, 12, 31), okno.DataDo);
                 Assert.Equal("1", okno.IloscZalacznikow["PIT-D"]);
+                Assert.Contains("<var name=\"zal_pit_d\" type=\"int\">1</var>", okno.MotorGetUserData());
                 okno.Zapisz();
                 Assert.Equal(1, Convert.ToInt32(Jupiter.Skalar("SELECT count(*) FROM tRozliczenia WHERE idKlient=@k AND sNazwa='PIT-37 Zwrotny' AND iRok=2013", "@k", osoba[0])));
                 Assert.Equal(1, lista.lvRozlicz.Items.Count);
