@@ -8,7 +8,7 @@ namespace SQLBackupRestore
     /// Archiwizacja bazy danych, uruchamiana przez JupiterPro (Plik > Archiwum) i Wspolne.UpgradeBazy:
     /// SQLBackupRestore serwer baza plik login backup|restore [hasło] ('#' w pliku zamiast spacji),
     /// SQLBackupRestore serwer baza wersja login upgrade.
-    /// Wynik: komunikat dla użytkownika (na konsoli, gdy wywołujący ją czyta) i kod wyjścia (0 - powodzenie).
+    /// Wynik: wiersz na konsoli, komunikat dla użytkownika i kod wyjścia (0 - powodzenie).
     /// </summary>
     class Program
     {
@@ -51,13 +51,11 @@ namespace SQLBackupRestore
             return Wynik((tryb == "backup" ? "Baza " + baza + " zapisana do " : "Baza " + baza + " odtworzona z ") + plik, 0);
         }
 
-        /// <summary>Tells the outcome: to the caller that reads the output, else to the user in a message box.</summary>
+        /// <summary>Tells the outcome: a line on the console, then the user's message box.</summary>
         static int Wynik(string tekst, int kod)
         {
-            if (Console.IsOutputRedirected)
-                Console.WriteLine(tekst);
-            else
-                MessageBox.Show(tekst, "SQLBackupRestore", MessageBoxButtons.OK, kod == 0 ? MessageBoxIcon.Information : MessageBoxIcon.Error);
+            Console.WriteLine(tekst);
+            MessageBox.Show(tekst, "SQLBackupRestore", MessageBoxButtons.OK, kod == 0 ? MessageBoxIcon.Information : MessageBoxIcon.Error);
             return kod;
         }
     }

@@ -27,10 +27,13 @@ namespace JupiterPro.Tests
             return false;
         }
 
-        /// <summary>Whether SQLBackupRestore.exe still runs on this test's file.</summary>
-        static bool Narzedzie()
+        /// <summary>Whether SQLBackupRestore.exe on this test's file shows its outcome (it has opened the display); the message box is then closed.</summary>
+        static bool Komunikat()
         {
-            return Directory.GetDirectories("/proc").Any(d => File.Exists(d + "/cmdline") && File.ReadAllText(d + "/cmdline").Contains("kopia#z#menu.bac"));
+            string d = Directory.GetDirectories("/proc").FirstOrDefault(p => File.Exists(p + "/cmdline") && File.ReadAllText(p + "/cmdline").Contains("kopia#z#menu.bac"));
+            if (d == null || !File.ReadAllText(d + "/maps").Contains("libX11")) return false;
+            Process.GetProcessById(int.Parse(Path.GetFileName(d))).Kill();
+            return true;
         }
 
         static IEnumerable<Control> Wszystkie(Control c)
@@ -54,11 +57,12 @@ namespace JupiterPro.Tests
             try
             {
                 using (new Okna(dialog)) Klik(e, "menuPlik_archiwum_zapisz_Click", null);
-                Assert.True(Czekaj(() => File.Exists(plik) && !Narzedzie()));
+                Assert.True(Czekaj(() => Komunikat()));
+                Assert.True(File.Exists(plik));
                 Jupiter.Wykonaj("insert into tKlient (sImie, sNazwisko) values ('Po', 'Archiwizacji')");
                 using (new Okna(dialog)) Klik(e, "menuPlik_archiwum_odtworz_Click", null);
                 Assert.True(e.IsDisposed);
-                Assert.True(Czekaj(() => !Narzedzie()));
+                Assert.True(Czekaj(() => Komunikat()));
                 Assert.Equal(0, (int)Jupiter.Skalar("select count(*) from tKlient where sNazwisko = 'Archiwizacji'"));
             }
             finally

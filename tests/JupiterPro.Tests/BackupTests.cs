@@ -7,15 +7,14 @@ using Xunit;
 namespace JupiterPro.Tests
 {
     /// <summary>
-    /// SQLBackupRestore.exe started as Explorer (Plik > Archiwum) and Wspolne.UpgradeBazy start it, and
-    /// waited for, against the SQL Server stand-in. The restore brings back the backup the test made at
+    /// SQLBackupRestore.exe started as Explorer (Plik > Archiwum) and Wspolne.UpgradeBazy start it, against
+    /// the SQL Server stand-in; its outcome read from its output line, then its message box closed. The restore brings back the backup the test made at
     /// its start, so the database stays as the other tests left it.
     /// </summary>
     [Collection("Jupiter2003")]
     public class BackupTests
     {
         const string Nazwisko = "Sprzed-Kopii";
-        string wynik;
 
         public BackupTests()
         {
@@ -28,17 +27,14 @@ namespace JupiterPro.Tests
         public void Backup_then_restore_brings_the_database_back_without_the_person_added_since()
         {
             string plik = Path.Combine(Path.GetTempPath(), "kopia bazy.bac");
-            Assert.Equal(1, Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, Path.Combine(Path.GetTempPath(), "brak", "kopia.bac"), "sa", "backup", Wspolne.GetPassword()));
-            Assert.Contains("nie powiodło się", wynik);
-            Assert.Equal(0, Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, plik.Replace(" ", "#"), "sa", "backup", Wspolne.GetPassword()));
-            Assert.Contains("zapisana", wynik);
+            Assert.Contains("nie powiodło się", Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, Path.Combine(Path.GetTempPath(), "brak", "kopia.bac"), "sa", "backup", Wspolne.GetPassword()));
+            Assert.Contains("zapisana", Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, plik.Replace(" ", "#"), "sa", "backup", Wspolne.GetPassword()));
             try
             {
                 Jupiter.Wykonaj("insert into tKlient (sImie, sNazwisko) values ('Jan', @nazwisko)", "@nazwisko", Nazwisko);
                 Assert.Equal(1, (int)Jupiter.Skalar("select count(*) from tKlient where sNazwisko = @nazwisko", "@nazwisko", Nazwisko));
 
-                Assert.Equal(0, Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, plik.Replace(" ", "#"), "sa", "restore", Wspolne.GetPassword()));
-                Assert.Contains("odtworzona", wynik);
+                Assert.Contains("odtworzona", Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, plik.Replace(" ", "#"), "sa", "restore", Wspolne.GetPassword()));
                 Assert.Equal(0, (int)Jupiter.Skalar("select count(*) from tKlient where sNazwisko = @nazwisko", "@nazwisko", Nazwisko));
             }
             finally
@@ -51,13 +47,12 @@ namespace JupiterPro.Tests
         [Fact]
         public void Upgrade_says_there_is_nothing_to_upgrade_from_and_leaves_the_database()
         {
-            Assert.Equal(1, Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, "1", "sa", "upgrade"));
-            Assert.Contains("nie została zmieniona", wynik);
+            Assert.Contains("nie została zmieniona", Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, "1", "sa", "upgrade"));
             Assert.Equal("3.2", (string)Jupiter.Skalar("select sVer from tDBVer"));
         }
 
-        /// <summary>Starts the tool beside the program with the arguments as its callers join them; waits for it.</summary>
-        int Narzedzie(params string[] argumenty)
+        /// <summary>Starts the tool beside the program with the arguments as its callers join them; its outcome line, its message box then closed.</summary>
+        static string Narzedzie(params string[] argumenty)
         {
             ProcessStartInfo info = new ProcessStartInfo();
             info.FileName = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "\\SQLBackupRestore.exe";
@@ -67,9 +62,9 @@ namespace JupiterPro.Tests
             info.RedirectStandardOutput = true;
             using (Process p = Process.Start(info))
             {
-                wynik = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                return p.ExitCode;
+                string wynik = p.StandardOutput.ReadLine();
+                p.Kill();
+                return wynik;
             }
         }
     }
