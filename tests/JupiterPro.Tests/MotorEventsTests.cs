@@ -350,6 +350,10 @@ namespace JupiterPro.Tests
             Znajdz<TextBox>(o, t => (string)t.Tag == "pit11_koszty").Text = "250";
             Akcja(o, "Dalej >");
             Assert.Equal("250.00", Pole(o, "pit11_koszty"));
+            // on the last page the form reads its own income back through getvalue
+            Znajdz<TextBox>(o, t => (string)t.Tag == "przychod_inne").Text = "1000";
+            Akcja(o, "Dalej >");
+            Assert.Equal("1000.00", Pole(o, "_przychod_formularza"));
         }
     }
 }
