@@ -349,7 +349,6 @@ namespace JupiterPro
 			string title = "Generowanie e-deklaracji.";
 
 			int form_counter = 0;
-			int occurence;
 			
 			Hashtable  h_ident = new Hashtable();
 
@@ -403,21 +402,9 @@ namespace JupiterPro
 						if (arkusz != null)
 						{
 							form_counter++;
-							occurence = arkusz.InnerText.IndexOf("(");
-
-							// The text before the first "(" names the form. For example, "ABC(1)"
-							// gives the name "ABC" and the stylesheet "ABC(1).xsl". A value
-							// without "(" makes Substring throw, and the outer catch reports it.
-							nazwa_cz = arkusz.InnerText.Substring(0, occurence);
-
-							// IndexOf > 0 matches "wsp" or "mal" anywhere except at the very start
-							// of the name. The suffix keeps the joint and spouse variants of one
+							// The suffix of NazwaCzesci keeps the joint and spouse variants of one
 							// form apart as Hashtable keys, since Add throws on a duplicate.
-							if (xd_list[i].Attributes["name"].Value.IndexOf("wsp") > 0)
-								nazwa_cz += " wspólne";
-							if (xd_list[i].Attributes["name"].Value.IndexOf("mal") > 0)
-								nazwa_cz += " małżonka";
-	
+							nazwa_cz = NazwaCzesci(xd_list[i]);
 							h_ident.Add(nazwa_cz, arkusz.InnerText + ".xsl");
 							lista += "\t- " + nazwa_cz + "\n";
 						}
@@ -1153,6 +1140,23 @@ namespace JupiterPro
 
 
 		#endregion
+
+		/// <summary>
+		/// The name of an annual return's part (stored as the e-declaration's sNazwa): the text of its
+		/// arkusz_xsl before the first "(", so "ABC(1)" gives "ABC" (a value without "(" makes Substring
+		/// throw), with " wspólne" or " małżonka" when the decldata's name holds "wsp" or "mal" anywhere
+		/// except at its very start.
+		/// </summary>
+		public static string NazwaCzesci(XmlNode decldata)
+		{
+			string arkusz = decldata.SelectSingleNode("var[@name='arkusz_xsl']").InnerText;
+			string nazwa = arkusz.Substring(0, arkusz.IndexOf("("));
+			if (decldata.Attributes["name"].Value.IndexOf("wsp") > 0)
+				nazwa += " wspólne";
+			if (decldata.Attributes["name"].Value.IndexOf("mal") > 0)
+				nazwa += " małżonka";
+			return nazwa;
+		}
 
 		private string Transform(string dane_in, string plik_xslt)
 		{

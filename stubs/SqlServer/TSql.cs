@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace SqlServerStandIn
 {
@@ -202,7 +203,7 @@ namespace SqlServerStandIn
                 }
                 // case-insensitive like the server's collation, but a date is compared as the column's own type
                 if ((x.Is("=") || x.Is("<>") || x.Is("!=")) && !inSet && i + 1 < t.Count && t[i + 1].K == K.Str
-                    && !System.Text.RegularExpressions.Regex.IsMatch(t[i + 1].T, @"^\d{4}-\d\d-\d\d( |$)")
+                    && !Regex.IsMatch(t[i + 1].T, @"^\d{4}-\d\d-\d\d( |$)")
                     && (i + 2 >= t.Count || !(t[i + 2].Is("+") || t[i + 2].Is("||") || t[i + 2].Is("::"))) && o.Count > 0 && o[^1].K != K.Str)
                 {
                     int s = CastLeft(o, "");

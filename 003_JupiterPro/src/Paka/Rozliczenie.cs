@@ -133,8 +133,8 @@ namespace Paka
 
 		/// <summary>
 		/// The name of the decldata the e-declaration was made from, which the import reads back as
-		/// kod: EDeklaracjaWizz names an annual return's part after its arkusz_xsl (with " wspólne" or
-		/// " małżonka"); an e-declaration with no name comes from the return's one form.
+		/// kod: an annual return's part is named by EDeklaracjaWizz.NazwaCzesci; an e-declaration with
+		/// no name comes from the return's one form.
 		/// </summary>
 		private string Kod(Hashtable e)
 		{
@@ -143,15 +143,8 @@ namespace Paka
 			XmlDocument doc = new XmlDocument();
 			doc.LoadXml(dane);
 			foreach (XmlElement d in doc.SelectNodes("rozl/rozldecldata/decldata[var/@name='arkusz_xsl']"))
-			{
-				string nazwa = d.SelectSingleNode("var[@name='arkusz_xsl']").InnerText.Split('(')[0];
-				if (d.GetAttribute("name").IndexOf("wsp") > 0)
-					nazwa += " wspólne";
-				if (d.GetAttribute("name").IndexOf("mal") > 0)
-					nazwa += " małżonka";
-				if ((string)e["sNazwa"] == "" || (string)e["sNazwa"] == nazwa)
+				if ((string)e["sNazwa"] == "" || (string)e["sNazwa"] == JupiterPro.EDeklaracjaWizz.NazwaCzesci(d))
 					return d.GetAttribute("name");
-			}
 			return "";
 		}
 
