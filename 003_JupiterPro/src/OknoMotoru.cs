@@ -281,7 +281,7 @@ namespace JupiterPro
       if(conn==null)
         return false;
       //Dodane vRozliczenia.nazwa_skryptu, vRozliczenia.nazwa, vRozliczenia.komentarz
-      sSQL = "SELECT dane, wersja_skryptu, okres, cast(OkresOd as datetime), cast(OkresDo as datetime),nazwa_skryptu, nazwa, komentarz from vROZLICZENIA where id=" + id_rozliczenia;
+      sSQL = "SELECT dane, wersja_skryptu, rok, cast(OkresOd as datetime), cast(OkresDo as datetime),nazwa_skryptu, nazwa, komentarz from vROZLICZENIA where id=" + id_rozliczenia;
       SqlCommand myCommand = new SqlCommand(sSQL, conn);
       SqlDataReader myReader=null;
       try
@@ -293,7 +293,7 @@ namespace JupiterPro
           // date" and send DBNull.
           t_dane            = myReader.GetString(0);
           id_wersji         = myReader.IsDBNull(1)?-1:myReader.GetInt32(1);
-          // The settlement period is an int column; it is kept as text because it also names the
+          // The script's year is an int column; it is kept as text because it also names the
           // image folder and feeds @irok.
           sRokSkryptu       = myReader.IsDBNull(2)?"":myReader.GetInt32(2).ToString();
           dt_od             = myReader.IsDBNull(3)?DateTime.MinValue:myReader.GetDateTime(3);

@@ -141,13 +141,19 @@ namespace JupiterPro.Tests
         [Fact]
         public void J35_WyborOsoby()
         {
+            Procedura("spRozliczenie", new[] { "@idout" }, "@idklient", k[0], "@idfirma", f[0], "@iskryptv", 202, "@irok", 2013,
+                "@snazwa", "PIT-11", "@c_charakter", "p", "@tdane", "<rozl/>", "@dtokresod", new DateTime(2013, 1, 1),
+                "@dtokresdo", new DateTime(2013, 12, 31));
             OknoMotoru o = Okno(202, 17, -1, f[0]);
             Assert.Equal("", Pole(o, "nazwisko"));
+            Assert.Equal("0", Pole(o, "pit11_zapisany"));
             using (Okna okna = new Okna(w => w is WybierzOsobe && Wybierz(w, null, "btnWybierz", k[0])))
                 Akcja(o, "Wybierz podatnika");
             Assert.Equal("Jan", Pole(o, "imie"));
             Assert.Equal("1471", Pole(o, "us_kod"));
             Assert.Equal(k[0], o.IdKlienta);
+            // The chosen person already has this payer's PIT-11 for the year.
+            Assert.Equal("1", Pole(o, "pit11_zapisany"));
         }
 
         [Fact]
@@ -248,12 +254,19 @@ namespace JupiterPro.Tests
             Assert.Equal("0.00", Pole(Okno(204, 29, -1, f[0], "M", 2), "przeniesienie"));
             Explorer.OknoMotoru.Dispose();
 
-            r = Procedura("spRozliczenie", new[] { "@idout" }, "@idklient", k[0], "@idfirma", -1, "@iskryptv", 201, "@irok", 2012,
-                "@snazwa", "PIT-37 za 2012", "@c_charakter", "p", "@tdane", "<rozl/>")[0];
-            Wykonaj("INSERT INTO tDaneRozliczenia (id_rozl, s_nazwa, c_typ, m_wartosc) VALUES (@r, 'exstrata', 'm', 300)", "@r", r);
+            // Annual returns are looked up by their period's year, not by the script's year.
+            foreach (int rok in new[] { 2012, 2013 })
+                Procedura("spRozliczenie", new[] { "@idout" }, "@idklient", k[0], "@idfirma", -1, "@iskryptv", 201, "@irok", 2013,
+                    "@snazwa", "PIT-37 za " + rok, "@c_charakter", "p", "@tdane", "<rozl/>", "@dtokresod", new DateTime(rok, 1, 1),
+                    "@dtokresdo", new DateTime(rok, 12, 31));
+            Wykonaj("INSERT INTO tDaneRozliczenia (id_rozl, s_nazwa, c_typ, m_wartosc) SELECT id, 'exstrata', 'm', 300 FROM tRozliczenia " +
+                "WHERE idKlient=@k AND sNazwa='PIT-37 za 2012'", "@k", k[0]);
             OknoMotoru o = Okno(201, 1, k[0], -1);
-            using (new Okna(w => w is WybierzRozliczenie && Wybierz(w, "PIT-37 za 2012", "btnOK")))
+            string[] lista = null;
+            using (new Okna(w => w is WybierzRozliczenie && (lista = Znajdz<ListView>(w, l => true).Items.Cast<ListViewItem>()
+                .Select(i => i.Text).ToArray()) != null && Wybierz(w, "PIT-37 za 2012", "btnOK")))
                 Akcja(o, "Rozliczenie za 2012");
+            Assert.Equal(new[] { "PIT-37 za 2012" }, lista);
             Assert.Equal("300.00", Pole(o, "strata_2012"));
         }
 
