@@ -165,7 +165,8 @@ LEFT JOIN tRODZAJ_ROZLICZEN z ON z.id = dz.id_zalacznik;
 -- jeden wiersz na rozliczenie i jego e-deklarację; okres to rok okresu rozliczenia (iRok, gdy
 -- rozliczenie nie ma okresu), rok to rok skryptu
 CREATE VIEW vRozliczenia AS
-SELECT r.id, w.t_nazwa AS nazwa_skryptu, coalesce(extract(year FROM r.dtOkresDo)::int, r.iRok) AS okres, r.iRok AS rok, r.sNazwa AS nazwa,
+SELECT r.id, w.t_nazwa AS nazwa_skryptu, coalesce(extract(year FROM r.dtOkresDo)::int, r.iRok) AS okres,
+       r.iRok AS rok, r.sNazwa AS nazwa,
        to_char(r.dtData, 'YYYY-MM-DD HH24:MI:SS')::varchar AS data_rozliczenia,
        to_char(r.dtModyfikacji, 'YYYY-MM-DD HH24:MI:SS')::varchar AS data_modyfikacji,
        e.sStatusElfina, r.cCharakter AS charakter,
