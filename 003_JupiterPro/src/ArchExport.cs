@@ -82,10 +82,9 @@ namespace JupiterPro
                             }
                             break;
                     }
-                    // StringDictionary.Add throws ArgumentException on a repeated key, which is
-                    // not caught here, so a second row with the same s_nazwa, or calling Load
-                    // twice, aborts the load; the key is also stored lower-cased.
-                    sdExport.Add(skey, svalue);
+                    // A repeated s_nazwa, or calling Load again, overwrites the value; the key is
+                    // stored lower-cased.
+                    sdExport[skey] = svalue;
                 }
             }
             catch (SqlException e)

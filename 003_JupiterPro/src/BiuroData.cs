@@ -116,11 +116,11 @@ namespace JupiterPro
                 }
                 try
                 {
-                    sSQL = "SELECT id FROM tbiuro";
+                    sSQL = "SELECT id FROM tbiuro where caktywny<>'d'";
                     cmd = new SqlCommand(sSQL, cs);
                     dr = cmd.ExecuteReader();
-                    // Only the first row of tbiuro is used; the office is kept as a single record.
-                    // If the table is empty, id keeps the value it had before.
+                    // Only the first active row of tbiuro is used; the office is kept as a single
+                    // record. If there is none, id keeps the value it had before.
                     if (dr.Read())
                     {
                         if (!dr.IsDBNull(0))
@@ -137,7 +137,7 @@ namespace JupiterPro
                     dr.Close();
                     if (id > 0)
                     {
-                        sSQL = "SELECT sNazwa,sNip,idAdres,sRegon FROM tbiuro where id=" + id;
+                        sSQL = "SELECT sNazwa,sNip,idAdres,sRegon FROM tbiuro where caktywny<>'d' and id=" + id;
                         cmd = new SqlCommand(sSQL, cs);
                         dr = cmd.ExecuteReader();
                         if (dr.Read())
@@ -149,8 +149,8 @@ namespace JupiterPro
                             }
                             if (!dr.IsDBNull(2))
                             {
-                                // The address key is kept as text because it is appended straight
-                                // into the address query below.
+                                // The address key is kept as text; the address query below takes
+                                // it as a parameter.
                                 idAdres = System.Convert.ToString(dr.GetInt32(2));
                             }
                             if (!dr.IsDBNull(3))
@@ -159,8 +159,10 @@ namespace JupiterPro
                             }
                         }
                         dr.Close();
-                        sSQL = "SELECT t.id,sUlica,sDom,sLokal,sMiejscowosc,sKodpocztowy,sPoczta,sPowiat,sGmina,sKraj,sTelefon,sFaks,sEmail,idWojew,sNazwa as sWojew FROM tadres t LEFT JOIN twojewodztwa w on t.idwojew=w.id where t.id=" + idAdres;
+                        sSQL = "SELECT t.id,sUlica,sDom,sLokal,sMiejscowosc,sKodpocztowy,sPoczta,sPowiat,sGmina,sKraj,sTelefon,sFaks,sEmail,idWojew,sNazwa as sWojew FROM tadres t LEFT JOIN twojewodztwa w on t.idwojew=w.id where t.id=@idadres";
                         cmd = new SqlCommand(sSQL, cs);
+                        // An office without an address key matches no address row.
+                        cmd.Parameters.AddWithValue("@idadres", idAdres == "" ? (object)DBNull.Value : System.Convert.ToInt32(idAdres));
                         dr = cmd.ExecuteReader();
                         if (dr.Read())
                         {

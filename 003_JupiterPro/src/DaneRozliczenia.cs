@@ -233,6 +233,7 @@ namespace JupiterPro
                   }
                 }catch(Exception )
                 {
+                  MessageBox.Show("Wybrany plik nie jest poprawnym plikiem z danymi MF", "Uwaga!");
                   return 0;
                 }
                 return 1;

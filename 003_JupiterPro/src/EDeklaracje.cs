@@ -82,6 +82,7 @@ namespace JupiterPro
             }
             string nazwaPliku = "";
             string xslFile = Application.StartupPath + "\\xsl\\deklaracje.xsl";
+            XmlTextWriter tw = null;
             try
             {
                 XmlDocument docx = new XmlDocument();
@@ -103,20 +104,23 @@ namespace JupiterPro
                 // sNazwa is used as the file name unchanged. An existing file with that name is
                 // overwritten.
                 pelnaSciezka = folder + "\\" + nazwaPliku + ".xml";
-                XmlTextWriter tw = new XmlTextWriter(pelnaSciezka, null);
+                tw = new XmlTextWriter(pelnaSciezka, null);
                 tw.Formatting = Formatting.Indented;
 
                 xt.Load(xslFile);
                 xt.Transform(xdoc, null, tw, null);
-
-                // If the transform throws, this line is skipped and the file stays open.
-                tw.Close();
             }
             catch (Exception e)
             {
                 MessageBox.Show(e.ToString());
+                return;
             }
-            // Shown even after an exception above, so it also appears when nothing was written.
+            finally
+            {
+                // Also after a failed transform, so the file is not left open.
+                if (tw != null)
+                    tw.Close();
+            }
             MessageBox.Show("Deklarację zapisano", "Zapis deklaracji");
         }
     }

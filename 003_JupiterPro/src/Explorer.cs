@@ -1783,16 +1783,19 @@ namespace JupiterPro
                 ProcessStartInfo info = new ProcessStartInfo();
                 info.FileName = Application.StartupPath + "\\SQLBackupRestore.exe";
                 // The arguments are split on spaces, so spaces in the path are replaced by '#' to
-                // keep the path a single argument. The helper process is started but not waited
-                // for.
-                info.Arguments = string.Format("{0} {1} {2} {3} {4} {5}", Wspolne.GetServerName(), Wspolne.dataBaseName,
-                    SaveFileDialog.FileName.Replace(" ", "#"), "sa", "backup", Wspolne.GetPassword());
+                // keep the path a single argument. The password goes to the helper's standard input,
+                // not its command line. The helper process is started but not waited for.
+                info.Arguments = string.Format("{0} {1} {2} {3} {4}", Wspolne.GetServerName(), Wspolne.dataBaseName,
+                    SaveFileDialog.FileName.Replace(" ", "#"), "sa", "backup");
                 info.UseShellExecute = false;
                 info.CreateNoWindow = true;
+                info.RedirectStandardInput = true;
                 info.WorkingDirectory = Application.StartupPath;
                 Process restoredb = new Process();
                 restoredb.StartInfo = info;
                 restoredb.Start();
+                restoredb.StandardInput.WriteLine(Wspolne.GetPassword());
+                restoredb.StandardInput.Close();
             }
         }
 
@@ -1805,16 +1808,20 @@ namespace JupiterPro
             {
                 ProcessStartInfo info = new ProcessStartInfo();
                 info.FileName = Application.StartupPath + "\\SQLBackupRestore.exe";
-                // The same argument layout as the backup, with "restore" as the mode. The window
-                // closes right after the process starts; the process is not waited for.
-                info.Arguments = string.Format("{0} {1} {2} {3} {4} {5}", Wspolne.GetServerName(), Wspolne.dataBaseName,
-                    OpenFileDialog.FileName.Replace(" ", "#"), "sa", "restore", Wspolne.GetPassword());
+                // The same argument layout and password input as the backup, with "restore" as the
+                // mode. The window closes right after the process starts; the process is not waited
+                // for.
+                info.Arguments = string.Format("{0} {1} {2} {3} {4}", Wspolne.GetServerName(), Wspolne.dataBaseName,
+                    OpenFileDialog.FileName.Replace(" ", "#"), "sa", "restore");
                 info.UseShellExecute = false;
                 info.CreateNoWindow = true;
+                info.RedirectStandardInput = true;
                 info.WorkingDirectory = Application.StartupPath;
                 Process restoredb = new Process();
                 restoredb.StartInfo = info;
                 restoredb.Start();
+                restoredb.StandardInput.WriteLine(Wspolne.GetPassword());
+                restoredb.StandardInput.Close();
                 this.Close();
             }
         }

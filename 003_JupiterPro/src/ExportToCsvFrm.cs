@@ -443,8 +443,9 @@ namespace JupiterPro
                 System.Data.SqlClient.SqlDataAdapter da = new System.Data.SqlClient.SqlDataAdapter(cmd);
                 // The export reads this field, so it always holds the result of the latest query
                 // that succeeded. After a failed query it keeps the previous result.
-                ds = new System.Data.DataSet();
-                da.Fill(ds);
+                System.Data.DataSet wynik = new System.Data.DataSet();
+                da.Fill(wynik);
+                ds = wynik;
                 dgDane.DataSource = ds.Tables[0].DefaultView;
             }
             catch (System.Data.SqlClient.SqlException err)
@@ -457,10 +458,10 @@ namespace JupiterPro
 
         private void btnZapisz_Click(object sender, System.EventArgs e)
         {
-            if (DialogResult.OK==saveFileDialog.ShowDialog())
+            // ds stays null if no query has run, for example when the connection was closed at
+            // load; there is then nothing to export.
+            if (ds != null && DialogResult.OK==saveFileDialog.ShowDialog())
             {
-                // ds stays null if the first query never ran, for example when the connection is
-                // closed.
                 CreateCSVFile(ds.Tables[0], saveFileDialog.FileName);
             }
         }

@@ -490,12 +490,13 @@ namespace JupiterPro
 					else
 						return false;
 				}
-				if( PublicHeaderSize==0 )
+				// A size beyond the file's length can only come from a damaged file.
+				if( PublicHeaderSize==0 || PublicHeaderSize>fs.Length )
 				{
 					fs.Close();
 					fs=null;
 					if( doThrow )
-						throw new Exception("PublicHeaderSize==0");
+						throw new Exception("PublicHeaderSize==0 || PublicHeaderSize>fs.Length");
 					else
 						return false;
 				}
@@ -852,6 +853,8 @@ namespace JupiterPro
 				WriteInt( fs, FileHashAlgorithm );
 
 				// FILE HASH
+				if( cc!=null )
+					cc.Dispose();
 				cc=new Context( provider, type );
 				using( Hash ha=new Hash( cc, (Algorithm) FileHashAlgorithm ) )
 				{
@@ -861,6 +864,10 @@ namespace JupiterPro
 					buffx=new byte[FileHashSize];
 					fs.Write( buffx, 0, (int) FileHashSize );
 
+					// A header loaded with the file is made anew when the password protection
+					// changes, so the header and the key always agree.
+					if( PublicHeader!=null && IsPasswordProtected!=(password!=null) )
+						PublicHeader=null;
 					if( PublicHeader==null )
 					{
 						// TWORZE PUBLIC HEADER

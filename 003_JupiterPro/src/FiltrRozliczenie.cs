@@ -414,7 +414,8 @@ namespace JupiterPro
         {
             // PobierzTypOkresu must run before the switch. If no row is found, typ_okresu keeps
             // its previous value, which is 0 on first use, and the dialog behaves as "na dzień". A
-            // NULL type gives -1, which matches no case, so the list is left unfilled.
+            // NULL type gives -1, which matches no case, so the list is left unfilled and Next
+            // does not accept it.
             this.PobierzTypOkresu();
             // dla PRZECH-Z-DZIAL i PRZYCH-NAL - od 2017 sa ZAWSZE miesieczne
             if (this.typ_okresu == 6)
@@ -771,6 +772,13 @@ namespace JupiterPro
             if (cmbOkres.Visible)
             {
                 Okres wybrany = cmbOkres.SelectedItem as Okres;
+                // A period type that fills no list (NULL in the database) leaves nothing to
+                // accept, so the dialog stays open as after a wrong date range.
+                if (wybrany == null)
+                {
+                    this.DialogResult = DialogResult.None;
+                    return;
+                }
 
                 dt_out_od = wybrany.data_poczatkowa;
                 dt_out_do = wybrany.data_koncowa;

@@ -35,15 +35,16 @@ public class FormSettingStore
     public void SaveSettings(Form form)
     {
         // Minimized windows are skipped so their bounds and state never overwrite the last usable
-        // ones.
+        // ones. A maximized window keeps the bounds it is restored to.
         if (form.WindowState == FormWindowState.Minimized)
         {
             return;
         }
-        key.SetValue("Height", form.Height);
-        key.SetValue("Width", form.Width);
-        key.SetValue("Left", form.Left);
-        key.SetValue("Top", form.Top);
+        System.Drawing.Rectangle bounds = form.WindowState == FormWindowState.Maximized ? form.RestoreBounds : form.Bounds;
+        key.SetValue("Height", bounds.Height);
+        key.SetValue("Width", bounds.Width);
+        key.SetValue("Left", bounds.Left);
+        key.SetValue("Top", bounds.Top);
         key.SetValue("WindowState", (int)form.WindowState);
     }
 

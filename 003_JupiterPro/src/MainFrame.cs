@@ -560,8 +560,8 @@ namespace JupiterPro
 			about.ShowDialog();
 
 			// check version
-			Wspolne.defaultUser	=	"sa";
-			Wspolne.defaultPwd	=	"";
+			Wspolne.defaultUser	=	System.Configuration.ConfigurationManager.AppSettings["login_domyslny"];
+			Wspolne.defaultPwd	=	System.Configuration.ConfigurationManager.AppSettings["haslo_domyslne"];
 			Wspolne.StartServer();
 			if( Wspolne.GetConnection() == null )
 				return;

@@ -23,6 +23,8 @@ namespace JupiterPro
         private RozliczenieSeryjne seria;
         
         private DaneRozliczenia arch_new;
+        // the MF export file the MF tokens read, apart from the archived returns in arch_new
+        private DaneRozliczenia arch_mf;
 
         private KlientData klient = new KlientData();
         private FirmaData firma = new FirmaData(); 
@@ -238,8 +240,8 @@ namespace JupiterPro
             if (NazwaEx.ToLower() == "finansowe")
             {
                 // seria is set only by the "seria" token in GetExVar; asking for "finansowe"
-                // before that reaches a null seria.
-                if (seria.sdDaneFinansowe != null)
+                // before that gives "".
+                if (seria != null && seria.sdDaneFinansowe != null)
                 {
                     retVal = seria.sdDaneFinansowe[RetTyp];
                 }

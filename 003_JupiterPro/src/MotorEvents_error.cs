@@ -9,21 +9,20 @@ namespace JupiterPro
 		{
 			string retVal = "";
 
-			// IndexOf > 0 ignores a match at position 0, so a message that starts with the phrase
-			// is passed through unchanged.
-			if (error_name.IndexOf("format pliku") > 0)
+			// A message holding one of the phrases anywhere, also at its start, gets the hint.
+			if (error_name.IndexOf("format pliku") >= 0)
 			{
 				retVal = "Błąd importu pliku. " + "\n"
 					+ "Sprawdź czy w polu: 'Okres' wybrany jest właściwy rok.";
 			}
 			else
-				if (error_name.IndexOf("Nie można odszyfrować danych") > 0)
+				if (error_name.IndexOf("Nie można odszyfrować danych") >= 0)
 			{
 				retVal = "Błąd importu pliku. " + "\n"
 					+ "Sprawdź czy w polu: 'Okres' wybrany jest właściwy rok.";
 			}
 			else
-				if (error_name.IndexOf("data not compatible with current engine") > 0)
+				if (error_name.IndexOf("data not compatible with current engine") >= 0)
 			{
 				retVal = "Błąd importu pliku. " + "\n"
 					+ "Sprawdź czy w polu: 'Okres' wybrany jest właściwy rok" + "\n"

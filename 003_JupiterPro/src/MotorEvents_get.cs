@@ -216,6 +216,7 @@ namespace JupiterPro
                     // identifier type is returned in upper case.
                     retVal = klient.cIdentyfikatorPodatkowy.ToString().ToUpper();
                 }
+                zmien_klienta.Dispose();
 			}
 
 			#region JupiterXML3
@@ -404,10 +405,11 @@ namespace JupiterPro
 
 			#region Tokeny osoby zależnej
 			// This also matches the "osobaIndywidualne" token handled further on; with a taxpayer
-			// loaded it first gets "2" here and is overwritten later.
+			// loaded it first gets "2" here and is overwritten later, and without one it goes on to
+			// that handler.
 			if (event_name.Length > 5 && event_name.Substring(0, 5) == "osoba")
 			{
-                if (klient.Id == -1)
+                if (klient.Id == -1 && event_name != "osobaIndywidualne")
                 {
                     return retVal;
                 }
@@ -1030,41 +1032,41 @@ namespace JupiterPro
             {
                 if (event_name == "MF")
                 {
-                    arch_new = new DaneRozliczenia();
-                    int ret = arch_new.LoadMF();
+                    arch_mf = new DaneRozliczenia();
+                    int ret = arch_mf.LoadMF();
 
                     retVal = ret.ToString();
                     // "0" from LoadMF means nothing was loaded, so the archive is dropped and
-                    // later MF field tokens hit a null arch_new.
+                    // later MF field tokens give "".
                     if (retVal == "0")
                     {
-                        arch_new = null;
+                        arch_mf = null;
                     }
                 }
                 else
                 if (event_name == "MF_wybor")
                 {
-                    if (arch_new == null)
+                    if (arch_mf == null)
                     {
-                        arch_new = new DaneRozliczenia();
-                        int ret = arch_new.LoadMF();
+                        arch_mf = new DaneRozliczenia();
+                        int ret = arch_mf.LoadMF();
 
                         retVal = ret.ToString();
                         if (retVal == "0")
                         {
-                            arch_new = null;
+                            arch_mf = null;
                         }
                     }
 
-                    if (arch_new != null)
+                    if (arch_mf != null)
                     {
-                        int ret = arch_new.WybierzMF();
+                        int ret = arch_mf.WybierzMF();
                         retVal = ret.ToString();
                     }
                 }
                 else
                 {
-                    retVal = arch_new.GetDaneMF(event_name);
+                    retVal = arch_mf != null ? arch_mf.GetDaneMF(event_name) : "";
                 }
             }
             #endregion
@@ -1275,21 +1277,19 @@ namespace JupiterPro
             {
                 if (Explorer.OknoMotoru.IdRozliczenia > 0)
                 {
-                    if (arch_new == null)
+                    // The current return's own stored values, apart from the archives other tokens
+                    // keep.
+                    DaneRozliczenia arch_biezace = new DaneRozliczenia();
+                    try
                     {
-                        arch_new = new DaneRozliczenia();
-                        try
-                        {
-                            arch_new.Load(Explorer.OknoMotoru.IdRozliczenia.ToString());
-                        }
-                        catch (System.Exception e)
-                        {
-                            Wspolne.HandleException(e);
-                        }
+                        arch_biezace.Load(Explorer.OknoMotoru.IdRozliczenia.ToString());
                     }
-                    // When the archive load fails, arch_new exists but is not loaded, and the read
-                    // goes on regardless.
-                    retVal = arch_new.GetDane("ex" + event_name);
+                    catch (System.Exception e)
+                    {
+                        Wspolne.HandleException(e);
+                    }
+                    // When the load fails, the archive is empty, and the read goes on regardless.
+                    retVal = arch_biezace.GetDane("ex" + event_name);
                 }
                 else
                 {
@@ -1337,18 +1337,18 @@ namespace JupiterPro
 
                 if (id_arch != "")
                 {
-                    arch_new = new DaneRozliczenia();
+                    DaneRozliczenia arch_vat = new DaneRozliczenia();
                     try
                     {
-                        arch_new.Load(id_arch);
+                        arch_vat.Load(id_arch);
                     }
                     catch (System.Exception e)
                     {
                         Wspolne.HandleException(e);
                     }
-                    // Unlike the yNN tokens this always reloads, here from the VAT archive; a
-                    // missing value gives "0".
-                    retVal = arch_new.GetDane("ex" + event_name);
+                    // Unlike the yNN tokens this always reloads, here from the VAT archive, kept
+                    // apart from the year's one; a missing value gives "0".
+                    retVal = arch_vat.GetDane("ex" + event_name);
 
                     if (retVal == null)
                     {

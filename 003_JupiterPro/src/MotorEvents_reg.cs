@@ -36,9 +36,8 @@ namespace JupiterPro
                     return "";
                 }
 
-                // A missing value gives null, and ToString then throws; the empty catch turns that
-                // into "", and the key is left open in that case.
-                retVal = OpenKey.GetValue(nazwa).ToString();
+                // A missing value gives "".
+                retVal = Convert.ToString(OpenKey.GetValue(nazwa));
 
                 OpenKey.Close();
             }

@@ -234,6 +234,8 @@ namespace JupiterPro
     public void GetCurrentScriptName()
     {
       string sSQL;
+      // A script name from an earlier open is not kept: without a row read here InitMotor stops.
+      sPlikSkryptu = null;
       SqlConnection conn = Wspolne.GetConnection();
       if(conn==null)
         return;
@@ -338,6 +340,7 @@ namespace JupiterPro
       catch(Exception e)
       {
         Wspolne.HandleException(e);
+        return false;
       }  
       finally
       {
@@ -405,7 +408,8 @@ namespace JupiterPro
         string      xpath_exdo="Export/var[@name='exDataDO']";    //rozliczenia do
 
         XmlDocument exdoc = new XmlDocument();
-        exdoc.LoadXml(export);
+        // An empty export (ExportXML2db stores nothing for it) reads as one without variables.
+        exdoc.LoadXml(String.IsNullOrEmpty(export) ? "<Export/>" : export);
         XmlNode     el_exod=exdoc.SelectSingleNode(xpath_exod);
         XmlNode     el_exdo=exdoc.SelectSingleNode(xpath_exdo);
         // The period is replaced only when both dates parse in one of the two formats. A single
@@ -445,7 +449,7 @@ namespace JupiterPro
         // absent does the user data field fCel_zlozenia decide, where "2" means correction. If
         // neither exists, korekta keeps the value from the previous save.
         XmlDocument exdoc2 = new XmlDocument();
-        exdoc2.LoadXml(export);
+        exdoc2.LoadXml(String.IsNullOrEmpty(export) ? "<Export/>" : export);
         XmlNode     el_charakter=exdoc2.SelectSingleNode(xpath_charakter);
         string      xpath_charakter2="//var[@name='fCel_zlozenia']";    //charakter
         XmlDocument exdoc3 = new XmlDocument();
@@ -489,7 +493,8 @@ namespace JupiterPro
       
       // The settlement row, its e-declarations and its exported values are committed together or
       // not at all. Every false result from the steps below rolls back and tells the user nothing
-      // was saved.
+      // was saved; a new settlement then has no id again.
+      int id_przed = id_rozliczenia;
       SqlTransaction myTran = conn.BeginTransaction();
       try
       {
@@ -498,6 +503,7 @@ namespace JupiterPro
           if(!DodajRozliczenie(conn,myTran))
           {
             rollbackOcured(myTran);
+            id_rozliczenia = id_przed;
             return false;
           }
         }
@@ -506,12 +512,14 @@ namespace JupiterPro
           if(!ZmienRozliczenie(conn,myTran))
           {
             rollbackOcured(myTran);
+            id_rozliczenia = id_przed;
             return false;
           }
         }
         if(!ExportXML2db(conn,myTran))
         {
           rollbackOcured(myTran);
+          id_rozliczenia = id_przed;
           return false;
         }
 
@@ -522,6 +530,7 @@ namespace JupiterPro
       { 
         Wspolne.HandleException(e);
         rollbackOcured(myTran);
+        id_rozliczenia = id_przed;
       }
       return false;
     }
@@ -559,7 +568,7 @@ namespace JupiterPro
           if(sNazwaRozliczenia.Length > 127)
             sNazwaRozliczenia=sNazwaRozliczenia.Substring(0,127);
           if(sKomentarz.Length > 2000)
-            sKomentarz=sKomentarz.Substring(0,500);
+            sKomentarz=sKomentarz.Substring(0,2000);
           //Sprawdzanie wielkości nazwy i komentarza - KONIEC
         }
         else
@@ -1594,6 +1603,9 @@ namespace JupiterPro
         if(result == System.Windows.Forms.DialogResult.Yes)
         {
           Zapisz();
+          // A save that was cancelled or failed leaves the data modified, and it stays open.
+          if(this.axMotorX1.IsModified(-1)!=0)
+            return;
           // The id is cleared after saving, so InitMotor starts a blank settlement from the
           // current version.
           this.id_rozliczenia = -1;
@@ -1620,9 +1632,12 @@ namespace JupiterPro
     private void menuPlikZapiszJako_Click(object sender, System.EventArgs e)
     {
       // Clearing the id makes Zapisz insert a new settlement, asking for a name, instead of
-      // overwriting the current one.
+      // overwriting the current one. When nothing is inserted, the current one is kept.
+      int id_biezace = this.id_rozliczenia;
       this.id_rozliczenia = -1;
       Zapisz();
+      if(this.id_rozliczenia == -1)
+        this.id_rozliczenia = id_biezace;
     }
 
     private void menuPlikDrukuj_Click(object sender, System.EventArgs e)

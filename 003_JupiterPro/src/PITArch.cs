@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Collections;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.Xml.XPath;
 using System.Xml.Xsl;
 /// <summary>
@@ -211,9 +212,10 @@ namespace JupiterPro
                 {
                     stemp2 = "0";
                 }
-                // Sum of fields p43 and p46, for example 1200.50 + 300 gives "1500.5".
+                // Sum of fields p43 and p46, for example 1200.50 + 300 gives "1500.5"; the amounts
+                // are read and written with a decimal point whatever the regional settings.
                 // Convert.ToString drops trailing zeros.
-                dane.Add("oddoch_wydatki_poprzednie", System.Convert.ToString(System.Convert.ToDouble(stemp1) + System.Convert.ToDouble(stemp2)));
+                dane.Add("oddoch_wydatki_poprzednie", System.Convert.ToString(System.Convert.ToDouble(stemp1, CultureInfo.InvariantCulture) + System.Convert.ToDouble(stemp2, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
                 node1 = nodeBlanks.SelectSingleNode("formContent[@name='pit-d 2/4' and @visible='true']/fieldContent[@name='p57']");
                 stemp1 = Czytaj(node1, null, null);
                 if (stemp1 == "")
@@ -226,7 +228,7 @@ namespace JupiterPro
                 {
                     stemp2 = "0";
                 }
-                dane.Add("oddoch_fakt", System.Convert.ToString(System.Convert.ToDouble(stemp1) + System.Convert.ToDouble(stemp2)));
+                dane.Add("oddoch_fakt", System.Convert.ToString(System.Convert.ToDouble(stemp1, CultureInfo.InvariantCulture) + System.Convert.ToDouble(stemp2, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
 
                 node1 = nodeBlanks.SelectSingleNode("formContent[@name='pit-d 2/4' and @visible='true']/fieldContent[@name='p50']");
                 // Stored exactly as read, so it can be an empty string rather than "0".
@@ -243,7 +245,7 @@ namespace JupiterPro
                 {
                     stemp2 = "0";
                 }
-                dane.Add("kredytbud_kredyt_poprzednie", System.Convert.ToString(System.Convert.ToDouble(stemp1) + System.Convert.ToDouble(stemp2)));
+                dane.Add("kredytbud_kredyt_poprzednie", System.Convert.ToString(System.Convert.ToDouble(stemp1, CultureInfo.InvariantCulture) + System.Convert.ToDouble(stemp2, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
 
                 node1 = nodeBlanks.SelectSingleNode("formContent[@name='pit-d 2/4' and @visible='true']/fieldContent[@name='p57']");
                 stemp1 = Czytaj(node1, null, null);
@@ -271,7 +273,7 @@ namespace JupiterPro
                 }
                 // p57 + p59 - (p42 - p43). For example 100 + 50 - (400 - 150) gives "-100". The
                 // result is not clamped, so it can come out negative.
-                dane.Add("wczesniej_oddoch", System.Convert.ToString(System.Convert.ToDouble(stemp1) + System.Convert.ToDouble(stemp2) - (System.Convert.ToDouble(stemp3) - System.Convert.ToDouble(stemp4))));
+                dane.Add("wczesniej_oddoch", System.Convert.ToString(System.Convert.ToDouble(stemp1, CultureInfo.InvariantCulture) + System.Convert.ToDouble(stemp2, CultureInfo.InvariantCulture) - (System.Convert.ToDouble(stemp3, CultureInfo.InvariantCulture) - System.Convert.ToDouble(stemp4, CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture));
 
                 // The first term is read from page 1/4 of PIT-D and the second from page 2/4.
                 node1 = nodeBlanks.SelectSingleNode("formContent[@name='pit-d 1/4' and @visible='true']/fieldContent[@name='p38']");
@@ -288,7 +290,7 @@ namespace JupiterPro
                 }
                 // This key and wyn_wiecej_wydatki_poprzednie are computed the same way. The same
                 // holds for the p57+p59 keys below, and for the p49 and p51+p53 pairs.
-                dane.Add("wyn_jed_wydatki_poprzednie", System.Convert.ToString(System.Convert.ToDouble(stemp1) + System.Convert.ToDouble(stemp2)));
+                dane.Add("wyn_jed_wydatki_poprzednie", System.Convert.ToString(System.Convert.ToDouble(stemp1, CultureInfo.InvariantCulture) + System.Convert.ToDouble(stemp2, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
 
                 node1 = nodeBlanks.SelectSingleNode("formContent[@name='pit-d 2/4' and @visible='true']/fieldContent[@name='p57']");
                 stemp1 = Czytaj(node1, null, null);
@@ -302,7 +304,7 @@ namespace JupiterPro
                 {
                     stemp2 = "0";
                 }
-                dane.Add("wyn_jed_oddoch_poprzednie", System.Convert.ToString(System.Convert.ToDouble(stemp1) + System.Convert.ToDouble(stemp2)));
+                dane.Add("wyn_jed_oddoch_poprzednie", System.Convert.ToString(System.Convert.ToDouble(stemp1, CultureInfo.InvariantCulture) + System.Convert.ToDouble(stemp2, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
 
                 node1 = nodeBlanks.SelectSingleNode("formContent[@name='pit-d 2/4' and @visible='true']/fieldContent[@name='p49']");
                 dane.Add("jed_kredyt_wydatki", Czytaj(node1, null, null));
@@ -318,7 +320,7 @@ namespace JupiterPro
                 {
                     stemp2 = "0";
                 }
-                dane.Add("jed_kredyt_kredyt", System.Convert.ToString(System.Convert.ToDouble(stemp1) + System.Convert.ToDouble(stemp2)));
+                dane.Add("jed_kredyt_kredyt", System.Convert.ToString(System.Convert.ToDouble(stemp1, CultureInfo.InvariantCulture) + System.Convert.ToDouble(stemp2, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
                 node1 = nodeBlanks.SelectSingleNode("formContent[@name='pit-d 1/4' and @visible='true']/fieldContent[@name='p38']");
                 stemp1 = Czytaj(node1, null, null);
                 if (stemp1 == "")
@@ -331,7 +333,7 @@ namespace JupiterPro
                 {
                     stemp2 = "0";
                 }
-                dane.Add("wyn_wiecej_wydatki_poprzednie", System.Convert.ToString(System.Convert.ToDouble(stemp1) + System.Convert.ToDouble(stemp2)));
+                dane.Add("wyn_wiecej_wydatki_poprzednie", System.Convert.ToString(System.Convert.ToDouble(stemp1, CultureInfo.InvariantCulture) + System.Convert.ToDouble(stemp2, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
 
                 node1 = nodeBlanks.SelectSingleNode("formContent[@name='pit-d 2/4' and @visible='true']/fieldContent[@name='p57']");
                 stemp1 = Czytaj(node1, null, null);
@@ -345,7 +347,7 @@ namespace JupiterPro
                 {
                     stemp2 = "0";
                 }
-                dane.Add("wyn_wiecej_oddoch_poprzednie", System.Convert.ToString(System.Convert.ToDouble(stemp1) + System.Convert.ToDouble(stemp2)));
+                dane.Add("wyn_wiecej_oddoch_poprzednie", System.Convert.ToString(System.Convert.ToDouble(stemp1, CultureInfo.InvariantCulture) + System.Convert.ToDouble(stemp2, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
 
                 node1 = nodeBlanks.SelectSingleNode("formContent[@name='pit-d 2/4' and @visible='true']/fieldContent[@name='p49']");
                 dane.Add("wiecej_kredyt_wydatki", Czytaj(node1, null, null));
@@ -361,7 +363,7 @@ namespace JupiterPro
                 {
                     stemp2 = "0";
                 }
-                dane.Add("wiecej_kredyt_kredyt", System.Convert.ToString(System.Convert.ToDouble(stemp1) + System.Convert.ToDouble(stemp2)));
+                dane.Add("wiecej_kredyt_kredyt", System.Convert.ToString(System.Convert.ToDouble(stemp1, CultureInfo.InvariantCulture) + System.Convert.ToDouble(stemp2, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
 
                 node1 = nodeBlanks.SelectSingleNode("formContent[@name='pit-36 4/4' and @visible='true']/fieldContent[@name='p193']");
                 node2 = nodeBlanks.SelectSingleNode("formContent[@name='pit-37 3/3' and @visible='true']/fieldContent[@name='p121']");
@@ -388,7 +390,7 @@ namespace JupiterPro
                 {
                     stemp2 = "0";
                 }
-                dane.Add("poprz_faktyczne", System.Convert.ToString(System.Convert.ToDouble(stemp1) + System.Convert.ToDouble(stemp2)));
+                dane.Add("poprz_faktyczne", System.Convert.ToString(System.Convert.ToDouble(stemp1, CultureInfo.InvariantCulture) + System.Convert.ToDouble(stemp2, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
             }
         }
         /// <summary>
@@ -398,8 +400,8 @@ namespace JupiterPro
         /// </summary>
         public int LoadMF()
         {
-            // The map is filled on every call, so a second call on the same instance throws
-            // ArgumentException on the duplicate key.
+            // The map is filled anew on every call.
+            mapa.Clear();
             mapa.Add("MF_nip", "NIP");
             mapa.Add("MF_regon", "Regon");
             mapa.Add("MF_nazwa", "nazwa");
@@ -505,6 +507,7 @@ namespace JupiterPro
             if (wybrfirm.MFDoc != null)
                 MFDoc = wybrfirm.MFDoc;
             nr_firmy = wybrfirm.nr_firmy;
+            wybrfirm.Dispose();
             if (nr_firmy != 0)
             {
                 return 1;

@@ -60,6 +60,11 @@ namespace JupiterPro
                 if (((CheckBox)sender).Tag.ToString() == "PIT-D")
                 {
                     pitd = ((CheckBox)sender).Checked;
+                    // PIT-2K goes with PIT-D, so unchecking PIT-D unchecks it too.
+                    if (!pitd)
+                        foreach (Control c in ((CheckBox)sender).Parent.Controls)
+                            if (c is CheckBox && "PIT-2K".Equals(c.Tag))
+                                ((CheckBox)c).Checked = false;
                 }
 
                 // PIT-2K can only be checked while PIT-D is checked. Unchecking it here raises
@@ -232,15 +237,18 @@ namespace JupiterPro
         private void Process36(bool wspolne)
         {
 
-            // Old controls go too, so their handlers can no longer write into the new dictionary.
-            grpLista.Controls.Clear();
+            // Old controls go too (disposed, which takes them out of the group), so their handlers
+            // can no longer write into the new dictionary.
+            while (grpLista.Controls.Count > 0) grpLista.Controls[0].Dispose();
 
-            grpListaP.Controls.Clear();
-            grpListaM.Controls.Clear();
+            while (grpListaP.Controls.Count > 0) grpListaP.Controls[0].Dispose();
+            while (grpListaM.Controls.Count > 0) grpListaM.Controls[0].Dispose();
 
             // Insert* use Add, which throws on an existing key, so the dictionary must be emptied
-            // before the rows are rebuilt. Earlier selections are lost on every rebuild.
+            // before the rows are rebuilt. Earlier selections are lost on every rebuild, PIT-D's
+            // too.
             zalaczniki.Clear();
+            pitd = false;
 
             ilosc_zal = 8;
 

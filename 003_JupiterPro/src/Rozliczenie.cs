@@ -425,15 +425,15 @@ namespace JupiterPro
 		{
 			try
 			{
-				if(e.a_sErrMsg.IndexOf("format pliku")>0)
+				if(e.a_sErrMsg.IndexOf("format pliku")>=0)
 				{
 					MessageBox.Show("Błąd importu pliku. \nSprawdź czy w polu: 'Okres' wybrany jest właściwy rok.","Uwaga!");
 				}
-				else if(e.a_sErrMsg.IndexOf("Nie można odszyfrować danych")>0)
+				else if(e.a_sErrMsg.IndexOf("Nie można odszyfrować danych")>=0)
 				{
 					MessageBox.Show("Błąd importu pliku. \nSprawdź czy w polu: 'Okres' wybrany jest właściwy rok.","Uwaga!");
 				}
-				else if(e.a_sErrMsg.IndexOf("data not compatible with current engine")>0)
+				else if(e.a_sErrMsg.IndexOf("data not compatible with current engine")>=0)
 				{
 					MessageBox.Show("Błąd importu pliku. \nSprawdź czy w polu: 'Okres' wybrany jest właściwy rok \ni w polu 'Rozliczenia' wybrany jest właściwy rodzaj rozliczeń.","Uwaga!");
 				}
@@ -907,7 +907,8 @@ namespace JupiterPro
 					{
 						// Any other MF name reads a value from the archive loaded by MF or
 						// MF_wybor.
-						str = arch.GetDaneMF(e.a_sExVar);
+						if(arch!=null)
+							str = arch.GetDaneMF(e.a_sExVar);
 					}
 				}
 				else if(e.a_sExVar =="Czy_jest_firma")
@@ -950,7 +951,7 @@ namespace JupiterPro
 							str = this.firma.sWojew;
 							break;
 						case "platnik_adres_powiat":
-							str = this.firma.sPoczta;
+							str = this.firma.sPowiat;
 							break;
 						case "platnik_adres_gmina":
 							str = this.firma.sGmina;
@@ -1060,7 +1061,9 @@ namespace JupiterPro
 				}
 				catch(SqlException exSql)
 				{
+					// Nothing is saved, and the data stays modified.
 					DBAccess.Wspolne.HandleException((Exception)exSql);
+					return;
 				}
 				// Exported values are written after the main row, because they need the settlement
 				// id that the stored procedure returns.
@@ -1203,15 +1206,17 @@ namespace JupiterPro
 				return false;
 			}
 			SqlCommand cmd = null;
+			SqlTransaction tran = conn.BeginTransaction();
 			try
 			{
-				// The stored values are replaced as a whole set: all rows of the settlement are
-				// deleted, then every exported variable is inserted with one reused command.
-				cmd = new SqlCommand("delete from tDaneRozliczenia where id_rozl=@id_rozl",conn);
+				// The stored values are replaced as a whole set, in one transaction: all rows of the
+				// settlement are deleted, then every exported variable is inserted with one reused
+				// command.
+				cmd = new SqlCommand("delete from tDaneRozliczenia where id_rozl=@id_rozl",conn,tran);
 				cmd.CommandType = CommandType.Text;
 				cmd.Parameters.Add("@id_rozl",SqlDbType.Int).Value = id_rozl;
 				cmd.ExecuteNonQuery();
-				cmd = new SqlCommand("INSERT INTO tDaneRozliczenia (id_rozl,s_nazwa,c_typ,s_wartosc,i_wartosc,m_wartosc) VALUES (@id_rozl,@s_nazwa,@c_typ,@s_wartosc,@i_wartosc,convert(money,@m_wartosc))",conn);
+				cmd = new SqlCommand("INSERT INTO tDaneRozliczenia (id_rozl,s_nazwa,c_typ,s_wartosc,i_wartosc,m_wartosc) VALUES (@id_rozl,@s_nazwa,@c_typ,@s_wartosc,@i_wartosc,convert(money,@m_wartosc))",conn,tran);
 				cmd.CommandType = CommandType.Text;
 				cmd.Parameters.Add("@id_rozl",SqlDbType.Int).Value = id_rozl;
 				SqlParameter pNazwa = cmd.Parameters.Add("@s_nazwa",SqlDbType.VarChar);
@@ -1228,10 +1233,12 @@ namespace JupiterPro
 					pM.Value = row[4];
 					cmd.ExecuteNonQuery();
 				}
+				tran.Commit();
 				return true;  
 			}
 			catch(SqlException exSql)
 			{
+				tran.Rollback();
 				DBAccess.Wspolne.HandleException(exSql);
 				return false;
 			}
@@ -1349,7 +1356,7 @@ namespace JupiterPro
 				// Returns the id picked in the dialog, or an empty string when nothing matched.
 				if(!flaga) return "";
 				wybierz.label1.Text=str;
-				wybierz.ShowDialog();
+				using(wybierz) wybierz.ShowDialog();
 				return wybierz.id_zrodla;
 				
 			}

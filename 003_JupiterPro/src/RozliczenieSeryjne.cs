@@ -296,6 +296,8 @@ namespace JupiterPro
 		private void btnGeneruj_Click(object sender, System.EventArgs e)
 		{
 			int i = 0;
+			// Returns whose save failed are not counted in the summary.
+			int niezapisane = 0;
 			string DataModyfikacji = "";
 			progressBar1.Minimum = 0;
 			progressBar1.Maximum = lstOsoby.Items.Count;
@@ -327,9 +329,9 @@ namespace JupiterPro
 						// the engine raises EventGetExVar and EventImport, and those handlers read
 						// the klient, id_klient and sdDaneFinansowe that were just set above.
 						axMotorX1.GoNextWizardPage();
-						// The result of ZapiszRozliczenie is ignored, so the batch goes on after a
-						// failed save. rollbackOcured has already told the user about that client.
-						ZapiszRozliczenie((int)item.Tag);
+						// The batch goes on after a failed save. rollbackOcured has already told the
+						// user about that client.
+						if (!ZapiszRozliczenie((int)item.Tag)) niezapisane++;
 					}
 					else if(tryb_pracy == "drukuj")
 					{
@@ -357,7 +359,7 @@ namespace JupiterPro
 				Wspolne.HandleException(ex);
 			}
 			this.label2.Refresh();
-			this.label2.Text = "wygenerowano: " + i.ToString() + " rozliczeń";
+			this.label2.Text = "wygenerowano: " + (i - niezapisane).ToString() + " rozliczeń";
 		}
 
 		public bool InitMotor(int id_rozliczenia, string sWizzard)
@@ -1061,7 +1063,9 @@ namespace JupiterPro
 			}
 			catch (SqlException er)
 			{
+				// No return is made from missing or partial amounts.
 				Wspolne.HandleException(er);
+				return false;
 			}
 			finally
 			{
@@ -1069,8 +1073,6 @@ namespace JupiterPro
 					if (!dr.IsClosed)
 						dr.Close();
 			}
-			// True is returned even after a SqlException. In that case the caller goes on with
-			// whatever data was already collected.
 			return true;
 		}
 

@@ -366,7 +366,9 @@ namespace JupiterPro
 					{
 						// zapisz rozliczenie i dane do niego
 						i_1 = SaveRozliczenie(Convert.ToInt32(w["id_klienta"]));
-						SaveDaneRozliczenia(i_1,wiersz);
+						// -1: nothing was saved, so there is no settlement to hold the data.
+						if(i_1 != -1)
+							SaveDaneRozliczenia(i_1,wiersz);
 					}
 					if(akcja == "generuj_drukuj")
 						axMotorX1.Print(); 
@@ -429,7 +431,7 @@ namespace JupiterPro
 					sqlParameter = myCommand.Parameters.Add("@iskryptv", System.Data.SqlDbType.Int);
 					sqlParameter.Value = 2;
 					sqlParameter = myCommand.Parameters.Add("@irok", System.Data.SqlDbType.Int);  
-					sqlParameter.Value = 2004;   
+					sqlParameter.Value = Convert.ToInt32(idRok);   
 					sqlParameter = myCommand.Parameters.Add("@snazwa",System.Data.SqlDbType.VarChar) ;
 					sqlParameter.Value = "rozliczenie seryjne";    
 					sqlParameter = myCommand.Parameters.Add("@tdane",System.Data.SqlDbType.Text) ;  
@@ -652,7 +654,7 @@ namespace JupiterPro
 
 			// Integer and money values are cast to varchar, so all three value kinds are read as
 			// strings.
-			sql = "SELECT id_klienta, s_nazwa,c_typ,s_wartosc,cast(i_wartosc as varchar(100)) i,cast(m_wartosc as varchar(100)) m FROM tDaneFinansowe where id_klienta in (" + nazwyParametrow + ")";
+			sql = "SELECT id_klienta, s_nazwa,c_typ,s_wartosc,cast(i_wartosc as varchar(100)) i,cast(m_wartosc as varchar(100)) m FROM tDaneFinansowe where id_klienta in (" + nazwyParametrow + ") order by id_klienta";
 	  
 			try
 			{
@@ -700,9 +702,8 @@ namespace JupiterPro
 					}
 
 					// Rows are pivoted to one DataRow per client, and a new row starts whenever
-					// the client id changes. The reader must therefore return each client's fields
-					// together. If a client's id came back after another client, that client would
-					// get a second row.
+					// the client id changes; the query orders them by client, so each client's
+					// fields come together.
 					if(last!=idklient)        // nowa pozycja w wierszu, dodaj nowy wiersz
 					{
 						if(last!=-1)          
@@ -725,7 +726,11 @@ namespace JupiterPro
 
 			catch(SqlException se)
 			{  
+				// Nothing is generated from partly read data.
 				Wspolne.HandleException(se);
+				dt.Rows.Clear();
+				if(sqlDataReader != null)
+					sqlDataReader.Close();
 				return;
 			}
 			sqlDataReader.Close();

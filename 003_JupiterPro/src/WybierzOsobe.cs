@@ -373,6 +373,7 @@ namespace JupiterPro
             this.tPESEL.Size = new System.Drawing.Size(60, 20);
             this.tPESEL.TabIndex = 45;
             this.tPESEL.Text = "";
+            this.tPESEL.TextChanged += new System.EventHandler(this.tNIP_TextChanged);
             // 
             // label3
             // 

@@ -1211,12 +1211,8 @@ namespace JupiterPro
 			elMiejscowosc.EditColor = elMiejscowosc.Value.Trim().Length == 0 ? clrWrong : clrOK;
 			if( elMiejscowosc.EditColor == clrWrong ) wrong++;
 
-			// Postal code and post town share one control, so the second assignment overwrites the
-			// colour from the first. The counter still records each empty part separately.
-			tEPoczta.EditColor = tEPoczta.Text1.Trim().Length == 0 ? clrWrong : clrOK;
-			if( tEPoczta.EditColor == clrWrong ) wrong++;
-
-			tEPoczta.EditColor = tEPoczta.Text2.Trim().Length == 0 ? clrWrong : clrOK;
+			// Postal code and post town share one control, which is marked when either is empty.
+			tEPoczta.EditColor = tEPoczta.Text1.Trim().Length == 0 || tEPoczta.Text2.Trim().Length == 0 ? clrWrong : clrOK;
 			if( tEPoczta.EditColor == clrWrong ) wrong++;
 
 			elGmina.EditColor = elGmina.Value.Trim().Length == 0 ? clrWrong : clrOK;

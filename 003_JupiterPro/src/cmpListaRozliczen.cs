@@ -782,6 +782,7 @@ namespace JupiterPro
                     fFrm.cmpDaneFirmy.idFirma = id_firmy;
                     if (fFrm.ShowDialog(this) == DialogResult.Cancel)
                         return;
+                    fD = new FirmaData(id_firmy);
                 }
                 // A sole proprietorship ("dg") must have an owner linked (idAdres_w other than
                 // -1). The form opens on tab 2 so that the link can be added.
@@ -1184,9 +1185,9 @@ namespace JupiterPro
                 //nazwa pliku z pelna sciezka
                 fullname = OpenFileDialog.FileName;
                 string filename = System.IO.Path.GetFileName(fullname);
-                // The name up to the first dot becomes the return's name. A file name without a
-                // dot throws here, outside any try.
-                nazwa_pliku = filename.Substring(0, filename.IndexOf("."));
+                // The name up to the first dot (the whole name without one) becomes the return's
+                // name.
+                nazwa_pliku = filename.Split('.')[0];
             }
             else
             {
@@ -1203,7 +1204,7 @@ namespace JupiterPro
                         if (r == null)
                         {
                             MessageBox.Show("Plik pusty.");
-                            // This return leaves the wait cursor set.
+                            this.Cursor = Cursors.Default;
                             return;
                         }
 
@@ -1293,7 +1294,10 @@ namespace JupiterPro
 
                         DialogResult confirm = MessageBox.Show(msg, "Import rozliczenia", MessageBoxButtons.OKCancel, MessageBoxIcon.Information);
                         if (confirm == DialogResult.Cancel)
+                        {
+                            this.Cursor = Cursors.Default;
                             return;
+                        }
 
                         KlientFrm kl_frm = new KlientFrm();
                         // GetFromTwoNodes prefers the newer "ex" variable name and falls back to
@@ -1348,6 +1352,7 @@ namespace JupiterPro
                         }
                         else
                         {
+                            this.Cursor = Cursors.Default;
                             return;
                         }
                     }
@@ -1366,7 +1371,10 @@ namespace JupiterPro
 
                         DialogResult confirm = MessageBox.Show(msg, "Import rozliczenia", MessageBoxButtons.OKCancel, MessageBoxIcon.Information);
                         if (confirm == DialogResult.Cancel)
+                        {
+                            this.Cursor = Cursors.Default;
                             return;
+                        }
                         KlientFrm kl_frm = new KlientFrm();
                         kl_frm.cmpDaneKlienta.elImie.Value = GetFromTwoNodes(node, "", "exPlatnik_Imie");
                         kl_frm.cmpDaneKlienta.elNazwisko.Value = GetFromTwoNodes(node, "", "exPlatnik_Nazwisko");
@@ -1408,6 +1416,7 @@ namespace JupiterPro
                         }
                         else
                         {
+                            this.Cursor = Cursors.Default;
                             return;
                         }
                     }
@@ -1425,7 +1434,10 @@ namespace JupiterPro
 
                         DialogResult confirm = MessageBox.Show(msg, "Import rozliczenia", MessageBoxButtons.OKCancel, MessageBoxIcon.Information);
                         if (confirm == DialogResult.Cancel)
+                        {
+                            this.Cursor = Cursors.Default;
                             return;
+                        }
                         
                         FirmaFrm f_frm = new FirmaFrm();
                         f_frm.cmpDaneFirmy.elNazwa.Value = GetFromTwoNodes(node, "platnik_nazwa", "exPlatnik_Nazwa");
@@ -1464,6 +1476,7 @@ namespace JupiterPro
                         }
                         else
                         {
+                            this.Cursor = Cursors.Default;
                             return;
                         }
                     }
@@ -1652,9 +1665,8 @@ namespace JupiterPro
 
             string status = this.lvRozlicz.SelectedItems[0].SubItems[5].Text;
 
-            // "nowa" is only ever set locally in EdeklaracjeWizzard, so this compares against the
-            // raw row status.
-            if (status.Equals("nowa"))
+            // As in EdeklaracjeWizzard, a row without an e-declaration (empty status) is a new one.
+            if (String.IsNullOrEmpty(status) || status.Equals("nowa"))
             {
                 string q = "Utworzenie e-deklaracji spowoduje zablokowanie możliwości zmiany danych w deklaracji.\n\nCzy chcesz kontynuować?";
                 if (MessageBox.Show(q, "Uwaga"

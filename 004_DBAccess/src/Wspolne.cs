@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using System.Collections;
 using System.Windows.Forms;
 using System.Threading;
+using System.Configuration;
 
 using Microsoft.Win32;
 using SQLDMO;
@@ -20,11 +21,12 @@ namespace DBAccess
         public static bool log2File = true;
 
         /// <summary>
-        /// Tried before any dialog. GetConnection clears both after a failure other than error 17,
-        /// and from then on it always asks through Logowanie.
+        /// Tried before any dialog; the program's settings login_domyslny and haslo_domyslne give
+        /// them. GetConnection clears both after a failure other than error 17, and from then on it
+        /// always asks through Logowanie.
         /// </summary>
-        public static string defaultUser = "sa";
-        public static string defaultPwd = "";
+        public static string defaultUser = ConfigurationManager.AppSettings["login_domyslny"];
+        public static string defaultPwd = ConfigurationManager.AppSettings["haslo_domyslne"];
         private static string regConnString = null;
         private static SqlConnection sqlConn = null;
 
@@ -412,16 +414,16 @@ namespace DBAccess
         private static string keyName = null;
 
         /// <summary>
-        /// Ustawia dane logowania, które GetConnection próbuje najpierw: "sa" z własnym hasłem
-        /// (wartość "haslo" klucza z SetParams, bez niej puste), oraz tryb roboczy e-deklaracji
-        /// (wartość "TrybRoboczy": "tak" to bramka produkcyjna).
+        /// Ustawia dane logowania, które GetConnection próbuje najpierw: login z ustawień programu
+        /// z własnym hasłem (wartość "haslo" klucza z SetParams, bez niej hasło z ustawień), oraz tryb
+        /// roboczy e-deklaracji (wartość "TrybRoboczy": "tak" to bramka produkcyjna).
         /// </summary>
         public static void EnterOwnPassword()
         {
             RegistryKey rk = Registry.LocalMachine.OpenSubKey(keyName, false);
             if (rk == null) return;
-            defaultUser = "sa";
-            defaultPwd = (string)rk.GetValue("haslo", "");
+            defaultUser = ConfigurationManager.AppSettings["login_domyslny"];
+            defaultPwd = (string)rk.GetValue("haslo", ConfigurationManager.AppSettings["haslo_domyslne"]);
             sTrybRoboczy = (string)rk.GetValue("TrybRoboczy", "nie");
             rk.Close();
         }
@@ -447,8 +449,10 @@ namespace DBAccess
             // it. A missing "dbname" is not cached, so each call reads the registry again.
             if (regConnString == null)
             {
-                RegistryKey rk = Registry.LocalMachine.OpenSubKey(keyName, false);
+                RegistryKey rk = keyName == null ? null : Registry.LocalMachine.OpenSubKey(keyName, false);
+                if (rk == null) return null;
                 regConnString = (string)rk.GetValue("dbname");
+                rk.Close();
                 if (regConnString == null) return null;
             }
 
@@ -506,9 +510,9 @@ namespace DBAccess
                     svr.Start(false, regConnString, null, null);
 
                     boxDbConn.progressBarPostep.Value = 40;
-                    // Polls once a second, and the loop ends only when Status reports the service
-                    // running.
-                    while (SQLDMO.SQLDMO_SVCSTATUS_TYPE.SQLDMOSvcStatus_Running != svr.Status)
+                    // Polls once a second until Status reports the service running, for at most 30
+                    // seconds; Connect below then fails on a server that did not start.
+                    for (int proba = 0; proba < 30 && SQLDMO.SQLDMO_SVCSTATUS_TYPE.SQLDMOSvcStatus_Running != svr.Status; proba++)
                     {
                         System.Threading.Thread.Sleep(1000);
                     }
@@ -608,7 +612,7 @@ namespace DBAccess
                 }
 
                 boxDbConn.progressBarPostep.Value = 100;
-                boxDbConn.Hide();
+                boxDbConn.Dispose();
 
                 if (sqlConn.State != ConnectionState.Open)
                 {

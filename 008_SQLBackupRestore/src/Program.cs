@@ -6,7 +6,8 @@ namespace SQLBackupRestore
 {
     /// <summary>
     /// Archiwizacja bazy danych, uruchamiana przez JupiterPro (Plik > Archiwum) i Wspolne.UpgradeBazy:
-    /// SQLBackupRestore serwer baza plik login backup|restore [hasło] ('#' w pliku zamiast spacji),
+    /// SQLBackupRestore serwer baza plik login backup|restore [hasło] ('#' w pliku zamiast spacji; bez
+    /// hasła w argumentach czyta je z pierwszego wiersza wejścia),
     /// SQLBackupRestore serwer baza wersja login upgrade.
     /// Wynik: wiersz na konsoli, komunikat dla użytkownika i kod wyjścia (0 - powodzenie).
     /// </summary>
@@ -29,7 +30,7 @@ namespace SQLBackupRestore
 
             // Odtwarzanie zastępuje bazę, więc łączy się z bazą master.
             SqlConnection conn = new SqlConnection("data source=" + args[0] + ";persist security info=False;initial catalog=" +
-                (tryb == "restore" ? "master" : baza) + ";user id=" + args[3] + ";password=" + (args.Length > 5 ? args[5] : ""));
+                (tryb == "restore" ? "master" : baza) + ";user id=" + args[3] + ";password=" + (args.Length > 5 ? args[5] : Console.In.ReadLine() ?? ""));
             SqlCommand cmd = new SqlCommand(tryb == "backup" ? "BACKUP DATABASE @baza TO DISK = @plik WITH INIT"
                 : "RESTORE DATABASE @baza FROM DISK = @plik WITH REPLACE", conn);
             cmd.Parameters.AddWithValue("@baza", baza);

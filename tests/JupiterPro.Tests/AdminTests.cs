@@ -27,16 +27,20 @@ namespace JupiterPro.Tests
             return false;
         }
 
+        /// <summary>The command line of the last SQLBackupRestore.exe Komunikat found.</summary>
+        static string wywolanie;
+
         /// <summary>Whether SQLBackupRestore.exe on this test's file shows its outcome (it has opened the display); the message box is then closed.</summary>
         static bool Komunikat()
         {
             string d = Directory.GetDirectories("/proc").FirstOrDefault(p => File.Exists(p + "/cmdline") && File.ReadAllText(p + "/cmdline").Contains("kopia#z#menu.bac"));
             if (d == null || !File.ReadAllText(d + "/maps").Contains("libX11")) return false;
+            wywolanie = File.ReadAllText(d + "/cmdline");
             Process.GetProcessById(int.Parse(Path.GetFileName(d))).Kill();
             return true;
         }
 
-        static IEnumerable<Control> Wszystkie(Control c)
+        internal static IEnumerable<Control> Wszystkie(Control c)
         {
             return c.Controls.Cast<Control>().SelectMany(d => new[] { d }.Concat(Wszystkie(d)));
         }
@@ -46,6 +50,10 @@ namespace JupiterPro.Tests
         {
             string plik = Path.Combine(Path.GetTempPath(), "kopia z menu.bac");
             File.Delete(plik);
+            // a password of the program's own, which the tool gets on its input and not on its command line
+            Jupiter.Start();
+            string stare = DBAccess.Wspolne.GetPassword() ?? "";
+            Assert.Equal(DialogResult.OK, StartTests.ZmienHaslo(stare, "Haslo-kopii1", "Haslo-kopii1").Item1);
             Explorer e = Jupiter.Explorer();
             // the file dialog answered as the user does: the file's name typed in, the dialog's button clicked
             Func<Form, bool> dialog = f =>
@@ -58,16 +66,19 @@ namespace JupiterPro.Tests
             {
                 using (new Okna(dialog)) Klik(e, "menuPlik_archiwum_zapisz_Click", null);
                 Assert.True(Czekaj(() => Komunikat()));
+                Assert.DoesNotContain("Haslo-kopii1", wywolanie);
                 Assert.True(File.Exists(plik));
                 Jupiter.Wykonaj("insert into tKlient (sImie, sNazwisko) values ('Po', 'Archiwizacji')");
                 using (new Okna(dialog)) Klik(e, "menuPlik_archiwum_odtworz_Click", null);
                 Assert.True(e.IsDisposed);
                 Assert.True(Czekaj(() => Komunikat()));
+                Assert.DoesNotContain("Haslo-kopii1", wywolanie);
                 Assert.Equal(0, (int)Jupiter.Skalar("select count(*) from tKlient where sNazwisko = 'Archiwizacji'"));
             }
             finally
             {
                 e.Dispose();
+                Assert.Equal(DialogResult.OK, StartTests.ZmienHaslo("Haslo-kopii1", stare, stare).Item1);
                 Czekaj(() => { Jupiter.Wykonaj("delete from tKlient where sNazwisko = 'Archiwizacji'"); return true; });
                 File.Delete(plik);
             }

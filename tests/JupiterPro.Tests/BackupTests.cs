@@ -27,14 +27,14 @@ namespace JupiterPro.Tests
         public void Backup_then_restore_brings_the_database_back_without_the_person_added_since()
         {
             string plik = Path.Combine(Path.GetTempPath(), "kopia bazy.bac");
-            Assert.Contains("nie powiodło się", Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, Path.Combine(Path.GetTempPath(), "brak", "kopia.bac"), "sa", "backup", Wspolne.GetPassword()));
-            Assert.Contains("zapisana", Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, plik.Replace(" ", "#"), "sa", "backup", Wspolne.GetPassword()));
+            Assert.Contains("nie powiodło się", Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, Path.Combine(Path.GetTempPath(), "brak", "kopia.bac"), "sa", "backup"));
+            Assert.Contains("zapisana", Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, plik.Replace(" ", "#"), "sa", "backup"));
             try
             {
                 Jupiter.Wykonaj("insert into tKlient (sImie, sNazwisko) values ('Jan', @nazwisko)", "@nazwisko", Nazwisko);
                 Assert.Equal(1, (int)Jupiter.Skalar("select count(*) from tKlient where sNazwisko = @nazwisko", "@nazwisko", Nazwisko));
 
-                Assert.Contains("odtworzona", Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, plik.Replace(" ", "#"), "sa", "restore", Wspolne.GetPassword()));
+                Assert.Contains("odtworzona", Narzedzie(Wspolne.GetServerName(), Wspolne.dataBaseName, plik.Replace(" ", "#"), "sa", "restore"));
                 Assert.Equal(0, (int)Jupiter.Skalar("select count(*) from tKlient where sNazwisko = @nazwisko", "@nazwisko", Nazwisko));
             }
             finally
@@ -51,7 +51,7 @@ namespace JupiterPro.Tests
             Assert.Equal("3.2", (string)Jupiter.Skalar("select sVer from tDBVer"));
         }
 
-        /// <summary>Starts the tool beside the program with the arguments as its callers join them; its outcome line, its message box then closed.</summary>
+        /// <summary>Starts the tool beside the program with the arguments and the password on its input as its callers give them; its outcome line, its message box then closed.</summary>
         static string Narzedzie(params string[] argumenty)
         {
             ProcessStartInfo info = new ProcessStartInfo();
@@ -60,8 +60,11 @@ namespace JupiterPro.Tests
             info.UseShellExecute = false;
             info.CreateNoWindow = true;
             info.RedirectStandardOutput = true;
+            info.RedirectStandardInput = true;
             using (Process p = Process.Start(info))
             {
+                p.StandardInput.WriteLine(Wspolne.GetPassword());
+                p.StandardInput.Close();
                 string wynik = p.StandardOutput.ReadLine();
                 p.Kill();
                 return wynik;

@@ -211,6 +211,31 @@ namespace JupiterPro.Tests
             }
         }
 
+        /// <summary>J33: the selected PIT-11 returns have no e-declaration yet, so making the combined one is confirmed first; "Nie" leaves them.</summary>
+        [Fact]
+        public void Combined_PIT_11_of_returns_without_e_declaration_is_confirmed_first()
+        {
+            Tuple<int, string[]> d = Dane();
+            try
+            {
+                foreach (string nazwa in new[] { "PIT-11 A", "PIT-11 B" })
+                    Jupiter.Procedura("spRozliczenie", new[] { "@idout" }, "@idklient", -1, "@idfirma", d.Item1, "@iskryptv", 202, "@irok", 2013,
+                        "@snazwa", nazwa, "@c_charakter", "p", "@tdane", "<rozl/>");
+                Explorer e = Ekspert(d.Item1);
+                try
+                {
+                    ListView lista = Pole<cmpListaRozliczen>(e, "cmpListaRozliczen").lvRozlicz;
+                    Assert.Equal(2, lista.Items.Count);
+                    foreach (ListViewItem i in lista.Items) i.Selected = true;
+                    Okna okna = Kliknij(e, "menuNarzedzia_seryjne_UBD", f => { f.DialogResult = DialogResult.No; return true; });
+                    Assert.Contains(okna.Pokazane, t => t.StartsWith("Utworzenie e-deklaracji"));
+                }
+                finally { e.Close(); }
+                Assert.Equal(0, Convert.ToInt32(Jupiter.Skalar("SELECT count(*) FROM tRozliczenia WHERE idFirma=@f AND sNazwa='PIT-11 rozliczenie zbiorcze'", "@f", d.Item1)));
+            }
+            finally { Usun(d.Item1, d.Item2); }
+        }
+
         [Fact]
         public void Persons_are_exported_to_csv_as_the_import_reads_them()
         {
@@ -263,6 +288,21 @@ namespace JupiterPro.Tests
                 Assert.Equal(new[] { "Nazwisko;Komentarz", "Nowak;\"a;b\"", "\"O\"\"Brien\";" }, File.ReadAllLines(plik));
             }
             finally { File.Delete(plik); }
+
+            // opened while the connection is closed, the form has no list to export: a file chosen gets nothing
+            File.Delete(plik);
+            ExportToCsvFrm frm = new ExportToCsvFrm();
+            DBAccess.Wspolne.CloseConnection();
+            frm.Show();
+            using (new Okna(f =>
+            {
+                AdminTests.Wszystkie(f).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = plik;
+                ((Button)f.AcceptButton).PerformClick();
+                return true;
+            }))
+                ExplorerTests.Klik(frm, "btnZapisz_Click", null);
+            frm.Close();
+            Assert.False(File.Exists(plik));
         }
     }
 }

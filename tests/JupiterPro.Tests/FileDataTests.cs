@@ -74,6 +74,25 @@ public class FileDataTests
     }
 
     [Fact]
+    public void Unprotected_file_saved_again_with_a_password_is_protected_by_it()
+    {
+        string path = SaveReturn(null), again = path + ".2";
+        try
+        {
+            FileData fd = new FileData();
+            Assert.True(fd.LoadPlain(path, "2012", "PIT-11"));
+            Assert.True(fd.LoadEncrypted(null, "2012"));
+            fd.Save(again, "tajne hasło");
+            fd = new FileData();
+            Assert.True(fd.LoadPlain(again, "2012", "PIT-11"));
+            Assert.True(fd.IsPasswordProtected);
+            Assert.True(fd.LoadEncrypted("tajne hasło", "2012"));
+            Assert.Equal("Kowalski", fd.PodatnikNazwisko);
+        }
+        finally { File.Delete(path); File.Delete(again); }
+    }
+
+    [Fact]
     public void WrongPassword_IsRefused()
     {
         string path = SaveReturn("tajne hasło");

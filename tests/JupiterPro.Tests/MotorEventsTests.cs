@@ -147,8 +147,20 @@ namespace JupiterPro.Tests
             OknoMotoru o = Okno(202, 17, -1, f[0]);
             Assert.Equal("", Pole(o, "nazwisko"));
             Assert.Equal("0", Pole(o, "pit11_zapisany"));
-            using (Okna okna = new Okna(w => w is WybierzOsobe && Wybierz(w, null, "btnWybierz", k[0])))
+            // the PESEL filter narrows the list as it is typed
+            int[] widoczne = new int[2];
+            using (Okna okna = new Okna(w =>
+            {
+                if (!(w is WybierzOsobe)) return false;
+                TextBox pesel = (TextBox)typeof(WybierzOsobe).GetField("tPESEL", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(w);
+                pesel.Text = "99999";
+                widoczne[0] = ((WybierzOsobe)w).listView1.Items.Count;
+                pesel.Text = "80010112340";
+                widoczne[1] = ((WybierzOsobe)w).listView1.Items.Count;
+                return Wybierz(w, null, "btnWybierz", k[0]);
+            }))
                 Akcja(o, "Wybierz podatnika");
+            Assert.Equal(new[] { 0, 1 }, widoczne);
             Assert.Equal("Jan", Pole(o, "imie"));
             Assert.Equal("1471", Pole(o, "us_kod"));
             Assert.Equal(k[0], o.IdKlienta);
@@ -255,24 +267,57 @@ namespace JupiterPro.Tests
             Explorer.OknoMotoru.Dispose();
 
             // Annual returns are looked up by their period's year, not by the script's year.
-            foreach (int rok in new[] { 2012, 2013 })
+            int[] roczne = new[] { 2012, 2013 }.Select(rok =>
                 Procedura("spRozliczenie", new[] { "@idout" }, "@idklient", k[0], "@idfirma", -1, "@iskryptv", 201, "@irok", 2013,
                     "@snazwa", "PIT-37 za " + rok, "@c_charakter", "p", "@tdane", "<rozl/>", "@dtokresod", new DateTime(rok, 1, 1),
-                    "@dtokresdo", new DateTime(rok, 12, 31));
-            Wykonaj("INSERT INTO tDaneRozliczenia (id_rozl, s_nazwa, c_typ, m_wartosc) SELECT id, 'exstrata', 'm', 300 FROM tRozliczenia " +
-                "WHERE idKlient=@k AND sNazwa='PIT-37 za 2012'", "@k", k[0]);
-            OknoMotoru o = Okno(201, 1, k[0], -1);
+                    "@dtokresdo", new DateTime(rok, 12, 31))[0]).ToArray();
+            Wykonaj("INSERT INTO tDaneRozliczenia (id_rozl, s_nazwa, c_typ, m_wartosc) VALUES (@r, 'exstrata', 'm', 300)", "@r", roczne[0]);
+            Wykonaj("INSERT INTO tDaneRozliczenia (id_rozl, s_nazwa, c_typ, i_wartosc) VALUES (@r, 'exCel_Zlozenia', 'i', 2)", "@r", roczne[1]);
+            OknoMotoru o = Okno(201, 1, k[0], -1, id: roczne[1]);
             string[] lista = null;
             using (new Okna(w => w is WybierzRozliczenie && (lista = Znajdz<ListView>(w, l => true).Items.Cast<ListViewItem>()
                 .Select(i => i.Text).ToArray()) != null && Wybierz(w, "PIT-37 za 2012", "btnOK")))
                 Akcja(o, "Rozliczenie za 2012");
             Assert.Equal(new[] { "PIT-37 za 2012" }, lista);
             Assert.Equal("300.00", Pole(o, "strata_2012"));
+            // the year's archive, the MF file and the return's own stored values are kept apart
+            Assert.Equal("2", o.me.GetExVar("Cel_Zlozenia"));
+            ZPlikuMF(o);
+            Assert.Equal("1200.00", Pole(o, "mf_przychody"));
+            Assert.Equal("300.00", o.me.GetExVar("y12strata"));
+        }
+
+        /// <summary>The engine's "Dane z pliku MF" with an MF export file of one company chosen in the file dialog and in WybierzMF.</summary>
+        static void ZPlikuMF(OknoMotoru o)
+        {
+            string plik = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mf_" + Guid.NewGuid().ToString("N") + ".mfexp");
+            System.IO.File.WriteAllText(plik, "<eksport><firmy><firma><wielkosc nazwa=\"nazwa\">Sklep</wielkosc>" +
+                "<wielkosc nazwa=\"rodzaj działalności\">handel</wielkosc><wielkosc nazwa=\"przychody\">1200</wielkosc>" +
+                "<wielkosc nazwa=\"koszty\">200</wielkosc></firma></firmy></eksport>");
+            try
+            {
+                using (new Okna(w =>
+                {
+                    if (w is WybierzMF) return Wybierz(w, "Sklep", "button1");
+                    ComboBox nazwa = Znajdz<ComboBox>(w, c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                    if (nazwa == null) return false;
+                    nazwa.Text = plik;
+                    w.BeginInvoke((Action)(() => Znajdz<Button>(w, b => b.Text.Replace("&", "") == "Open").PerformClick()));
+                    return true;
+                }))
+                    Akcja(o, "Dane z pliku MF");
+            }
+            finally
+            {
+                System.IO.File.Delete(plik);
+            }
         }
 
         [Fact]
         public void J45_DaneFinansoweIWartosciUpo()
         {
+            // the amounts asked before the seria token are empty
+            Assert.Equal("", new MotorEvents().Import("finansowe", "", "przychod", "", "", "", "", ""));
             Wykonaj("INSERT INTO tKSIEGOWE (id_klient, id_firma, id_deklaracji, s_kod, m_kwota, dtOkresOd, dtOkresDo) VALUES " +
                 "(@k, @f, 17, 'przychod', 5000, '2013-01-01', '2013-12-31'), (@k, @f, 17, 'koszty', 1335, '2013-01-01', '2013-12-31')", "@k", k[0], "@f", f[0]);
             OknoMotoru o = Okno(202, 17, k[0], f[0]);
@@ -293,30 +338,10 @@ namespace JupiterPro.Tests
         [Fact]
         public void J43_DaneMFZPliku()
         {
-            string plik = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mf_" + Guid.NewGuid().ToString("N") + ".mfexp");
-            System.IO.File.WriteAllText(plik, "<eksport><firmy><firma><wielkosc nazwa=\"nazwa\">Sklep</wielkosc>" +
-                "<wielkosc nazwa=\"rodzaj działalności\">handel</wielkosc><wielkosc nazwa=\"przychody\">1200</wielkosc>" +
-                "<wielkosc nazwa=\"koszty\">200</wielkosc></firma></firmy></eksport>");
             OknoMotoru o = Okno(201, 1, k[0], -1);
-            try
-            {
-                using (new Okna(w =>
-                {
-                    if (w is WybierzMF) return Wybierz(w, "Sklep", "button1");
-                    ComboBox nazwa = Znajdz<ComboBox>(w, c => c.DropDownStyle == ComboBoxStyle.DropDown);
-                    if (nazwa == null) return false;
-                    nazwa.Text = plik;
-                    w.BeginInvoke((Action)(() => Znajdz<Button>(w, b => b.Text.Replace("&", "") == "Open").PerformClick()));
-                    return true;
-                }))
-                    Akcja(o, "Dane z pliku MF");
-                Assert.Equal("1200.00", Pole(o, "mf_przychody"));
-                Assert.Equal("200.00", Pole(o, "mf_koszty"));
-            }
-            finally
-            {
-                System.IO.File.Delete(plik);
-            }
+            ZPlikuMF(o);
+            Assert.Equal("1200.00", Pole(o, "mf_przychody"));
+            Assert.Equal("200.00", Pole(o, "mf_koszty"));
         }
 
         [Fact]

@@ -117,12 +117,20 @@ namespace JupiterPro.Tests
         [Fact]
         public void New_annual_return_takes_period_and_attachments_and_saves()
         {
+            bool pit2k = true;
             using (Okna okna = new Okna(f =>
             {
                 if (f is PodajOkres) return Kliknij(f, "button1");
                 if (f is PodajZalaczniki)
                 {
-                    Wszystkie(f).OfType<CheckBox>().First(c => (string)c.Tag == "PIT-D").Checked = true;
+                    // PIT-2K goes only with PIT-D: unchecking PIT-D unchecks it
+                    CheckBox pitd = Wszystkie(f).OfType<CheckBox>().First(c => (string)c.Tag == "PIT-D");
+                    CheckBox pit2kBox = Wszystkie(f).OfType<CheckBox>().First(c => (string)c.Tag == "PIT-2K");
+                    pitd.Checked = true;
+                    pit2kBox.Checked = true;
+                    pitd.Checked = false;
+                    pit2k = pit2kBox.Checked;
+                    pitd.Checked = true;
                     return Kliknij(f, "btnOk");
                 }
                 return Nazwa(f, "PIT-37 Zwrotny");
@@ -135,6 +143,8 @@ namespace JupiterPro.Tests
                 Assert.Equal("rozliczenie roczne", okno.Text);
                 Assert.Equal(new DateTime(2013, 12, 31), okno.DataDo);
                 Assert.Equal("1", okno.IloscZalacznikow["PIT-D"]);
+                Assert.False(pit2k);
+                Assert.Equal("0", okno.IloscZalacznikow["PIT-2K"]);
                 Assert.Contains("<var name=\"zal_pit_d\" type=\"int\">1</var>", okno.MotorGetUserData());
                 okno.Zapisz();
                 Assert.Equal(1, Convert.ToInt32(Jupiter.Skalar("SELECT count(*) FROM tRozliczenia WHERE idKlient=@k AND sNazwa='PIT-37 Zwrotny' AND iRok=2013", "@k", osoba[0])));
@@ -154,6 +164,12 @@ namespace JupiterPro.Tests
             using (new Okna(f => Nazwa(f, "VAT-7K kopia")))
                 Pole<MenuItem>(okno, "menuPlikZapiszJako").PerformClick();
             Assert.Equal(2, Ile("idFirma=@f AND sNazwa LIKE 'VAT-7K %'"));
+            // a cancelled save as keeps the copy as the return the window holds: a plain save updates it
+            using (new Okna())
+                Pole<MenuItem>(okno, "menuPlikZapiszJako").PerformClick();
+            using (new Okna(f => Nazwa(f, "VAT-7K trzeci")))
+                Pole<MenuItem>(okno, "menuPlikZapisz").PerformClick();
+            Assert.Equal(2, Ile("idFirma=@f AND sNazwa LIKE 'VAT-7K %'"));
             okno.Left = 37;
             using (Okna okna = new Okna())
             {
@@ -166,6 +182,36 @@ namespace JupiterPro.Tests
             Assert.Equal("IV kwartał 2013", lista.lvRozlicz.Items.Cast<ListViewItem>().First().SubItems[1].Text);
             using (Microsoft.Win32.RegistryKey k = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("Software\\Elfin\\" + Application.ProductName + "\\OknoMotoru"))
                 Assert.Equal(37, k.GetValue("Left"));
+        }
+
+        /// <summary>J15 for a company without its legal form: the company form asked for it, the new return goes on.</summary>
+        [Fact]
+        public void New_return_for_a_company_without_legal_form_goes_on_once_the_form_is_completed()
+        {
+            Jupiter.Wykonaj("UPDATE tFirma SET cFormaPrawna=NULL, sNIP='1234567883', sRegon='123456785' WHERE id=@f", "@f", firma[0]);
+            cmpListaRozliczen lista = Lista(30, true);
+            using (new Okna(f =>
+            {
+                FirmaFrm ff = f as FirmaFrm;
+                if (ff == null) return Nowy(f, "VAT-7K forma");
+                cmpDaneFirmy d = ff.cmpDaneFirmy;
+                d.cmbFormaPrawna.Value = "osoba prawna";
+                d.cmbUS.cb.SelectedIndex = 0;
+                d.elUlica.Value = "Rynek";
+                d.tElokal.Text1 = "2";
+                d.elMiejscowosc.Value = "Tarnów";
+                d.tEPoczta.Text1 = "33-100";
+                d.tEPoczta.Text2 = "Tarnów";
+                d.elGmina.Value = "Tarnów";
+                d.elPowiat.Value = "Tarnów";
+                d.cmbWojewodztwo.cb.SelectedIndex = 0;
+                f.BeginInvoke((Action)(() => Kliknij(f, "btnOK")));
+                return true;
+            }))
+                Przycisk(lista, "toolBarButton1");
+            Assert.Equal("op", Jupiter.Skalar("SELECT cFormaPrawna FROM tFirma WHERE id=@f", "@f", firma[0]));
+            Assert.True(Explorer.OknoMotoru.Visible);
+            Assert.Equal(firma[0], Explorer.OknoMotoru.IdFirmy);
         }
 
         /// <summary>J16, J19, J22: an edited return opens with its data, asks to save on close; Nowy starts a blank one.</summary>
@@ -188,6 +234,10 @@ namespace JupiterPro.Tests
             Assert.Equal(-1, okno.IdRozliczenia);
             Assert.Equal("", Wszystkie(okno).OfType<TextBox>().First(t => (string)t.Tag == "sprzedaz").Text);
             Wpisz(okno, "sprzedaz", "10");
+            // Nowy, "Tak", the name not given: nothing is saved and the data stays
+            using (new Okna(f => { if (f is PodajNazwe) return false; f.DialogResult = DialogResult.Yes; return true; }))
+                Pole<MenuItem>(okno, "menuPlikNowy").PerformClick();
+            Assert.Equal("10", Wszystkie(okno).OfType<TextBox>().First(t => (string)t.Tag == "sprzedaz").Text);
             using (new Okna(f => { if (f is PodajNazwe) return Nazwa(f, "VAT-7K nowy"); f.DialogResult = DialogResult.Yes; return true; }))
                 okno.Close();
             Assert.Equal(1, Ile("sNazwa='VAT-7K nowy'"));

@@ -80,7 +80,7 @@ namespace JupiterPro.Tests
         }
 
         /// <summary>Fills the password dialog, clicks OK; returns the result and the error shown.</summary>
-        static Tuple<DialogResult, string> ZmienHaslo(string stare, string nowe, string powtorz)
+        internal static Tuple<DialogResult, string> ZmienHaslo(string stare, string nowe, string powtorz)
         {
             ZmienHasloDlg dlg = new ZmienHasloDlg();
             DialogResult wynik = Jupiter.Pokaz(dlg, f =>

@@ -1,4 +1,8 @@
 using System;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using DBAccess;
 using Xunit;
 
@@ -54,6 +58,37 @@ namespace JupiterPro.Tests
                 Jupiter.Ustaw("haslo", null);
                 Wspolne.EnterOwnPassword();
             }
+        }
+
+        [Fact]
+        public void Start_of_a_server_that_does_not_come_up_is_waited_for_at_most_30_seconds()
+        {
+            FieldInfo serwer = typeof(Wspolne).GetField("regConnString", BindingFlags.NonPublic | BindingFlags.Static);
+            object dawny = serwer.GetValue(null);
+            string polecenie = Environment.GetEnvironmentVariable("JUPITER_SQL_START");
+            TcpListener wolny = new TcpListener(IPAddress.Loopback, 0);
+            wolny.Start();
+            int port = ((IPEndPoint)wolny.LocalEndpoint).Port;
+            wolny.Stop();
+            // the server's port starts answering only 90 s on, so an unbounded wait ends only then
+            TcpListener pozno = new TcpListener(IPAddress.Loopback, port);
+            using (new System.Threading.Timer(_ => { pozno.Start(); try { while (true) pozno.AcceptTcpClient().Close(); } catch (SocketException) { } }, null, 90000, System.Threading.Timeout.Infinite))
+            {
+                try
+                {
+                    serwer.SetValue(null, "127.0.0.1," + port);
+                    Environment.SetEnvironmentVariable("JUPITER_SQL_START", "true");
+                    Stopwatch sw = Stopwatch.StartNew();
+                    Assert.True(Wspolne.StartServer());
+                    Assert.InRange(sw.Elapsed.TotalSeconds, 29, 89);
+                }
+                finally
+                {
+                    serwer.SetValue(null, dawny);
+                    Environment.SetEnvironmentVariable("JUPITER_SQL_START", polecenie);
+                }
+            }
+            pozno.Stop();
         }
 
         [Fact]
