@@ -194,17 +194,8 @@ namespace JupiterPro.Tests
             {
                 FirmaFrm ff = f as FirmaFrm;
                 if (ff == null) return Nowy(f, "VAT-7K forma");
-                cmpDaneFirmy d = ff.cmpDaneFirmy;
-                d.cmbFormaPrawna.Value = "osoba prawna";
-                d.cmbUS.cb.SelectedIndex = 0;
-                d.elUlica.Value = "Rynek";
-                d.tElokal.Text1 = "2";
-                d.elMiejscowosc.Value = "Tarnów";
-                d.tEPoczta.Text1 = "33-100";
-                d.tEPoczta.Text2 = "Tarnów";
-                d.elGmina.Value = "Tarnów";
-                d.elPowiat.Value = "Tarnów";
-                d.cmbWojewodztwo.cb.SelectedIndex = 0;
+                ff.cmpDaneFirmy.cmbFormaPrawna.Value = "osoba prawna";
+                PeopleTests.WypelnijAdresFirmy(ff.cmpDaneFirmy);
                 f.BeginInvoke((Action)(() => Kliknij(f, "btnOK")));
                 return true;
             }))
