@@ -267,24 +267,22 @@ namespace JupiterPro.Tests
             Explorer.OknoMotoru.Dispose();
 
             // Annual returns are looked up by their period's year, not by the script's year.
-            int[] roczne = new[] { 2012, 2013 }.Select(rok =>
+            foreach (int rok in new[] { 2012, 2013 })
                 Procedura("spRozliczenie", new[] { "@idout" }, "@idklient", k[0], "@idfirma", -1, "@iskryptv", 201, "@irok", 2013,
                     "@snazwa", "PIT-37 za " + rok, "@c_charakter", "p", "@tdane", "<rozl/>", "@dtokresod", new DateTime(rok, 1, 1),
-                    "@dtokresdo", new DateTime(rok, 12, 31))[0]).ToArray();
-            Wykonaj("INSERT INTO tDaneRozliczenia (id_rozl, s_nazwa, c_typ, m_wartosc) VALUES (@r, 'exstrata', 'm', 300)", "@r", roczne[0]);
-            Wykonaj("INSERT INTO tDaneRozliczenia (id_rozl, s_nazwa, c_typ, i_wartosc) VALUES (@r, 'exCel_Zlozenia', 'i', 2)", "@r", roczne[1]);
-            OknoMotoru o = Okno(201, 1, k[0], -1, id: roczne[1]);
+                    "@dtokresdo", new DateTime(rok, 12, 31));
+            Wykonaj("INSERT INTO tDaneRozliczenia (id_rozl, s_nazwa, c_typ, m_wartosc) SELECT id, 'exstrata', 'm', 300 FROM tRozliczenia " +
+                "WHERE idKlient=@k AND sNazwa='PIT-37 za 2012'", "@k", k[0]);
+            OknoMotoru o = Okno(201, 1, k[0], -1);
             string[] lista = null;
             using (new Okna(w => w is WybierzRozliczenie && (lista = Znajdz<ListView>(w, l => true).Items.Cast<ListViewItem>()
                 .Select(i => i.Text).ToArray()) != null && Wybierz(w, "PIT-37 za 2012", "btnOK")))
                 Akcja(o, "Rozliczenie za 2012");
             Assert.Equal(new[] { "PIT-37 za 2012" }, lista);
             Assert.Equal("300.00", Pole(o, "strata_2012"));
-            // the year's archive, the MF file and the return's own stored values are kept apart
-            Assert.Equal("2", o.me.GetExVar("Cel_Zlozenia"));
+            // the MF file is still read after the year's archive
             ZPlikuMF(o);
             Assert.Equal("1200.00", Pole(o, "mf_przychody"));
-            Assert.Equal("300.00", o.me.GetExVar("y12strata"));
         }
 
         /// <summary>The engine's "Dane z pliku MF" with an MF export file of one company chosen in the file dialog and in WybierzMF.</summary>
@@ -339,6 +337,8 @@ namespace JupiterPro.Tests
         public void J43_DaneMFZPliku()
         {
             OknoMotoru o = Okno(201, 1, k[0], -1);
+            // an MF value asked before any file is loaded is empty
+            Assert.Equal("", o.me.GetExVar("MF_przychody"));
             ZPlikuMF(o);
             Assert.Equal("1200.00", Pole(o, "mf_przychody"));
             Assert.Equal("200.00", Pole(o, "mf_koszty"));

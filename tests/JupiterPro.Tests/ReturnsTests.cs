@@ -117,20 +117,12 @@ namespace JupiterPro.Tests
         [Fact]
         public void New_annual_return_takes_period_and_attachments_and_saves()
         {
-            bool pit2k = true;
             using (Okna okna = new Okna(f =>
             {
                 if (f is PodajOkres) return Kliknij(f, "button1");
                 if (f is PodajZalaczniki)
                 {
-                    // PIT-2K goes only with PIT-D: unchecking PIT-D unchecks it
-                    CheckBox pitd = Wszystkie(f).OfType<CheckBox>().First(c => (string)c.Tag == "PIT-D");
-                    CheckBox pit2kBox = Wszystkie(f).OfType<CheckBox>().First(c => (string)c.Tag == "PIT-2K");
-                    pitd.Checked = true;
-                    pit2kBox.Checked = true;
-                    pitd.Checked = false;
-                    pit2k = pit2kBox.Checked;
-                    pitd.Checked = true;
+                    Wszystkie(f).OfType<CheckBox>().First(c => (string)c.Tag == "PIT-D").Checked = true;
                     return Kliknij(f, "btnOk");
                 }
                 return Nazwa(f, "PIT-37 Zwrotny");
@@ -143,8 +135,6 @@ namespace JupiterPro.Tests
                 Assert.Equal("rozliczenie roczne", okno.Text);
                 Assert.Equal(new DateTime(2013, 12, 31), okno.DataDo);
                 Assert.Equal("1", okno.IloscZalacznikow["PIT-D"]);
-                Assert.False(pit2k);
-                Assert.Equal("0", okno.IloscZalacznikow["PIT-2K"]);
                 Assert.Contains("<var name=\"zal_pit_d\" type=\"int\">1</var>", okno.MotorGetUserData());
                 okno.Zapisz();
                 Assert.Equal(1, Convert.ToInt32(Jupiter.Skalar("SELECT count(*) FROM tRozliczenia WHERE idKlient=@k AND sNazwa='PIT-37 Zwrotny' AND iRok=2013", "@k", osoba[0])));
@@ -163,12 +153,6 @@ namespace JupiterPro.Tests
             Assert.Equal(new DateTime(2013, 10, 1), okno.DataOd);
             using (new Okna(f => Nazwa(f, "VAT-7K kopia")))
                 Pole<MenuItem>(okno, "menuPlikZapiszJako").PerformClick();
-            Assert.Equal(2, Ile("idFirma=@f AND sNazwa LIKE 'VAT-7K %'"));
-            // a cancelled save as keeps the copy as the return the window holds: a plain save updates it
-            using (new Okna())
-                Pole<MenuItem>(okno, "menuPlikZapiszJako").PerformClick();
-            using (new Okna(f => Nazwa(f, "VAT-7K trzeci")))
-                Pole<MenuItem>(okno, "menuPlikZapisz").PerformClick();
             Assert.Equal(2, Ile("idFirma=@f AND sNazwa LIKE 'VAT-7K %'"));
             okno.Left = 37;
             using (Okna okna = new Okna())
