@@ -1705,8 +1705,13 @@ namespace JupiterPro
                                 string sRokSkryptu = DBAccess.Wspolne.GetRokAplikacji(16, DBAccess.Wspolne.MaxDataDo(1, Expl.dt));
                                 {
                                     // The combined return is stored before the links. If storing
-                                    // it failed, -1 is passed to the links insert.
+                                    // it failed (-1, the error already shown), nothing follows.
                                     int id_zbiorcze = this.ZapiszRozliczenieZbiorcze(sRokSkryptu, id_wersji, t_dane);
+                                    if (id_zbiorcze == -1)
+                                    {
+                                        this.Cursor = Cursors.Default;
+                                        return;
+                                    }
                                     this.ZapiszPowiazania(id_zbiorcze, idRozliczenList);
                                     this.Cursor = Cursors.WaitCursor;
                                     {
