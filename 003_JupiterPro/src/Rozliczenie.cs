@@ -518,9 +518,11 @@ namespace JupiterPro
 			else if(e.a_s1.ToLower()=="rozliczenie" && e.a_s2.ToLower()=="pit_11")
 			{
 				// An empty third argument starts the choice of a source settlement and answers "1"
-				// once it is loaded. Otherwise the argument names a value read from that source.
+				// once it is loaded. Otherwise the argument names a value read from that source,
+				// or "" when none was loaded.
 				if(e.a_s3 == "")
 				{
+					arch_new = null;
 					idArch = CheckArch(this.idRok,this.idKlienta);
 					if(idArch!="")
 					{
@@ -538,7 +540,8 @@ namespace JupiterPro
 				}
 				else
 				{
-					str = arch_new.GetDane(e.a_s3);
+					if(arch_new!=null)
+						str = arch_new.GetDane(e.a_s3);
 				}
 			}
 			axMotorX1.SetEventResult(str);
