@@ -14,7 +14,7 @@ using System.Collections.Generic;
 namespace JupiterPro
 {
 	/// <summary>
-	/// Opis podsumowuj¹cy dla Explorer
+	/// Opis podsumowujący dla Explorer
 	/// </summary>
 	public class Explorer : System.Windows.Forms.Form
 	{
@@ -49,7 +49,7 @@ namespace JupiterPro
                       "PIT-11 i PIT-8C." + Environment.NewLine + Environment.NewLine + 
                       "Proszę wybrać jedną z wyżej wymienionych deklaracji oraz zaznaczyć firmę.";
 
-        private const int KB_CHANGED = 24;
+        private const int WM_SHOWWINDOW = 24;
 
 		#endregion
 		#region Kontrolki
@@ -155,9 +155,9 @@ namespace JupiterPro
                 FileVersionInfo myFileVersionInfo = FileVersionInfo.GetVersionInfo(Application.StartupPath + "\\motorx.ocx");
                 MotorVersion = myFileVersionInfo.FileVersion;
             }
-            catch (Exception ac)
+            catch (Exception ex)
             {
-                MessageBox.Show(ac.Message.ToString());
+                MessageBox.Show(ex.Message.ToString());
             }
             // The list must exist before Init, which clears it.
             listaModulow = new ArrayList();
@@ -739,8 +739,8 @@ namespace JupiterPro
 		#region Windows Generated
 
 		/// <summary>
-		/// Wymagana metoda wsparcia projektanta - nie nale¿y modyfikowaæ
-		/// jej zawartoœci w edytorze kodu.
+		/// Wymagana metoda wsparcia projektanta - nie należy modyfikować
+		/// jej zawartości w edytorze kodu.
 		/// </summary>
 		private void InitializeComponent()
 		{
@@ -1534,9 +1534,8 @@ namespace JupiterPro
 
         private void panelLewy_Layout(object sender, System.Windows.Forms.LayoutEventArgs e)
         {
-            int width = panelLewy.Width;
             // This keeps the type list and all module buttons as wide as the panel after a resize.
-            lvRodzajlRozliczen.Width = width;
+            lvRodzajlRozliczen.Width = panelLewy.Width;
             lvRodzajlRozliczen.Left = 0;
             for (int i = 0; i < listaModulow.Count; i++)
             {
@@ -1791,11 +1790,11 @@ namespace JupiterPro
                 info.CreateNoWindow = true;
                 info.RedirectStandardInput = true;
                 info.WorkingDirectory = Application.StartupPath;
-                Process restoredb = new Process();
-                restoredb.StartInfo = info;
-                restoredb.Start();
-                restoredb.StandardInput.WriteLine(Wspolne.GetPassword());
-                restoredb.StandardInput.Close();
+                Process backupdb = new Process();
+                backupdb.StartInfo = info;
+                backupdb.Start();
+                backupdb.StandardInput.WriteLine(Wspolne.GetPassword());
+                backupdb.StandardInput.Close();
             }
         }
 
@@ -1934,9 +1933,9 @@ namespace JupiterPro
 
         protected override void WndProc(ref Message m)
         {
-            // When message KB_CHANGED arrives, a fresh Reminder is shown if its bShow is set. The
+            // When message WM_SHOWWINDOW arrives, a fresh Reminder is shown if its bShow is set. The
             // message is then always passed on to the base form.
-            if( m.Msg == KB_CHANGED ) 
+            if( m.Msg == WM_SHOWWINDOW ) 
             {
                 Reminder f = new Reminder();
                 if (f.bShow) f.ShowDialog();
@@ -2099,8 +2098,7 @@ namespace JupiterPro
                         RegistryKey versionKey = ndpKey.OpenSubKey(versionKeyName);
                         string version = (string)versionKey.GetValue("Version", "");
                         string sp = versionKey.GetValue("SP", "").ToString();
-                        object o1 = versionKey.GetValue("Install", "");
-                        string install = o1.ToString();
+                        string install = versionKey.GetValue("Install", "").ToString();
                         if (install == "")
                         {
                             MessageBox.Show(versionKeyName + "  " + version, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Stop);
@@ -2117,8 +2115,7 @@ namespace JupiterPro
                                 version = (string)subKey.GetValue("Version", "");
                                 if (version != "")
                                     sp = subKey.GetValue("SP", "").ToString();
-                                object o = subKey.GetValue("Install", "");
-                                install = o.ToString();
+                                install = subKey.GetValue("Install", "").ToString();
                                 if (install == "")
                                 {
                                     MessageBox.Show(versionKeyName + "  " + version, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Stop);

@@ -2,7 +2,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 
 /// <summary>
-/// Przechowuje ustawienia okien - pamiêta o ich rozmiarze i po³o¿eniu.
+/// Przechowuje ustawienia okien - pamięta o ich rozmiarze i położeniu.
 /// </summary>
 public class FormSettingStore
 {
@@ -30,7 +30,7 @@ public class FormSettingStore
     }
 
     /// <summary>
-    /// Zapamiêtuje ustawienia okna.
+    /// Zapamiętuje ustawienia okna.
     /// </summary>
     public void SaveSettings(Form form)
     {

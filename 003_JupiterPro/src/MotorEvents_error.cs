@@ -5,24 +5,24 @@ namespace JupiterPro
 
 	public partial class MotorEvents
 	{
-		public string ErrorInfo(string error_name) 
+		public string ErrorInfo(string error_msg) 
 		{
 			string retVal = "";
 
 			// A message holding one of the phrases anywhere, also at its start, gets the hint.
-			if (error_name.IndexOf("format pliku") >= 0)
+			if (error_msg.IndexOf("format pliku") >= 0)
 			{
 				retVal = "Błąd importu pliku. " + "\n"
 					+ "Sprawdź czy w polu: 'Okres' wybrany jest właściwy rok.";
 			}
 			else
-				if (error_name.IndexOf("Nie można odszyfrować danych") >= 0)
+				if (error_msg.IndexOf("Nie można odszyfrować danych") >= 0)
 			{
 				retVal = "Błąd importu pliku. " + "\n"
 					+ "Sprawdź czy w polu: 'Okres' wybrany jest właściwy rok.";
 			}
 			else
-				if (error_name.IndexOf("data not compatible with current engine") >= 0)
+				if (error_msg.IndexOf("data not compatible with current engine") >= 0)
 			{
 				retVal = "Błąd importu pliku. " + "\n"
 					+ "Sprawdź czy w polu: 'Okres' wybrany jest właściwy rok" + "\n"
@@ -30,7 +30,7 @@ namespace JupiterPro
 			}
 			else
 			{
-				retVal = error_name;
+				retVal = error_msg;
 			}
 
 			return retVal;
