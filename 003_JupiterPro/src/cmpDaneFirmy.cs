@@ -95,7 +95,7 @@ namespace JupiterPro
 			lvwColumnSorter.Order = SortOrder.Ascending;
 			// The initial header text shows the ascending arrow on column 0, to match the sorter
 			// set just above.
-			lvKlienci.Columns[0].Text = cols[0]+" "+(char)1784;
+			lvKlienci.Columns[0].Text = cols[0]+" "+'\u06F8';
 			lvKlienci.Sort();
 
 			firma = new FirmaData();
@@ -1280,8 +1280,7 @@ namespace JupiterPro
 
 		private ArrayList ListaKlientow()
 		{
-			ArrayList resultlst;
-			resultlst = new ArrayList();
+			ArrayList resultlst = new ArrayList();
 			foreach( ListViewItem li in lvKlienci.Items )
 				resultlst.Add( new Klient_base((int)li.Tag, li.Text, li.SubItems[1].Text, li.SubItems[2].Text, li.SubItems[3].Text,
 					li.SubItems[5].Text, li.SubItems[4].Text) );
@@ -1353,9 +1352,9 @@ namespace JupiterPro
 			// resets every header to its plain name from cols; without that reset, a header
 			// clicked earlier would keep its old arrow.
 			if( lvwColumnSorter.Order == SortOrder.Ascending )
-				lvKlienci.Columns[e.Column].Text = cols[e.Column]+" "+(char)1784;
+				lvKlienci.Columns[e.Column].Text = cols[e.Column]+" "+'\u06F8';
 			else
-				lvKlienci.Columns[e.Column].Text = cols[e.Column]+" "+(char)1783;
+				lvKlienci.Columns[e.Column].Text = cols[e.Column]+" "+'\u06F7';
 
 			lvKlienci.Sort();
 		}

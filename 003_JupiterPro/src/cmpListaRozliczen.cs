@@ -411,20 +411,19 @@ namespace JupiterPro
             {
                 // The same row (the first selected) is read again below, so this check and the
                 // status read always refer to one item.
-                bool test = ((ListViewItem)lvRozlicz.SelectedItems[0]).SubItems[6].Text.Length > 0;
+                bool ma_podpis = ((ListViewItem)lvRozlicz.SelectedItems[0]).SubItems[6].Text.Length > 0;
                 // SubItems is offset by one from the kolumny array built in GetDbList, because
                 // SubItems[0] holds the item's own text. So SubItems[25] is kolumny[24], the
                 // script version, which becomes -1 when the column is NULL. SubItems[6] is
                 // kolumny[5], the digital signature flag.
-                bool tttt = Convert.ToInt32(((ListViewItem)lvRozlicz.SelectedItems[0]).SubItems[25].Text) > 158;
+                bool nowsza_wersja = Convert.ToInt32(((ListViewItem)lvRozlicz.SelectedItems[0]).SubItems[25].Text) > 158;
 
-                bool ttt = ((ListViewItem)lvRozlicz.SelectedItems[0]).ImageIndex.Equals(2);
+                bool rodzic_roczny = ((ListViewItem)lvRozlicz.SelectedItems[0]).ImageIndex.Equals(2);
                 // A row counts as an e-declaration candidate when it carries a signature flag, or
                 // when its script version is above 158 and it is not an annual-return parent
                 // (image 2). Annual parents are excluded because GetDbList clears their status and
                 // signature so that their child rows carry them instead.
-                bool test5 = test || (tttt && !ttt);
-                rozliczenie_wybrane = test5;
+                rozliczenie_wybrane = ma_podpis || (nowsza_wersja && !rodzic_roczny);
             }
 
             // jesli jest wybrane rozliczenie
@@ -1150,7 +1149,7 @@ namespace JupiterPro
                     if (SaveFileDialog.FileName.IndexOf("elfin.support") > -1)
                     {
                         XmlDocument tdoc = new XmlDocument();
-                        tdoc.LoadXml(answerfile.AllData.OuterXml.ToString());
+                        tdoc.LoadXml(answerfile.AllData.OuterXml);
                         tdoc.Save(Path.ChangeExtension(SaveFileDialog.FileName, "xml"));
                     }
                 }
@@ -1179,7 +1178,7 @@ namespace JupiterPro
             this.Cursor = Cursors.WaitCursor;
 
             string fullname, root, filetype, nazwa_pliku;
-            string[] path_filename;
+            string[] pola_naglowka;
             if (DialogResult.OK == OpenFileDialog.ShowDialog())
             {
                 //nazwa pliku z pelna sciezka
@@ -1200,8 +1199,8 @@ namespace JupiterPro
                 {
                     using (StreamReader sr = new StreamReader(fs, System.Text.Encoding.Default))
                     {
-                        string r = sr.ReadLine();
-                        if (r == null)
+                        string naglowek = sr.ReadLine();
+                        if (naglowek == null)
                         {
                             MessageBox.Show("Plik pusty.");
                             this.Cursor = Cursors.Default;
@@ -1211,16 +1210,16 @@ namespace JupiterPro
                         // The header line uses NUL separators. These are turned into '|' so that a
                         // split gives the fields: index 1 is the root, and index 2 is the file
                         // type.
-                        char[] small = r.ToCharArray();
-                        for (int i = 0; i < small.Length; i++)
-                            if (small[i].Equals('\0'))
-                                small[i] = '|';
+                        char[] znaki = naglowek.ToCharArray();
+                        for (int i = 0; i < znaki.Length; i++)
+                            if (znaki[i].Equals('\0'))
+                                znaki[i] = '|';
 
-                        r = new String(small);
-                        path_filename = r.Split('|');
+                        naglowek = new String(znaki);
+                        pola_naglowka = naglowek.Split('|');
 
-                        root = path_filename[1];
-                        filetype = path_filename[2];
+                        root = pola_naglowka[1];
+                        filetype = pola_naglowka[2];
                     }
                 }
             }
@@ -1506,10 +1505,10 @@ namespace JupiterPro
 
                     // The period defaults to the whole product year, from 1 January to 31
                     // December, when the file has no dates.
-                    DateTime date1 = new DateTime(int.Parse(extract_file.ProductSubname), 1, 1);
-                    DateTime date2 = new DateTime(int.Parse(extract_file.ProductSubname), 12, 31);
-                    this.OknoMotoru.DataOd = extract_file.OkresOd == null ? date1 : DateTime.Parse(extract_file.OkresOd);
-                    this.OknoMotoru.DataDo = extract_file.OkresDo == null ? date2 : DateTime.Parse(extract_file.OkresDo);
+                    DateTime poczatek_roku = new DateTime(int.Parse(extract_file.ProductSubname), 1, 1);
+                    DateTime koniec_roku = new DateTime(int.Parse(extract_file.ProductSubname), 12, 31);
+                    this.OknoMotoru.DataOd = extract_file.OkresOd == null ? poczatek_roku : DateTime.Parse(extract_file.OkresOd);
+                    this.OknoMotoru.DataDo = extract_file.OkresDo == null ? koniec_roku : DateTime.Parse(extract_file.OkresDo);
 
                     this.OknoMotoru.RozliczenieNowe = "0";
                     this.OknoMotoru.RozliczenieIsLoading = true;
@@ -1660,8 +1659,7 @@ namespace JupiterPro
 
 
 
-            ArrayList allrozl = null;
-            allrozl = new ArrayList();
+            ArrayList allrozl = new ArrayList();
 
             string status = this.lvRozlicz.SelectedItems[0].SubItems[5].Text;
 
@@ -1684,14 +1682,14 @@ namespace JupiterPro
             }
             foreach (string id_rozliczeniatmp in idRozliczenList)
             {
-                Paka.Rozliczenie rozliczeniatmp1 = new Paka.Rozliczenie(id_rozliczeniatmp, Wspolne.GetConnection());
-                allrozl.Add(rozliczeniatmp1);
+                Paka.Rozliczenie rozliczeniatmp = new Paka.Rozliczenie(id_rozliczeniatmp, Wspolne.GetConnection());
+                allrozl.Add(rozliczeniatmp);
             }
             {
                 RCollection rl = new RCollection(RCollection.CollectionType.bulk);
                 this.Cursor = Cursors.WaitCursor;
-                foreach (Paka.Rozliczenie roz1 in allrozl)
-                    rl.Add(roz1);
+                foreach (Paka.Rozliczenie roz in allrozl)
+                    rl.Add(roz);
                 {
                     // The combined data is produced for the fixed script name "PIT_11Z(21)".
                     string t_dane = rl.GetBulkMotorData("PIT_11Z(21)");
@@ -1720,7 +1718,7 @@ namespace JupiterPro
                                             SetMenus();
                                             foreach (ListViewItem lvi in this.lvRozlicz.Items)
                                             {
-                                                if (((int)lvi.Tag) == Convert.ToInt32(id_zbiorcze))
+                                                if (((int)lvi.Tag) == id_zbiorcze)
                                                 {
                                                     lvi.Selected = true;
                                                     lvi.EnsureVisible();
@@ -2174,10 +2172,8 @@ namespace JupiterPro
         /// </summary>
         public static string GetFromTwoNodes(XmlNode node, string old_name, string new_name)
         {
-            XmlNode old_node = null;
-            XmlNode new_node = null;
-            old_node = node.SelectSingleNode("var[@name='" + old_name + "']");
-            new_node = node.SelectSingleNode("var[@name='" + new_name + "']");
+            XmlNode old_node = node.SelectSingleNode("var[@name='" + old_name + "']");
+            XmlNode new_node = node.SelectSingleNode("var[@name='" + new_name + "']");
             string old_str = "";
             string new_str = "";
             if (old_node != null)
