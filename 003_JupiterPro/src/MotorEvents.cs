@@ -71,27 +71,25 @@ namespace JupiterPro
                         // text.
                         _pomoc_xml.Load(Application.StartupPath + "\\skrypty\\rozliczenie_pomoc_" + Explorer.OknoMotoru.sRokSkryptu + ".xml");
                         
-                        XmlNode r = null;
-
                         // Data4 is spliced straight into the XPath, so an id containing an
                         // apostrophe breaks the query and lands in the catch.
-                        r = _pomoc_xml.SelectSingleNode("//komunikaty/komunikat[(@id='" + Data4 + "')]");
+                        XmlNode komunikat = _pomoc_xml.SelectSingleNode("//komunikaty/komunikat[(@id='" + Data4 + "')]");
 
                         // Ids with no node or with empty text open no window.
-                        if ( r != null && r.InnerText != "" )
+                        if ( komunikat != null && komunikat.InnerText != "" )
                         {
-                            string setTitle = "Pomoc";
+                            string tytul = "Pomoc";
 
-                            if (r.Attributes.GetNamedItem("tytul") != null)
+                            if (komunikat.Attributes.GetNamedItem("tytul") != null)
                             {
-                                setTitle = r.Attributes.GetNamedItem("tytul").InnerText;
+                                tytul = komunikat.Attributes.GetNamedItem("tytul").InnerText;
                             }
 
                             // A new window is created on each request, and the field keeps only
                             // the latest one.
                             pomoc = new PomocFrm();
-                            pomoc.Text = setTitle;
-                            pomoc.ShowHelp(r.InnerXml);
+                            pomoc.Text = tytul;
+                            pomoc.ShowHelp(komunikat.InnerXml);
                             pomoc.Show(); 
                         }
                     }

@@ -1033,9 +1033,7 @@ namespace JupiterPro
                 if (event_name == "MF")
                 {
                     arch_mf = new DaneRozliczenia();
-                    int ret = arch_mf.LoadMF();
-
-                    retVal = ret.ToString();
+                    retVal = arch_mf.LoadMF().ToString();
                     // "0" from LoadMF means nothing was loaded, so the archive is dropped and
                     // later MF field tokens give "".
                     if (retVal == "0")
@@ -1049,9 +1047,7 @@ namespace JupiterPro
                     if (arch_mf == null)
                     {
                         arch_mf = new DaneRozliczenia();
-                        int ret = arch_mf.LoadMF();
-
-                        retVal = ret.ToString();
+                        retVal = arch_mf.LoadMF().ToString();
                         if (retVal == "0")
                         {
                             arch_mf = null;
@@ -1060,8 +1056,7 @@ namespace JupiterPro
 
                     if (arch_mf != null)
                     {
-                        int ret = arch_mf.WybierzMF();
-                        retVal = ret.ToString();
+                        retVal = arch_mf.WybierzMF().ToString();
                     }
                 }
                 else
@@ -1193,28 +1188,28 @@ namespace JupiterPro
             // missing entry gives "".
             if (event_name.Length > 9 && event_name.Substring(0, 9) == "zalacznik")
             {
-                string tmp_val = event_name.Substring(9).Trim();
+                string zal_nazwa = event_name.Substring(9).Trim();
                 string zal_val = "";
 
-                if (tmp_val.EndsWith("KodKraj"))
+                if (zal_nazwa.EndsWith("KodKraj"))
                 {
-                    tmp_val = tmp_val.Remove(tmp_val.Length - 7, 7);
-                    zal_val = Explorer.OknoMotoru.zal[tmp_val];
+                    zal_nazwa = zal_nazwa.Remove(zal_nazwa.Length - 7, 7);
+                    zal_val = Explorer.OknoMotoru.zal[zal_nazwa];
 
                     retVal = zal_val == "0" || zal_val == null ? "" : zal_val.Split('#')[1];
                 }
                 else
                 {
-                    if (tmp_val.EndsWith("Kraj") && !tmp_val.EndsWith("KodKraj"))
+                    if (zal_nazwa.EndsWith("Kraj") && !zal_nazwa.EndsWith("KodKraj"))
                     {
-                        tmp_val = tmp_val.Remove(tmp_val.Length - 4, 4);
-                        zal_val = Explorer.OknoMotoru.zal[tmp_val];
+                        zal_nazwa = zal_nazwa.Remove(zal_nazwa.Length - 4, 4);
+                        zal_val = Explorer.OknoMotoru.zal[zal_nazwa];
 
                         retVal = zal_val == "0" || zal_val == null ? "" : zal_val.Split('#')[2];
                     }
                     else
                     {
-                        retVal = Explorer.OknoMotoru.zal[tmp_val];
+                        retVal = Explorer.OknoMotoru.zal[zal_nazwa];
                     }
                 }
 
@@ -1238,16 +1233,12 @@ namespace JupiterPro
 
             if (event_name == "UkryjKreator")
             {
-                int i = Explorer.OknoMotoru.HideWizzard();
-
-                retVal = i.ToString();
+                retVal = Explorer.OknoMotoru.HideWizzard().ToString();
             }
 
             if (event_name == "PokazKreator")
             {
-                int i = Explorer.OknoMotoru.ShowWizzard();
-
-                retVal = i.ToString();
+                retVal = Explorer.OknoMotoru.ShowWizzard().ToString();
             }
 
             if (event_name == "savemotor")

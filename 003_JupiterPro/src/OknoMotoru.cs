@@ -749,7 +749,6 @@ namespace JupiterPro
       {
         doc = new XmlDocument();
         doc.LoadXml(export);
-        node = null;
         node = doc.SelectSingleNode("Export");
 
         foreach (XmlElement element in node.SelectNodes("var"))
@@ -769,7 +768,7 @@ namespace JupiterPro
               // Money values go into the m_wartosc column with apostrophes removed. The insert
               // converts them with convert(money, ...).
               if(v!="")
-                s=v.Replace("'","");
+                m=v.Replace("'","");
             }
             else if(t=='i' || t=='I')
             {
@@ -781,8 +780,7 @@ namespace JupiterPro
                   // "12.000000", which becomes 12. Any other fraction fails int.Parse, the user is
                   // warned, and the whole save is abandoned.
                   v = v.Trim().Replace(".000000","");
-                  int i1=int.Parse(v);
-                  i=i1;
+                  i=int.Parse(v);
                 }
                 catch 
                 {							
@@ -792,7 +790,7 @@ namespace JupiterPro
               }
             }
             else
-              m=v;
+              s=v;
           }
 
           // A type character outside a-z and A-Z is written to c_typ as 't'.
@@ -801,7 +799,7 @@ namespace JupiterPro
             if(t>='A' && t<='Z'){}
             else
               t='t';
-          wiersze.Add(new object[]{n, t.ToString(), m, i, s});
+          wiersze.Add(new object[]{n, t.ToString(), s, i, m});
         }  
       }
       catch(Exception e)
@@ -852,15 +850,15 @@ namespace JupiterPro
     {
       string[] dat = {"yyyy-MM-dd HH:mm:ss","dd-MM-yyyy HH:mm:ss"};
 
-      XmlNode ephx = null;
+      XmlNode decldata = null;
       string kod = null;
 
       if(nde.Attributes["kod"]!=null && nde.Attributes["kod"].Value!="")
       {
         kod = nde.Attributes["kod"].Value;
         // The kod attribute picks the matching decldata element under rozl/rozldecldata. Without
-        // kod, every field read from ephx below stays null.
-        ephx=ndr.SelectSingleNode("decldata[@name=\""+kod+"\"]");
+        // kod, every field read from decldata below stays null.
+        decldata=ndr.SelectSingleNode("decldata[@name=\""+kod+"\"]");
       }
 
       try
@@ -946,80 +944,80 @@ namespace JupiterPro
         else
           myCommand.Parameters.Add("@tDeklaracjaWysylka",DBNull.Value);
 
-        if(ephx!=null && ephx.SelectSingleNode("var[@name='formularz']")!=null && ephx.SelectSingleNode("var[@name='formularz']").InnerText!="")
-          myCommand.Parameters.Add("@sNazwa",ephx.SelectSingleNode("var[@name='formularz']").InnerText);
+        if(decldata!=null && decldata.SelectSingleNode("var[@name='formularz']")!=null && decldata.SelectSingleNode("var[@name='formularz']").InnerText!="")
+          myCommand.Parameters.Add("@sNazwa",decldata.SelectSingleNode("var[@name='formularz']").InnerText);
         else
           myCommand.Parameters.Add("@sNazwa",DBNull.Value);
 
-        if(ephx!=null && ephx.SelectSingleNode("var[@name='arkusz_xsl']")!=null && ephx.SelectSingleNode("var[@name='arkusz_xsl']").InnerText!="")
-          myCommand.Parameters.Add("@sXSLT",ephx.SelectSingleNode("var[@name='arkusz_xsl']").InnerText+".xsl");
+        if(decldata!=null && decldata.SelectSingleNode("var[@name='arkusz_xsl']")!=null && decldata.SelectSingleNode("var[@name='arkusz_xsl']").InnerText!="")
+          myCommand.Parameters.Add("@sXSLT",decldata.SelectSingleNode("var[@name='arkusz_xsl']").InnerText+".xsl");
         else
           myCommand.Parameters.Add("@sXSLT",DBNull.Value);
 
         myCommand.Parameters.Add("@sOkres",DBNull.Value);
         myCommand.Parameters.Add("@sPodatnik",DBNull.Value);
 
-        if(ephx!=null && ephx.SelectSingleNode("var[@name='korekta']")!=null && ephx.SelectSingleNode("var[@name='korekta']").InnerText!="")
+        if(decldata!=null && decldata.SelectSingleNode("var[@name='korekta']")!=null && decldata.SelectSingleNode("var[@name='korekta']").InnerText!="")
         {
-          string korekta = ephx.SelectSingleNode("var[@name='korekta']").InnerText;
+          string korekta = decldata.SelectSingleNode("var[@name='korekta']").InnerText;
           // 'k' is stored as "korekta"; any other non-empty value is stored as "pierwotne".
           myCommand.Parameters.Add("@sCharakter",(korekta.Equals("k"))?"korekta":"pierwotne");
         }
         else
           myCommand.Parameters.Add("@sCharakter",DBNull.Value);
 
-        if(ephx!=null && ephx.SelectSingleNode("var[@name='autoryzacja']")!=null && ephx.SelectSingleNode("var[@name='autoryzacja']").InnerText!="")
+        if(decldata!=null && decldata.SelectSingleNode("var[@name='autoryzacja']")!=null && decldata.SelectSingleNode("var[@name='autoryzacja']").InnerText!="")
         {
-          string cyfrowy = ephx.SelectSingleNode("var[@name='autoryzacja']").InnerText;
+          string cyfrowy = decldata.SelectSingleNode("var[@name='autoryzacja']").InnerText;
           // An autoryzacja value of "1" stores 'n'; any other non-empty value stores 't'.
           myCommand.Parameters.Add("@cPodpis_cyfrowy",(cyfrowy.Equals("1"))?"n":"t");                     
         }
         else
           myCommand.Parameters.Add("@cPodpis_cyfrowy",DBNull.Value);
 
-        XmlNode ndupoemif=null;
+        XmlNode wysylka=null;
         if(nde.SelectSingleNode("Wysylki")!=null)
         {
           // The working ("roboczy") mode takes sending details from Wysylki/Robocza; any other
           // mode takes them from Wysylki/Testowa.
           if(nde.Attributes["tryb"]!=null && nde.Attributes["tryb"].Value.Equals("roboczy"))
-            ndupoemif = nde.SelectSingleNode("Wysylki/Robocza");
+            wysylka = nde.SelectSingleNode("Wysylki/Robocza");
           else
-            ndupoemif = nde.SelectSingleNode("Wysylki/Testowa");
+            wysylka = nde.SelectSingleNode("Wysylki/Testowa");
         }
 
 
         // The element name is spelled with a Polish letter (DataWysyłki) and must match the XML
         // exactly.
-        if(ndupoemif!=null && ndupoemif.SelectSingleNode("DataWysyłki")!=null && ndupoemif.SelectSingleNode("DataWysyłki").InnerText!="")
+        if(wysylka!=null && wysylka.SelectSingleNode("DataWysyłki")!=null && wysylka.SelectSingleNode("DataWysyłki").InnerText!="")
           myCommand.Parameters.Add("@dtModyfikacji",
-            System.DateTime.ParseExact (ndupoemif.SelectSingleNode("DataWysyłki").InnerText.Trim(), dat, System.Globalization.CultureInfo.InvariantCulture,System.Globalization.DateTimeStyles.None));
+            System.DateTime.ParseExact (wysylka.SelectSingleNode("DataWysyłki").InnerText.Trim(), dat, System.Globalization.CultureInfo.InvariantCulture,System.Globalization.DateTimeStyles.None));
         else
           myCommand.Parameters.Add("@dtModyfikacji",DBNull.Value);
 
-        if(ndupoemif!=null && ndupoemif.SelectSingleNode("NumerReferencyjny")!=null && ndupoemif.SelectSingleNode("NumerReferencyjny").InnerText!="")
-          myCommand.Parameters.Add("@sNumerReferencyjny",ndupoemif.SelectSingleNode("NumerReferencyjny").InnerText);
+        if(wysylka!=null && wysylka.SelectSingleNode("NumerReferencyjny")!=null && wysylka.SelectSingleNode("NumerReferencyjny").InnerText!="")
+          myCommand.Parameters.Add("@sNumerReferencyjny",wysylka.SelectSingleNode("NumerReferencyjny").InnerText);
         else
           myCommand.Parameters.Add("@sNumerReferencyjny",DBNull.Value);
 
-        if(ndupoemif!=null && ndupoemif.SelectSingleNode("UPO")!=null && ndupoemif.SelectSingleNode("UPO").InnerText!="")
-          myCommand.Parameters.Add("@tTrescUPO",ndupoemif.SelectSingleNode("UPO").InnerText);
+        if(wysylka!=null && wysylka.SelectSingleNode("UPO")!=null && wysylka.SelectSingleNode("UPO").InnerText!="")
+          myCommand.Parameters.Add("@tTrescUPO",wysylka.SelectSingleNode("UPO").InnerText);
         else
           myCommand.Parameters.Add("@tTrescUPO",DBNull.Value);
 
         // The UPO status number, when present, takes priority over the plain status number. The
         // status description below follows the same rule.
-        if(ndupoemif!=null && ndupoemif.SelectSingleNode("StatusUpoNumer")!=null && ndupoemif.SelectSingleNode("StatusUpoNumer").InnerText!="")
-          myCommand.Parameters.Add("@iStatusNumer",ndupoemif.SelectSingleNode("StatusUpoNumer").InnerText);
-        else if(ndupoemif!=null && ndupoemif.SelectSingleNode("StatusNumer")!=null && ndupoemif.SelectSingleNode("StatusNumer").InnerText!="")
-          myCommand.Parameters.Add("@iStatusNumer",ndupoemif.SelectSingleNode("StatusNumer").InnerText);
+        if(wysylka!=null && wysylka.SelectSingleNode("StatusUpoNumer")!=null && wysylka.SelectSingleNode("StatusUpoNumer").InnerText!="")
+          myCommand.Parameters.Add("@iStatusNumer",wysylka.SelectSingleNode("StatusUpoNumer").InnerText);
+        else if(wysylka!=null && wysylka.SelectSingleNode("StatusNumer")!=null && wysylka.SelectSingleNode("StatusNumer").InnerText!="")
+          myCommand.Parameters.Add("@iStatusNumer",wysylka.SelectSingleNode("StatusNumer").InnerText);
         else
           myCommand.Parameters.Add("@iStatusNumer",DBNull.Value);
 
-        if(ndupoemif!=null && ndupoemif.SelectSingleNode("StatusUpoOpis")!=null && ndupoemif.SelectSingleNode("StatusUpoOpis").InnerText!="")
-          myCommand.Parameters.Add("@sStatusOpis",ndupoemif.SelectSingleNode("StatusUpoOpis").InnerText);
-        else if(ndupoemif!=null && ndupoemif.SelectSingleNode("StatusOpis")!=null && ndupoemif.SelectSingleNode("StatusOpis").InnerText!="")
-          myCommand.Parameters.Add("@sStatusOpis",ndupoemif.SelectSingleNode("StatusOpis").InnerText);
+        if(wysylka!=null && wysylka.SelectSingleNode("StatusUpoOpis")!=null && wysylka.SelectSingleNode("StatusUpoOpis").InnerText!="")
+          myCommand.Parameters.Add("@sStatusOpis",wysylka.SelectSingleNode("StatusUpoOpis").InnerText);
+        else if(wysylka!=null && wysylka.SelectSingleNode("StatusOpis")!=null && wysylka.SelectSingleNode("StatusOpis").InnerText!="")
+          myCommand.Parameters.Add("@sStatusOpis",wysylka.SelectSingleNode("StatusOpis").InnerText);
         else
           myCommand.Parameters.Add("@sStatusOpis",DBNull.Value);
 
