@@ -201,10 +201,9 @@ namespace JupiterPro
 			chkTryb.Checked = (tryb_roboczy == "nie");
 
 			// Info
-			Step so_step = new Step();
 			// str_step must be one of the keys added in PrepareWizzard; any other key yields null
 			// and the next line throws.
-			so_step = (Step)h_step[str_step];
+			Step so_step = (Step)h_step[str_step];
 
 			// The step's status becomes status_edeklaracji, which btnAkcja_Click and
 			// btnPokazXML_Click switch on. wizzard_step is needed only to tell apart steps that
@@ -338,7 +337,7 @@ namespace JupiterPro
 			send_status_opis = "";
 
 			string xstr;
-			string tmp;
+			string dane_rozliczenia;
 			string nazwa_cz;
 			string lista = "";
 			string komunikat_single = "We wskazanym rozliczeniu rocznym została znaleziona następująca deklaracja:\n";
@@ -354,8 +353,8 @@ namespace JupiterPro
 
 			try
 			{
-				tmp = PobierzDane("elfina");
-				if (tmp.Length == 0)
+				dane_rozliczenia = PobierzDane("elfina");
+				if (dane_rozliczenia.Length == 0)
 				{
 					MessageBox.Show("Błąd pobierania danych rozliczenia.","Pobieranie danych rozliczenia");
 					return false;
@@ -364,7 +363,7 @@ namespace JupiterPro
 				string xp = "rozl/wizpgqueue/pgref[@name='End']";
 
 				XmlDocument doc = new XmlDocument();
-				doc.LoadXml(tmp);
+				doc.LoadXml(dane_rozliczenia);
 				XmlNode node = doc.SelectSingleNode(xp);
 				XmlNode nr = doc.SelectSingleNode("rozl/@name");
 				int pos = nr.InnerText.IndexOf("seria");
@@ -394,7 +393,7 @@ namespace JupiterPro
 				if (this.nazwa_edeklaracji.Equals("rozliczenie roczne"))
 				{
 					XmlDocument dane = new XmlDocument();
-					dane.LoadXml(tmp);
+					dane.LoadXml(dane_rozliczenia);
 					XmlNodeList xd_list = dane.DocumentElement.SelectSingleNode("rozldecldata").ChildNodes;
 					for (int i = 0; i < xd_list.Count; i++)
 					{
@@ -427,7 +426,7 @@ namespace JupiterPro
 					foreach(DictionaryEntry de in h_ident)
 					{
 
-						xstr = Transform(tmp, (string)de.Value);
+						xstr = Transform(dane_rozliczenia, (string)de.Value);
 
 						if (xstr.Length == 0)
 						{
@@ -465,7 +464,7 @@ namespace JupiterPro
 				}
 				else
 				{
-					xstr = Transform(tmp, plik_xslt);
+					xstr = Transform(dane_rozliczenia, plik_xslt);
 
 					if (xstr.Length == 0)
 					{
@@ -526,8 +525,8 @@ namespace JupiterPro
 			// The text is encoded with the system ANSI code page and then re-encoded as UTF-8, so
 			// only characters that code page can hold reach the signer. The signer receives Base64
 			// of the UTF-8 bytes.
-			byte[] reg = System.Text.Encoding.Default.GetBytes(content);
-			byte[] b_utf = System.Text.Encoding.Convert(System.Text.Encoding.Default, System.Text.Encoding.UTF8, reg);
+			byte[] b_ansi = System.Text.Encoding.Default.GetBytes(content);
+			byte[] b_utf = System.Text.Encoding.Convert(System.Text.Encoding.Default, System.Text.Encoding.UTF8, b_ansi);
 
 			if (!xades.SetXMLToSign(2, "", System.Convert.ToBase64String(b_utf)))
 			{
@@ -1197,10 +1196,10 @@ namespace JupiterPro
 			// fractional part, written with the current culture's decimal separator.
 			TimeSpan timeElapsed = DateTime.UtcNow - new DateTime(1970, 1, 1);
 			double secondsElapsed = timeElapsed.TotalSeconds;
-			string scr = secondsElapsed.ToString();
+			string secondsStr = secondsElapsed.ToString();
 
 			string soapOpenTags =	"<?xml version=\"1.0\" encoding=\"UTF-8\"?><soapenv:Envelope xmlns:soapenv=\"http://www.w3.org/2003/05/soap-envelope\" xmlns:wsa=\"http://www.w3.org/2005/08/addressing\">"+
-				"<soapenv:Header><wsa:To>"+url+"</wsa:To><wsa:MessageID>urn:uuid:"+scr+"</wsa:MessageID><wsa:Action>urn:" + request_method + "</wsa:Action></soapenv:Header>"+
+				"<soapenv:Header><wsa:To>"+url+"</wsa:To><wsa:MessageID>urn:uuid:"+secondsStr+"</wsa:MessageID><wsa:Action>urn:" + request_method + "</wsa:Action></soapenv:Header>"+
 				"<soapenv:Body><ns1:"+request_method+" xmlns:ns1=\""+url+"//xsd\"><ns1:document></ns1:document></ns1:" + request_method + "></soapenv:Body></soapenv:Envelope>";
 
 			StringBuilder docStr = new StringBuilder(soapOpenTags);
@@ -1272,7 +1271,7 @@ namespace JupiterPro
 
 			// Lets through the digits 0 to 9, backspace (8) and the culture's decimal separator.
 			// Several separators can still be typed; IsNumeric rejects them on submit.
-			if (((chInt < 48) || (chInt > 57)) && chInt != (int)8 && ch != DecimalSeparator())
+			if (((chInt < 48) || (chInt > 57)) && chInt != 8 && ch != DecimalSeparator())
 			{
 				return false;
 			}
@@ -1295,8 +1294,7 @@ namespace JupiterPro
 		{
 			try 
 			{        
-				byte[] bytes = new byte [s.Length]; 
-				bytes = System.Text.Encoding.UTF8.GetBytes( s ); 
+				byte[] bytes = System.Text.Encoding.UTF8.GetBytes( s ); 
 				return Convert.ToBase64String( bytes ); 
 			} 
 			catch (Exception ex) 
@@ -1601,9 +1599,7 @@ namespace JupiterPro
 				// The help file is chosen by the year before the context date; a context date in
 				// year N loads rozliczenie_pomoc_(N-1).xml.
 				doc.Load(Application.StartupPath+"\\skrypty\\rozliczenie_pomoc_"+(data_kontekstowa.Year-1)+".xml");
-				XmlNode xn = null;
-
-				xn = doc.SelectSingleNode(xp);
+				XmlNode xn = doc.SelectSingleNode(xp);
 			
 				if (xn != null)
 				{

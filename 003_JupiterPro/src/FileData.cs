@@ -327,8 +327,8 @@ namespace JupiterPro
 
 			// PRODUCT SUBNAME
 			string ExpectedProductSubname=YearContext;
-			byte[] ExpectedProductSubnameBytes=new byte[asc_enc.GetByteCount( ExpectedProductSubname )+1];
-			if( fs.Read( ExpectedProductSubnameBytes, 0, ExpectedProductSubnameBytes.Length )!=ExpectedProductSubnameBytes.Length )
+			byte[] ProductSubnameBytes=new byte[asc_enc.GetByteCount( ExpectedProductSubname )+1];
+			if( fs.Read( ProductSubnameBytes, 0, ProductSubnameBytes.Length )!=ProductSubnameBytes.Length )
 			{
 				fs.Close();
 				fs=null;
@@ -337,7 +337,7 @@ namespace JupiterPro
 				else
 					return false;
 			}
-			if( ExpectedProductSubnameBytes[ExpectedProductSubnameBytes.Length-1]!=0 )
+			if( ProductSubnameBytes[ProductSubnameBytes.Length-1]!=0 )
 			{
 				fs.Close();
 				fs=null;
@@ -346,8 +346,8 @@ namespace JupiterPro
 				else
 					return false;
 			}
-			ProductSubname=asc_enc.GetString( ExpectedProductSubnameBytes, 0, ExpectedProductSubnameBytes.Length-1 );
-			ExpectedProductSubnameBytes=null;
+			ProductSubname=asc_enc.GetString( ProductSubnameBytes, 0, ProductSubnameBytes.Length-1 );
+			ProductSubnameBytes=null;
 			if( ProductSubname.CompareTo( ExpectedProductSubname )!=0 )
 			{
 				fs.Close();
@@ -360,8 +360,8 @@ namespace JupiterPro
 
 			// FILE TYPE
 			string ExpectedFileType=TrybContext;
-			byte[] ExpectedFileTypeBytes=new byte[asc_enc.GetByteCount( ExpectedFileType )+1];
-			if( fs.Read( ExpectedFileTypeBytes, 0, ExpectedFileTypeBytes.Length )!=ExpectedFileTypeBytes.Length )
+			byte[] FileTypeBytes=new byte[asc_enc.GetByteCount( ExpectedFileType )+1];
+			if( fs.Read( FileTypeBytes, 0, FileTypeBytes.Length )!=FileTypeBytes.Length )
 			{
 				fs.Close();
 				fs=null;
@@ -370,7 +370,7 @@ namespace JupiterPro
 				else
 					return false;
 			}
-            if( ExpectedFileTypeBytes[ExpectedFileTypeBytes.Length-1]!=0 )
+            if( FileTypeBytes[FileTypeBytes.Length-1]!=0 )
 			{
 				fs.Close();
 				fs=null;
@@ -379,8 +379,8 @@ namespace JupiterPro
 				else
 					return false;
 			}
-            FileType=asc_enc.GetString( ExpectedFileTypeBytes, 0, ExpectedFileTypeBytes.Length-1 );
-            ExpectedFileTypeBytes=null;
+            FileType=asc_enc.GetString( FileTypeBytes, 0, FileTypeBytes.Length-1 );
+            FileTypeBytes=null;
             if (FileType.CompareTo( ExpectedFileType )!=0) 
 			{
 				fs.Close();
@@ -876,9 +876,9 @@ namespace JupiterPro
 						XmlElement tm_el;
 						XmlElement tm_el1;
                         XmlAttribute tm_at;
-						XmlElement pub_m_srt=PublicHeader.DocumentElement;
+						XmlElement pub_root=PublicHeader.DocumentElement;
 
-						tm_el1=(XmlElement) pub_m_srt.AppendChild( PublicHeader.CreateElement("Product") );
+						tm_el1=(XmlElement) pub_root.AppendChild( PublicHeader.CreateElement("Product") );
 						tm_el1.AppendChild( PublicHeader.CreateElement("FullName") ).InnerText=FullProductName;
 						tm_el=(XmlElement) tm_el1.AppendChild( PublicHeader.CreateElement("Version") );
 						tm_el.InnerText=ProductVersion;
@@ -886,12 +886,12 @@ namespace JupiterPro
 						tm_el.Attributes.SetNamedItem( tm_at );
 						tm_at.InnerText=InterfaceVersion;
 
-						tm_el1=(XmlElement) pub_m_srt.AppendChild( PublicHeader.CreateElement("Motor") );
+						tm_el1=(XmlElement) pub_root.AppendChild( PublicHeader.CreateElement("Motor") );
 						tm_at=PublicHeader.CreateAttribute("Version");
 						tm_el1.Attributes.SetNamedItem( tm_at );
 						tm_at.InnerText=MotorVersion;
 
-						tm_el1=(XmlElement) pub_m_srt.AppendChild( PublicHeader.CreateElement("Script") );
+						tm_el1=(XmlElement) pub_root.AppendChild( PublicHeader.CreateElement("Script") );
 						tm_at=PublicHeader.CreateAttribute("Version");
 						tm_el1.Attributes.SetNamedItem( tm_at );
 						tm_at.InnerText=ScriptVersion;
@@ -904,7 +904,7 @@ namespace JupiterPro
                         IsPasswordProtected= password != null;
 						if( IsPasswordProtected )
 						{
-							tm_el1=(XmlElement) pub_m_srt.AppendChild( PublicHeader.CreateElement("Data") );
+							tm_el1=(XmlElement) pub_root.AppendChild( PublicHeader.CreateElement("Data") );
 							tm_at=PublicHeader.CreateAttribute("Password");
 							tm_el1.Attributes.SetNamedItem( tm_at );
 							tm_at.InnerText="true";

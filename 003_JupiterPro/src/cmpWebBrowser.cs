@@ -274,7 +274,7 @@ namespace JupiterPro
 		private string FirmaXML(int id)
 		{
 			string dane_xml =@"<?xml version=""1.0""?>";
-			string query_osoby = "Select firma.NazwaSkrócona, firma.Nazwa, firma.NIP, firma.Regon, "+
+			string query_firmy = "Select firma.NazwaSkrócona, firma.Nazwa, firma.NIP, firma.Regon, "+
 				"firma.Ulica, firma.Dom, firma.Lokal, firma.KodPocztowy, firma.Miejscowość, firma.Poczta, "+
 				"firma.Powiat, firma.Gmina, firma.Województwo, firma.Kraj, firma.Telefon, firma.Faks, "+
 				"firma.Email, firma.NazwaUS, firma.Komentarz, "+
@@ -292,7 +292,7 @@ namespace JupiterPro
 			{
 				SqlCommand cmd = new SqlCommand();
 				cmd.Connection = conn;
-				cmd.CommandText = query_osoby;
+				cmd.CommandText = query_firmy;
 				System.Xml.XmlReader reader = cmd.ExecuteXmlReader();
 				while (reader.Read()) 
 				{
