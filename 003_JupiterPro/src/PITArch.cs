@@ -53,14 +53,12 @@ namespace JupiterPro
 
                 xmlPIT_39.Load(currFile);
 
-                XmlNode nodeRoot = null;
                 // Throws a NullReferenceException on the next line when the file has no
                 // znp/blankHistory/blankForms node.
-                nodeRoot = xmlPIT_39.SelectSingleNode("znp/blankHistory/blankForms");
-                XmlNode nodeBlanks = null;
+                XmlNode nodeRoot = xmlPIT_39.SelectSingleNode("znp/blankHistory/blankForms");
                 // Only the last saved form set is read. Earlier entries in the history are
                 // ignored.
-                nodeBlanks = nodeRoot.LastChild;
+                XmlNode nodeBlanks = nodeRoot.LastChild;
                 XmlNode node1;
                 XmlNode node2;
                 XmlNode node3;
@@ -464,7 +462,7 @@ namespace JupiterPro
             int i = 0;
             // Enumerates every child of eksport/firmy. The cast to XmlElement throws on a comment
             // node, and a missing firmy node throws too.
-            foreach (XmlElement node in MFDoc.SelectSingleNode("eksport/firmy"))
+            foreach (XmlElement node in nodeRoot)
             {
                 i++;
                 pozycja = new ListViewItem();
@@ -523,10 +521,9 @@ namespace JupiterPro
         /// </summary>
         public string GetDaneMF(string var)
         {
-            XmlNode node = null;
             // An unknown key makes mapa[var] null, which gives an empty attribute test. That
             // matches only elements whose nazwa attribute is empty.
-            node = MFDoc.SelectSingleNode("eksport/dane/wielkosc[@nazwa='"+ mapa[var] + "'] | eksport/firmy/firma[position()='"+nr_firmy+"']/wielkosc[@nazwa='" + mapa[var] + "']");
+            XmlNode node = MFDoc.SelectSingleNode("eksport/dane/wielkosc[@nazwa='"+ mapa[var] + "'] | eksport/firmy/firma[position()='"+nr_firmy+"']/wielkosc[@nazwa='" + mapa[var] + "']");
             if (node != null)
                 return node.InnerText;
             else
@@ -537,7 +534,7 @@ namespace JupiterPro
         /// </summary>
         public string GetDane(string sid)
         {
-            return ((string)dane[sid]);
+            return dane[sid];
         }
         /// <summary>
         /// Builds one "key:value" line per entry, for diagnostics. StringDictionary keeps keys
@@ -545,30 +542,30 @@ namespace JupiterPro
         /// </summary>
         public string ShowDane()
         {
-            string test = "";
+            string wynik = "";
             foreach (DictionaryEntry de in dane)
             {
-                test += de.Key + ":" + de.Value + "\n";
+                wynik += de.Key + ":" + de.Value + "\n";
             }
 
-            return test;
+            return wynik;
         }
         /// <summary>
         /// Returns the text of the first non-null node, or "" when all three are null. An empty
         /// first node still wins over later ones.
         /// </summary>
-        public static string Czytaj(XmlNode temp1, XmlNode temp2, XmlNode temp3)
+        public static string Czytaj(XmlNode wezel1, XmlNode wezel2, XmlNode wezel3)
         {
-            string test = "";
-            if (temp1 != null)
-                test = temp1.InnerText;
+            string wynik = "";
+            if (wezel1 != null)
+                wynik = wezel1.InnerText;
             else
-                if (temp2 != null)
-                    test = temp2.InnerText;
+                if (wezel2 != null)
+                    wynik = wezel2.InnerText;
                 else
-                    if (temp3 != null)
-                        test = temp3.InnerText;
-            return test;
+                    if (wezel3 != null)
+                        wynik = wezel3.InnerText;
+            return wynik;
         }
     }
 }

@@ -93,8 +93,8 @@ namespace JupiterPro
 		public void Init()
 		{
 			int idKlienta = -1;
-			int idFirta = -1;
-			string skryptowa = "";
+			int idFirmy = -1;
+			string nazwaSkryptu = "";
 
 			this.Cursor = Cursors.WaitCursor;
 			arch = null;
@@ -131,9 +131,9 @@ namespace JupiterPro
 						nazwaRozl = sqlReader.GetString(1);
 						iSkryptVer = sqlReader.GetString(2).Trim();
 						idKlienta = sqlReader.GetInt32(3);
-						skryptowa = sqlReader.GetString(4);
+						nazwaSkryptu = sqlReader.GetString(4);
 						this.idRok = sqlReader.GetInt32(5).ToString();
-						if(!sqlReader.IsDBNull(6)) idFirta = sqlReader.GetInt32(6);
+						if(!sqlReader.IsDBNull(6)) idFirmy = sqlReader.GetInt32(6);
 					}
 				}
 				catch(SqlException exSql)
@@ -146,10 +146,10 @@ namespace JupiterPro
 						sqlReader.Close();
 				}
 				this.idKlienta = idKlienta;
-				this.idFirmy = idFirta;
+				this.idFirmy = idFirmy;
 				// scriptpass must hold the year as a key. Years outside the table make this lookup
 				// fail before the engine starts.
-				axMotorX1.InitByFile(Application.StartupPath+"\\"+skryptowa+this.idRok+".dat",scriptpass[this.idRok].ToString(), MainFrame.wizard,Application.StartupPath+"\\emf"+this.idRok,"");
+				axMotorX1.InitByFile(Application.StartupPath+"\\"+nazwaSkryptu+this.idRok+".dat",scriptpass[this.idRok].ToString(), MainFrame.wizard,Application.StartupPath+"\\emf"+this.idRok,"");
 				axMotorX1.SetWizardPagesReadOnly(false);
 				axMotorX1.SetActiveForms(true);
 				axMotorX1.OpenUserData(SaveDataXML);
@@ -470,8 +470,7 @@ namespace JupiterPro
 						// Help texts come from a per-year XML file next to the program. Only
 						// entries with non-empty text open a window.
 						doc.Load(Application.StartupPath+"\\rozliczenie_pomoc_"+this.idRok+".xml");
-						XmlNode node = null;
-						node = doc.SelectSingleNode("//komunikaty/komunikat[(@id='"+e.a_s4+"')]");
+						XmlNode node = doc.SelectSingleNode("//komunikaty/komunikat[(@id='"+e.a_s4+"')]");
 						if(node!=null)
 						{
 							if(node.InnerText!="")
@@ -773,10 +772,8 @@ namespace JupiterPro
 						// source settlement. If that settlement has no exported rows yet, it is
 						// opened in a hidden form as year 2003 and saved through SaveMotor1, so
 						// its tDaneRozliczenia rows exist before they are loaded below.
-						string test = idArch;
-						if(test!="")
+						if(idArch!="")
 						{
-							idArch = test;
 							if(CheckArchExport(idArch)==false)
 							{
 								Rozliczenie r = new Rozliczenie();
@@ -830,10 +827,8 @@ namespace JupiterPro
 					}
 				else if(e.a_sExVar =="y04" || e.a_sExVar =="y05" || e.a_sExVar =="y06" || e.a_sExVar =="y07")
 					{
-						string test = idArch;
-						if(test!="")
+						if(idArch!="")
 						{
-							idArch = test;
 							arch_new = new DaneRozliczenia();
 							try
 							{
@@ -1065,7 +1060,7 @@ namespace JupiterPro
 				catch(SqlException exSql)
 				{
 					// Nothing is saved, and the data stays modified.
-					DBAccess.Wspolne.HandleException((Exception)exSql);
+					DBAccess.Wspolne.HandleException(exSql);
 					return;
 				}
 				// Exported values are written after the main row, because they need the settlement
@@ -1133,7 +1128,7 @@ namespace JupiterPro
 				}
 				catch(SqlException exSql)
 				{
-					DBAccess.Wspolne.HandleException((Exception)exSql);
+					DBAccess.Wspolne.HandleException(exSql);
 				}
 				ExportXML2db(conn,Convert.ToInt32(this.idRozlicz));
 			}
@@ -1155,13 +1150,11 @@ namespace JupiterPro
 				doc = new XmlDocument();
 				doc.XmlResolver = null;
 				doc.LoadXml(xmlExport);
-				XmlNode node = null;
-				node = doc.SelectSingleNode("Export");
+				XmlNode node = doc.SelectSingleNode("Export");
 				foreach (XmlElement var in node.SelectNodes("var")) 
 				{
 					string name = var.Attributes["name"].Value;              
 					char type = var.Attributes["type"].Value[0];
-					string stype= var.Attributes["type"].Value;
 					string val = var.InnerText;
 					object i_val=DBNull.Value;
 					object s_val=DBNull.Value;
@@ -1182,8 +1175,7 @@ namespace JupiterPro
 							{
 								if(val != "")
 								{
-									int temp = int.Parse(val);
-									i_val = temp;
+									i_val = int.Parse(val);
 								}
 							}
 							else
@@ -1345,11 +1337,11 @@ namespace JupiterPro
 				sqlCmd.Parameters.AddWithValue("@rok", (object)rok ?? DBNull.Value);
 				sqlReader = sqlCmd.ExecuteReader();
 				
-				bool flaga = false;
+				bool znaleziono = false;
 				WybierzRozliczenie wybierz = new WybierzRozliczenie();
 				while(sqlReader.Read())
 				{
-					flaga = true;
+					znaleziono = true;
 					ListViewItem lvi = new ListViewItem();
 					lvi.Tag = sqlReader.GetInt32(0);
 					lvi.Text = sqlReader.GetString(1);
@@ -1357,7 +1349,7 @@ namespace JupiterPro
 					wybierz.listView1.Items.Add(lvi);
 				}
 				// Returns the id picked in the dialog, or an empty string when nothing matched.
-				if(!flaga) return "";
+				if(!znaleziono) return "";
 				wybierz.label1.Text=str;
 				using(wybierz) wybierz.ShowDialog();
 				return wybierz.id_zrodla;

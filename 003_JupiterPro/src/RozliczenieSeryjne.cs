@@ -261,14 +261,14 @@ namespace JupiterPro
 			// The inner query picks, for each client, the newest data_modyfikacji among returns
 			// that pass the filter. The join then takes the rows with that timestamp. Two rows
 			// with the same timestamp would both be listed.
-			string sVistaVersion = @"select a.id, a.sImie, a.sNazwisko, a.data_modyfikacji, a.wizzard from
+			string strSql = @"select a.id, a.sImie, a.sNazwisko, a.data_modyfikacji, a.wizzard from
 				( select id_klient, max(data_modyfikacji) as maxdata from vRozliczenia " +
 				sFilter + @" group by id_klient) as b inner join vRozliczenia as a on 
 				a.id_klient = b.id_klient and a.data_modyfikacji = b.maxdata  order by a.wizzard";
 
 			try
 			{
-				comm.CommandText = sVistaVersion;
+				comm.CommandText = strSql;
 				comm.Connection = conn;
 				dr = comm.ExecuteReader();
 				while(dr.Read())
@@ -542,8 +542,7 @@ namespace JupiterPro
 				XmlDocument xmlDoc = new XmlDocument();
 				xmlDoc.LoadXml(export);
 
-				XmlNode xn = null;
-				xn = xmlDoc.SelectSingleNode("Export");
+				XmlNode xn = xmlDoc.SelectSingleNode("Export");
 				foreach (XmlElement var in xn.SelectNodes("var")) 
 				{
 					string sNazwa = var.Attributes["name"].Value;
@@ -563,8 +562,7 @@ namespace JupiterPro
 						else if(cTyp =='i' || cTyp =='I')
 						{
 							if(sWartosc != "")
-							{int i = Int32.Parse(sWartosc);
-								s_wartoscINT = i.ToString();}
+							{s_wartoscINT = Int32.Parse(sWartosc).ToString();}
 						}
 						else
 							s_wartoscTXT = "'" + sWartosc.Replace("'","''") + "'";
@@ -1019,7 +1017,7 @@ namespace JupiterPro
 		public bool PobierzFinansowe(int id_klient, int id_firmy, int id_rodzaju, int rok)
 		{
 			string kod = "";
-			string dXYZ = "";
+			string wartosc = "";
 			string okres_od = "";
 			string okres_do = "";
 			sdDaneFinansowe.Clear();
@@ -1048,12 +1046,12 @@ namespace JupiterPro
 				while(dr.Read())
 				{
 					kod = dr.GetString(0);
-					dXYZ = dr.GetString(1);
+					wartosc = dr.GetString(1);
 					okres_od = dr.GetString(2);
 					okres_do = dr.GetString(3);
 					// StringDictionary.Add throws on a key that is already there. The stored
 					// procedure therefore has to return each code only once.
-					sdDaneFinansowe.Add(kod, dXYZ);
+					sdDaneFinansowe.Add(kod, wartosc);
 				}
 				// okres_od and okres_do come from the last row read. When there are no rows, they
 				// are stored as empty strings.
@@ -1564,7 +1562,7 @@ namespace JupiterPro
 
 			// Key value 46 is the Delete key. It removes the selected clients from the batch only;
 			// no database rows are touched.
-			if(i==46)
+			if(i==(int)Keys.Delete)
 			{
 				foreach(ListViewItem item in this.lstOsoby.SelectedItems)
 				{
@@ -1579,10 +1577,10 @@ namespace JupiterPro
 
 		private void lstOsoby_ColumnClick(object sender, System.Windows.Forms.ColumnClickEventArgs e)
 		{
-			// Sprawdzenie, czy klikniêta kolumna jest aktualnie posortowana
+			// Sprawdzenie, czy kliknięta kolumna jest aktualnie posortowana
 			if (e.Column == lvwColumnSorter.SortColumn)
 			{
-				// Odwrócenie wartoœci, je¿eli kolumna jest ju¿ posortowana
+				// Odwrócenie wartości, jeżeli kolumna jest już posortowana
 				if (lvwColumnSorter.Order == System.Windows.Forms.SortOrder.Ascending)
 					lvwColumnSorter.Order = System.Windows.Forms.SortOrder.Descending;
 				else
@@ -1590,7 +1588,7 @@ namespace JupiterPro
 			}
 			else
 			{
-				// Wykonanie sortowania dla nowej kolumny, po wybraniu przez u¿ytkownika nowej kolumny, do sortowania.
+				// Wykonanie sortowania dla nowej kolumny, po wybraniu przez użytkownika nowej kolumny, do sortowania.
 				lvwColumnSorter.SortColumn = e.Column;
 				lvwColumnSorter.Order = System.Windows.Forms.SortOrder.Ascending;
 			}
