@@ -51,7 +51,7 @@ namespace JupiterPro
             System.Data.SqlClient.SqlConnection cn;
             string rodz="";
             string war="";
-            string wka="";
+            string nazwa="";
 
             cn = Wspolne.GetConnection();
             if (cn == null)
@@ -60,11 +60,10 @@ namespace JupiterPro
 
             try
             {
-                string komenda="";
 
                 // The id goes through Convert.ToInt32 before being joined into the query, so only
                 // an integer reaches the SQL text.
-                komenda = "SELECT c_typ,s_nazwa,s_wartosc,cast(i_wartosc as varchar(100)) i,cast(m_wartosc as varchar(100)) m FROM tDaneRozliczenia where id_rozl="
+                string komenda = "SELECT c_typ,s_nazwa,s_wartosc,cast(i_wartosc as varchar(100)) i,cast(m_wartosc as varchar(100)) m FROM tDaneRozliczenia where id_rozl="
                        + Convert.ToInt32(id_rozl);
 
                 cmd = new SqlCommand(komenda, cn);
@@ -75,7 +74,7 @@ namespace JupiterPro
                 while (odczyt.Read())
                 {
                   // A NULL s_nazwa or c_typ throws here, because GetString does not accept DBNull.
-                  wka = odczyt.GetString(1);
+                  nazwa = odczyt.GetString(1);
                   rodz = odczyt.GetString(0);
                   rodz = rodz.Trim().ToLower();
                   // If the type is not t, i or m, war keeps its value from the previous row.
@@ -109,9 +108,9 @@ namespace JupiterPro
                    { war=""; }
                    // The first row for a name wins and later duplicates are ignored.
                    // StringDictionary keys are not case-sensitive.
-                   if (!sdDane.ContainsKey(wka))
+                   if (!sdDane.ContainsKey(nazwa))
                    {
-                      sdDane.Add(wka,war);
+                      sdDane.Add(nazwa,war);
                    }
 
                    }
@@ -249,19 +248,19 @@ namespace JupiterPro
             // below throws NullReferenceException.
             System.Xml.XmlNode n = MFDoc.SelectSingleNode("eksport/firmy");
             JupiterPro.WybierzMF wMF = new JupiterPro.WybierzMF();
-            System.Windows.Forms.ListViewItem i;
+            System.Windows.Forms.ListViewItem lvi;
             int licznik = 0;
 
             // The cast to XmlElement throws if firmy holds text or comment nodes. A company
             // without a nazwa or rodzaj wielkosc throws as well.
-            foreach (System.Xml.XmlElement dalej in n)
+            foreach (System.Xml.XmlElement firma in n)
             {
               licznik += 1;
-              i = new System.Windows.Forms.ListViewItem();
-              i.Tag = licznik;
-              i.Text = dalej.SelectSingleNode("wielkosc[@nazwa='nazwa']").InnerText;
-              i.SubItems.Add(dalej.SelectSingleNode("wielkosc[@nazwa='rodzaj działalności']").InnerText);
-              wMF.listView1.Items.Add(i);
+              lvi = new System.Windows.Forms.ListViewItem();
+              lvi.Tag = licznik;
+              lvi.Text = firma.SelectSingleNode("wielkosc[@nazwa='nazwa']").InnerText;
+              lvi.SubItems.Add(firma.SelectSingleNode("wielkosc[@nazwa='rodzaj działalności']").InnerText);
+              wMF.listView1.Items.Add(lvi);
               // Reselects the company picked last time. For example, nr_firmy 3 selects list item
               // index 2.
               if (licznik == nr_firmy)
@@ -312,11 +311,10 @@ namespace JupiterPro
         public string GetDaneMF(string var)
         {
 
-            System.Xml.XmlNode node = null;
             // The union returns the first match in document order, either from the shared dane
             // values or from the chosen company. With nr_firmy 0, the company branch matches
             // nothing. An unmapped key gives nazwa='' and so returns "".
-            node = MFDoc.SelectSingleNode("eksport/dane/wielkosc[@nazwa='" + mapa[var] + "'] | eksport/firmy/firma[position()='" + nr_firmy + "']/wielkosc[@nazwa='"+ mapa[var] + "']");
+            System.Xml.XmlNode node = MFDoc.SelectSingleNode("eksport/dane/wielkosc[@nazwa='" + mapa[var] + "'] | eksport/firmy/firma[position()='" + nr_firmy + "']/wielkosc[@nazwa='"+ mapa[var] + "']");
 
             if (node != null)
             {

@@ -548,14 +548,14 @@ namespace JupiterPro
                 }
 
                 //We have the maximum size, so create the column 
-                DataGridTextBoxColumn newgridstyle = new DataGridTextBoxColumn();
-                newgridstyle.MappingName = myColumn.ColumnName;
-                newgridstyle.HeaderText = myColumn.ColumnName;
+                DataGridTextBoxColumn newColumnStyle = new DataGridTextBoxColumn();
+                newColumnStyle.MappingName = myColumn.ColumnName;
+                newColumnStyle.HeaderText = myColumn.ColumnName;
                 // Adds 5 pixels to the widest measured text so the content is not clipped.
-                newgridstyle.Width = maxwidth+5;  //5 pixel padding 
+                newColumnStyle.Width = maxwidth+5;  //5 pixel padding 
                 
                 //Add columns to TableStyle 
-                newGridStyle.GridColumnStyles.Add(newgridstyle);
+                newGridStyle.GridColumnStyles.Add(newColumnStyle);
             }
 
             grid.TableStyles.Add(newGridStyle);

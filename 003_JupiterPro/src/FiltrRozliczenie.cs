@@ -795,10 +795,10 @@ namespace JupiterPro
                 // most 730 days, and ends in the same year as it starts or the next one. For
                 // example, 2016-03-01 to 2017-02-28 gives 364 days and a year difference of 1, so
                 // it becomes "2016-03-01-2017-02-28" with code DD.
-                int rokOd = dt_out_do.Year - dt_out_od.Year;
-                int dnin = (dt_out_do - dt_out_od).Days;
+                int roznicaLat = dt_out_do.Year - dt_out_od.Year;
+                int liczbaDni = (dt_out_do - dt_out_od).Days;
 
-                if (dnin >= 0 && dnin <= 730 && rokOd >= 0 && rokOd <= 1)
+                if (liczbaDni >= 0 && liczbaDni <= 730 && roznicaLat >= 0 && roznicaLat <= 1)
                 {
                     nazwa_okresu = dt_out_od.ToString("yyyy-MM-dd") + "-" + dt_out_do.ToString("yyyy-MM-dd");
                     kod_okresu = "DD";

@@ -21,7 +21,7 @@ namespace JupiterPro
 		protected string lista = "";
 		protected string akcja = "";
 		private DataRow wiersz;             // wiersz danych rozliczenia
-		private DataTable dt = new DataTable();    // generyczna postaæ danych powi¹zanych z rozliczeniem
+		private DataTable dt = new DataTable();    // generyczna postać danych powiązanych z rozliczeniem
 		private DataColumn column; 
 		public string idRok = "2004";
 		private System.Windows.Forms.Panel panel1;
@@ -195,7 +195,7 @@ namespace JupiterPro
 				result = klient.sPoczta;
 			}
 			else
-				if(dt.Columns.Contains(e.a_s3))  // sprawdz czy dana jest wœród kolumn danych finansowych
+				if(dt.Columns.Contains(e.a_s3))  // sprawdz czy dana jest wśród kolumn danych finansowych
 			{
 				// A DBNull cell converts to an empty string here.
 				result = wiersz[e.a_s3].ToString();
@@ -335,7 +335,7 @@ namespace JupiterPro
 		private void btnGeneruj_Click(object sender, System.EventArgs e)
 		{
 			GetDaneFinansowe();
-			int			i_1,licznik = 0;
+			int			idRozlicz,licznik = 0;
 			progressBar1.Minimum = 0;
 			// Maximum is the number of client rows, so the last Value set equals Maximum.
 			progressBar1.Maximum = dt.Rows.Count;
@@ -346,7 +346,7 @@ namespace JupiterPro
 				{
 					// klient and wiersz are set before the engine is initialised or reset, so any
 					// import callback for this pass reads this client's data.
-					klient = new KlientData(Convert.ToInt32(Convert.ToInt32(w["id_klienta"])));
+					klient = new KlientData(Convert.ToInt32(w["id_klienta"]));
 					licznik++;
 					wiersz = w;
 					// utwórz skrypt
@@ -365,10 +365,10 @@ namespace JupiterPro
 					if(akcja == "generuj" | akcja=="generuj_drukuj")
 					{
 						// zapisz rozliczenie i dane do niego
-						i_1 = SaveRozliczenie(Convert.ToInt32(w["id_klienta"]));
+						idRozlicz = SaveRozliczenie(Convert.ToInt32(w["id_klienta"]));
 						// -1: nothing was saved, so there is no settlement to hold the data.
-						if(i_1 != -1)
-							SaveDaneRozliczenia(i_1,wiersz);
+						if(idRozlicz != -1)
+							SaveDaneRozliczenia(idRozlicz,wiersz);
 					}
 					if(akcja == "generuj_drukuj")
 						axMotorX1.Print(); 
@@ -396,7 +396,7 @@ namespace JupiterPro
 		
 		public int	SaveRozliczenie(int idKlient)
 		{
-			string     sqlRozliczenie,sVer;
+			string     xmlRozliczenie,sVer;
 			SqlConnection myConnection;
 			SqlCommand myCommand;
 			SqlParameter sqlParameter; 
@@ -406,7 +406,7 @@ namespace JupiterPro
 			// when the procedure fails. On success it returns the new settlement id from @idout.
 			if(axMotorX1.SaveUserData()!=0)
 			{
-				sqlRozliczenie = axMotorX1.GetUserData(); 
+				xmlRozliczenie = axMotorX1.GetUserData(); 
 				myConnection = Wspolne.GetConnection();
 				if(myConnection==null)
 				{
@@ -435,11 +435,10 @@ namespace JupiterPro
 					sqlParameter = myCommand.Parameters.Add("@snazwa",System.Data.SqlDbType.VarChar) ;
 					sqlParameter.Value = "rozliczenie seryjne";    
 					sqlParameter = myCommand.Parameters.Add("@tdane",System.Data.SqlDbType.Text) ;  
-					sqlParameter.Value = sqlRozliczenie;    
+					sqlParameter.Value = xmlRozliczenie;    
 					sqlParameter = myCommand.Parameters.Add("@idout",System.Data.SqlDbType.Int); 
 					sqlParameter.Direction = ParameterDirection.Output;
 					myCommand.ExecuteNonQuery();
-					Int32 blokid = (Int32)sqlParameter.Value;
 					return (Int32)sqlParameter.Value;
 				}
 				catch(SqlException se)
@@ -510,7 +509,7 @@ namespace JupiterPro
 		// sWartosc (t,i,m),iWartosc,mWartosc
 		public bool SaveDaneRozliczenia(int idRozlicz,DataRow wiersz)
 		{
-			string sql="",s="",iwartosc,twartosc,mwartosc,type;
+			string sql="",nazwaPola="",iwartosc,twartosc,mwartosc,type;
 			char charType='t';
 
 			SqlConnection myConnection = Wspolne.GetConnection();
@@ -523,15 +522,15 @@ namespace JupiterPro
 			sql = "delete from tDaneRozliczenia where id_rozl=" + idRozlicz + " ;";  // kasuj wczesniejsze
 			for(int x=0;x<dt.Columns.Count;x++)
 			{
-				iwartosc = "null"; twartosc = "null"; mwartosc = "null";  // defaultowe wartoœci pól
+				iwartosc = "null"; twartosc = "null"; mwartosc = "null";  // defaultowe wartości pól
 				column = dt.Columns[x];
-				s = column.ColumnName;  // nazwa  
+				nazwaPola = column.ColumnName;  // nazwa  
 				// Every column of dt is created by name only, which makes it a string column. Such
 				// a column takes the text branch and is stored with type 't'.
 				type = column.DataType.ToString(); // typ
 
 				string value = wiersz[x].ToString();
-				if(value != null)   // wartoœæ pola
+				if(value != null)   // wartość pola
 				{   
 					// Decimal maps to money ('m') and Int16 maps to int ('i'). Everything else is
 					// stored as quoted text ('t'). An empty decimal or int leaves its value column
@@ -556,14 +555,14 @@ namespace JupiterPro
 						else
 						{
 							// Single quotes are doubled so the text stays one SQL literal.
-							value = "'" + value.Replace("'","''") + "'";    // dla bool i pozosta³ych
+							value = "'" + value.Replace("'","''") + "'";    // dla bool i pozostałych
 							twartosc = value;
 							charType = 't';
 						}
 				}
 
 				sql = sql + "INSERT INTO tDaneRozliczenia (id_rozl,s_nazwa,c_typ,s_wartosc,i_wartosc,m_wartosc)" +
-					" VALUES ("+ idRozlicz + ",'" + s.Replace("'","''") + "','" + charType + "'," + twartosc + "," +
+					" VALUES ("+ idRozlicz + ",'" + nazwaPola.Replace("'","''") + "','" + charType + "'," + twartosc + "," +
 					iwartosc + "," + mwartosc + "); ";
 				}
 				SqlCommand myCommand = null;
@@ -621,12 +620,12 @@ namespace JupiterPro
 		}
 		#endregion
 
-		// szczegó³owe pobranie danych pozafinansowych
+		// szczegółowe pobranie danych pozafinansowych
 	    private void GetDaneFinansowe()
         {
 			string     sql,type;
 			int			idklient;
-			string			value = "",s;
+			string			value = "",nazwaPola;
 			int		last = -1;
 
 			SqlConnection sqlConnection; 
@@ -665,7 +664,7 @@ namespace JupiterPro
 				while(sqlDataReader.Read())
 				{
 					idklient = sqlDataReader.GetInt32(0);   // id klienta
-					s = sqlDataReader.GetString(1);  // nazwa pola danych
+					nazwaPola = sqlDataReader.GetString(1);  // nazwa pola danych
 					type = sqlDataReader.GetString(2).Trim().ToLower();  // typ pola danych
 
 					switch(type)
@@ -696,9 +695,9 @@ namespace JupiterPro
 					// The column set is the union of field names over all clients. A client
 					// without a given field keeps DBNull there, which the import callback turns
 					// into an empty string.
-					if(!dt.Columns.Contains(s))   // jezeli pole nie istnieje w datatable to je dodaj
+					if(!dt.Columns.Contains(nazwaPola))   // jezeli pole nie istnieje w datatable to je dodaj
 					{
-						dt.Columns.Add(s);
+						dt.Columns.Add(nazwaPola);
 					}
 
 					// Rows are pivoted to one DataRow per client, and a new row starts whenever
@@ -712,11 +711,11 @@ namespace JupiterPro
 						last=idklient;
 						wiersz = dt.NewRow();
 						wiersz["id_klienta"]=idklient;
-						wiersz[s] = value; // ustaw wartoœci wiersza
+						wiersz[nazwaPola] = value; // ustaw wartości wiersza
 					}
 					else						// ta sama pozycja wiersza
 					{
-						wiersz[s] = value;
+						wiersz[nazwaPola] = value;
 					}
 				}
 

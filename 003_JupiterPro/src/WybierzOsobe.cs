@@ -200,11 +200,11 @@ namespace JupiterPro
 			{
 				// The id is read before GetDbList, because clearing the items discards the
 				// selection.
-				int lastSelectionIndex = (int)(this.listView1.SelectedItems[0].Tag);
+				int lastSelectionId = (int)(this.listView1.SelectedItems[0].Tag);
 				this.GetDbList();
 				foreach (ListViewItem lvi in listView1.Items)
 				{
-					if ((int)(lvi.Tag)==lastSelectionIndex)
+					if ((int)(lvi.Tag)==lastSelectionId)
 					{
 						lvi.Selected=true;
 					}
