@@ -561,8 +561,7 @@ namespace DBAccess
                 }
                 else
                 {
-                    Logowanie login = null;
-                    login = new Logowanie();
+                    Logowanie login = new Logowanie();
 
                     login.textBox1.Text = llogin;
                     DialogResult result = login.ShowDialog();
