@@ -652,7 +652,8 @@ namespace JupiterPro
         /// <param name="id"></param>
         public void KlientChanged(int id)
         {
-            // An id of -1 clears the return list and the details for the person.
+            // An id of -1 clears the return list and the details for the person. The refilled
+            // list has no return selected, so the return pane is cleared too.
             this.klient.Id = id;
             this.cmpListaRozliczen.IdKlienta = id;
             this.cmpListaRozliczen.GetDbList();
@@ -660,6 +661,7 @@ namespace JupiterPro
             this.cmpListaRozliczen.ResetFilter();
             this.cmpListaKlientow.SetMenus();
             cmpWebBrowser2.ShowOsobaDetails(id);
+            RozliczenieChanged(-1, -1);
         }//KlientChanged
 
         /// <summary>
@@ -668,7 +670,8 @@ namespace JupiterPro
         /// <param name="id"></param>
         public void FirmaChanged(int id)
         {
-            // An id of -1 clears the return list and the details for the company.
+            // An id of -1 clears the return list and the details for the company. The refilled
+            // list has no return selected, so the return pane is cleared too.
             this.firma.Id = id;
             this.cmpListaRozliczen.IdFirmy = id;
             this.cmpListaRozliczen.GetDbList();
@@ -676,6 +679,7 @@ namespace JupiterPro
             this.cmpListaRozliczen.ResetFilter();
             this.cmpListaFirm.SetMenus();
             cmpWebBrowser2.ShowFirmaDetails(id);
+            RozliczenieChanged(-1, -1);
         }//FirmaChanged
 
         /// <summary>
@@ -1644,15 +1648,16 @@ namespace JupiterPro
         /// </summary>
         private void PokazOsoby(object sender, System.EventArgs e)
         {
-            // This toggles the view. A second click restores the default layout and reselects the
-            // main declaration type. The ColumnClickEventArgs only fills the EventArgs slot; the
-            // handler ignores it.
+            // This toggles the view. A second click restores the default layout, reselects the
+            // main declaration type and shows its list as choosing the type does. The
+            // ColumnClickEventArgs only fills the EventArgs slot; the handlers ignore it.
             if (((MenuItem)sender).Checked)
             {
                 SetDefaultView();
                 ((MenuItem)sender).Checked = false;
                 ColumnClickEventArgs drugi = new ColumnClickEventArgs(0);
                 lvRodzajlRozliczen_Click(this, drugi);
+                lvRodzajlRozliczen_SelectedIndexChanged(this, drugi);
             }
             else
             {
@@ -1689,6 +1694,7 @@ namespace JupiterPro
                 ((MenuItem)sender).Checked = false;
                 ColumnClickEventArgs drugi = new ColumnClickEventArgs(0);
                 lvRodzajlRozliczen_Click(this, drugi);
+                lvRodzajlRozliczen_SelectedIndexChanged(this, drugi);
             }
             else
             {
@@ -1770,6 +1776,9 @@ namespace JupiterPro
             cmpListaKlientow.lvKlienci.Items.Clear();
             cmpListaFirm.lvFirmy.Items.Clear();
             cmpListaRozliczen.lvRozlicz.Items.Clear();
+            KlientChanged(-1);
+            FirmaChanged(-1);
+            RozliczenieChanged(-1, -1);
         }
 
         /// <summary>

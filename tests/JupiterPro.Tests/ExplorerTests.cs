@@ -87,6 +87,7 @@ namespace JupiterPro.Tests
             Explorer e = Jupiter.Explorer();
             int[] k = Jupiter.Procedura("spKlient", new[] { "@idkout", "@idaout" }, "@simie", "Ewa", "@snazwisko", "Eksplorator",
                 "@cplec", "k", "@snip", "123-456-78-90", "@smiejscowosc", "Kraków");
+            int[] k2 = Jupiter.Procedura("spKlient", new[] { "@idkout", "@idaout" }, "@simie", "Adam", "@snazwisko", "Eksplorator", "@cplec", "m");
             int r = Jupiter.Procedura("spRozliczenie", new[] { "@idout" }, "@idklient", k[0], "@idfirma", -1,
                 "@iskryptv", 201, "@irok", 2013, "@snazwa", "PIT-37 Eksploratora", "@c_charakter", "p", "@tdane", "<dane/>")[0];
             int d = Jupiter.Procedura("spEDEKLARACJA", new[] { "@idout" }, "@id_rozliczenia", r, "@sakcja", "utworz",
@@ -131,12 +132,31 @@ namespace JupiterPro.Tests
                 Assert.True(zwroty.Items.Cast<TreeListViewItem>().First().IsExpanded);
                 roczne.Collapse();
                 Assert.Equal(2, roczne.ImageIndex);
+
+                // J04 after J05: another person's list has no return chosen, and the return pane is empty
+                cmpWebBrowser rozliczenie = Pole<cmpWebBrowser>(e, "cmpWebBrowser1");
+                osoby.lvKlienci.Items.Cast<ListViewItem>().Single(i => (int)i.Tag == k2[0]).Selected = true;
+                Application.DoEvents();
+                Assert.DoesNotContain("rozliczenie roczne", rozliczenie.Controls[0].Text);
+
+                // J01 with a return chosen: the lists, panes and return toolbar are reset with the date
+                osoby.lvKlienci.Items.Cast<ListViewItem>().Single(i => (int)i.Tag == k[0]).Selected = true;
+                Application.DoEvents();
+                zwroty.Items.Cast<TreeListViewItem>().First().Selected = true;
+                Application.DoEvents();
+                Assert.True(Pole<ToolBar>(Pole<cmpListaRozliczen>(e, "cmpListaRozliczen"), "toolBar1").Buttons[1].Enabled);
+                Pole<DateTimePicker>(e, "dateTimePicker1").Value = e.dt.AddDays(-1);
+                Application.DoEvents();
+                Assert.Empty(zwroty.Items);
+                Assert.False(Pole<ToolBar>(Pole<cmpListaRozliczen>(e, "cmpListaRozliczen"), "toolBar1").Buttons[1].Enabled);
+                Assert.DoesNotContain("rozliczenie roczne", rozliczenie.Controls[0].Text);
+                Assert.DoesNotContain("Ewa Eksplorator", Pole<cmpWebBrowser>(e, "cmpWebBrowser2").Controls[0].Text);
             }
             finally
             {
                 e.Close();
-                Jupiter.Wykonaj("DELETE FROM tEDEKLARACJE WHERE id=@d; DELETE FROM tRozliczenia WHERE id=@r; DELETE FROM tKlient WHERE id=@k; DELETE FROM tadres WHERE id=@a",
-                    "@d", d, "@r", r, "@k", k[0], "@a", k[1]);
+                Jupiter.Wykonaj("DELETE FROM tEDEKLARACJE WHERE id=@d; DELETE FROM tRozliczenia WHERE id=@r; DELETE FROM tKlient WHERE id IN (@k, @k2); DELETE FROM tadres WHERE id IN (@a, @a2)",
+                    "@d", d, "@r", r, "@k", k[0], "@a", k[1], "@k2", k2[0], "@a2", k2[1]);
             }
         }
 
@@ -159,6 +179,15 @@ namespace JupiterPro.Tests
                 Klik(e, "menuDane_firmy_Click", firmy);
                 Assert.False(firmy.Checked);
                 Assert.True(lewy.Visible && prawy.Visible);
+
+                // with a kind for persons chosen, the second click brings back its person list
+                Modul(e, "PIT").Checked = true;
+                Pole<ListView>(e, "lvRodzajlRozliczen").Items.Cast<ListViewItem>().Single(i => i.SubItems[3].Text == "o").Selected = true;
+                Application.DoEvents();
+                Klik(e, "menuDane_firmy_Click", firmy);
+                Klik(e, "menuDane_firmy_Click", firmy);
+                Assert.True(Pole<cmpListaKlientow>(e, "cmpListaKlientow").Visible);
+                Assert.False(Pole<cmpListaFirm>(e, "cmpListaFirm").Visible);
             }
             finally
             {
