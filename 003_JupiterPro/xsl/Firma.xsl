@@ -31,11 +31,11 @@
     <xsl:if test="powiazanie/klient/sNazwisko">
       <h4>Osoby</h4>
       <table>
-        <xsl:for-each select="powiazanie[klient/sNazwisko]">
+        <xsl:for-each select="powiazanie/klient[sNazwisko]">
           <tr>
-            <td><xsl:value-of select="concat(klient/sImie, ' ', klient/sNazwisko)"/></td>
-            <td><xsl:value-of select="klient/sNIP"/></td>
-            <td><xsl:value-of select="sPowiazanie"/></td>
+            <td><xsl:value-of select="concat(sImie, ' ', sNazwisko)"/></td>
+            <td><xsl:value-of select="sNIP"/></td>
+            <td><xsl:value-of select="../sPowiazanie"/></td>
           </tr>
         </xsl:for-each>
       </table>

@@ -37,12 +37,12 @@
     <xsl:if test="powiazanie/firma/sNazwa_skr">
       <h4>Firmy</h4>
       <table>
-        <xsl:for-each select="powiazanie[firma/sNazwa_skr]">
+        <xsl:for-each select="powiazanie/firma[sNazwa_skr]">
           <tr>
-            <td><xsl:value-of select="firma/sNazwa_skr"/></td>
-            <td><xsl:value-of select="firma/sNIP"/></td>
-            <td><xsl:value-of select="firma/FormaPrawna"/></td>
-            <td><xsl:value-of select="sPowiazanie"/></td>
+            <td><xsl:value-of select="sNazwa_skr"/></td>
+            <td><xsl:value-of select="sNIP"/></td>
+            <td><xsl:value-of select="FormaPrawna"/></td>
+            <td><xsl:value-of select="../sPowiazanie"/></td>
           </tr>
         </xsl:for-each>
       </table>
