@@ -1316,10 +1316,11 @@ namespace JupiterPro
 						sExRes = klient.sImieMatki;
 						break;
 					case "osobaNIP1":
-						// The NIP is split only when it has 13 characters, that is 10 digits with
-						// three dashes. For example, "123-456-78-90" gives "123", "456", "78" and
-						// "90".
+						// The NIP is split as 10 digits with three dashes ("123-456-78-90") or as
+						// 10 digits alone ("1234567890"); both give "123", "456", "78" and "90".
 						if(klient.sNIP.Length == 13)
+							sExRes = klient.sNIP.Substring(0, 3);
+						else if(klient.sNIP.Length == 10)
 							sExRes = klient.sNIP.Substring(0, 3);
 						else
 							sExRes = "";
@@ -1327,18 +1328,24 @@ namespace JupiterPro
 					case "osobaNIP2":
 						if(klient.sNIP.Length == 13)
 							sExRes = klient.sNIP.Substring(4, 3);
+						else if(klient.sNIP.Length == 10)
+							sExRes = klient.sNIP.Substring(3, 3);
 						else
 							sExRes = "";
 						break;
 					case "osobaNIP3":
 						if(klient.sNIP.Length == 13)
 							sExRes = klient.sNIP.Substring(8, 2);
+						else if(klient.sNIP.Length == 10)
+							sExRes = klient.sNIP.Substring(6, 2);
 						else
 							sExRes = "";
 						break;
 					case "osobaNIP4":
 						if(klient.sNIP.Length == 13)
 							sExRes = klient.sNIP.Substring(11, 2);
+						else if(klient.sNIP.Length == 10)
+							sExRes = klient.sNIP.Substring(8, 2);
 						else
 							sExRes = "";
 						break;

@@ -163,6 +163,8 @@ namespace JupiterPro.Tests
                     ImportujPracownikow(e, nazwiska, d.Item2, e.dt.Year - 1);
                     // one person's data ends on the period's last day only
                     Jupiter.Wykonaj("DELETE FROM tKSIEGOWE WHERE id_klient=(SELECT id FROM tKlient WHERE sPESEL=@p) AND dtOkresOd=@od", "@p", d.Item2[2], "@od", new DateTime(e.dt.Year - 1, 1, 1));
+                    // one person is identified by a NIP kept as the person form keeps it, without dashes
+                    Jupiter.Wykonaj("UPDATE tKlient SET sNIP='1234563218', cIdentyfikatorPodatkowy='n' WHERE sPESEL=@p", "@p", d.Item2[0]);
                     Okna okna = Kliknij(e, "menuNarzedzia_seryjne_generuj", Odpowiedz<RozliczenieSeryjne>(f =>
                     {
                         ListView lista = Pole<ListView>(f, "lstOsoby");
@@ -184,6 +186,8 @@ namespace JupiterPro.Tests
                         "PIT-11 Seryjny Jan|exPlatnik_NIP|5260001246|", "PIT-11 Seryjny Jan|exPodatnik_PESEL|" + d.Item2[0] + "|", "PIT-11 Seryjny Jan|exPrzychod||2000.50", "PIT-11 Seryjny Jan|exZaliczka||90.00" },
                         dt.Rows.Cast<DataRow>().Select(r => r[0] + "|" + r[2] + "|" + r[3] + "|" + (r[4] == DBNull.Value ? "" : ((decimal)r[4]).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture))));
                     Assert.Equal("PIT-11_seria", dt.Rows[0][1]);
+                    Assert.Equal("1234563218", Jupiter.Skalar("SELECT x.s_wartosc FROM tRozliczenia r JOIN tDaneRozliczenia x ON x.id_rozl = r.id " +
+                        "WHERE r.idFirma=@f AND r.sNazwa='PIT-11 Seryjny Jan' AND x.s_nazwa='exPodatnik_NIP'", "@f", d.Item1));
 
                     Jupiter.Wykonaj("INSERT INTO tEDEKLARACJE (id_rozliczenia, sId_edekl, sStatusElfina, sNazwa, cTrybRoboczy, tTrescUPO) SELECT id, 'PIT11', 'złożona', 'PIT-11', 't', " +
                         "'<Potwierdzenie><NumerReferencyjny>0a1b2c3d</NumerReferencyjny></Potwierdzenie>' FROM tRozliczenia WHERE idFirma=@f AND sNazwa='PIT-11 Seryjna Jan'", "@f", d.Item1);
