@@ -1669,6 +1669,9 @@ namespace JupiterPro
             if(result == System.Windows.Forms.DialogResult.Yes)
             {
               Zapisz();
+              // A save that was cancelled or failed leaves the data modified, and it stays open.
+              if(this.axMotorX1.IsModified(-1)!=0)
+                return;
               this.id_rozliczenia = -1;
               InitMotor(null);
             }
@@ -1703,6 +1706,12 @@ namespace JupiterPro
         DialogResult result = MessageBox.Show("Czy chcesz zapisać dane rozliczenia?" , "Zamykanie Rozliczenia",MessageBoxButtons.YesNo,MessageBoxIcon.Question);
         if(result == System.Windows.Forms.DialogResult.Yes)
           Zapisz();
+        // A save that was cancelled or failed keeps the window open with its data.
+        if(result == System.Windows.Forms.DialogResult.Yes && this.axMotorX1.IsModified(-1)!=0)
+        {
+          e.Cancel = true;
+          return;
+        }
       }
       // Closing is always cancelled and the window only hides, so the instance and the loaded
       // settlement survive for reuse. Window placement is stored on every hide.

@@ -368,6 +368,8 @@ namespace JupiterPro
         private void OknoMotoru_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             e.Cancel = true;
+            // The window's own handler hides it, unless a save that did not happen keeps it open.
+            if (((OknoMotoru)sender).Visible) return;
             ((OknoMotoru)sender).Dispose();
             if (id_klienta > 0) Expl.OdswierzKlientow(id_klienta); else Expl.OdswierzFirmy(id_firmy);
             Expl.SetMenus();

@@ -213,6 +213,16 @@ namespace JupiterPro.Tests
             using (new Okna(f => { if (f is PodajNazwe) return false; f.DialogResult = DialogResult.Yes; return true; }))
                 Pole<MenuItem>(okno, "menuPlikNowy").PerformClick();
             Assert.Equal("10", Wszystkie(okno).OfType<TextBox>().First(t => (string)t.Tag == "sprzedaz").Text);
+            // the same with the toolbar's Nowy, and closing: the window stays open with the data
+            using (new Okna(f => { if (f is PodajNazwe) return false; f.DialogResult = DialogResult.Yes; return true; }))
+            {
+                ToolBar pasek = Pole<ToolBar>(okno, "toolBar5");
+                typeof(OknoMotoru).GetMethod("toolBar5_ButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(okno,
+                    new object[] { pasek, new ToolBarButtonClickEventArgs(pasek.Buttons.Cast<ToolBarButton>().First(b => (string)b.Tag == "0")) });
+                okno.Close();
+            }
+            Assert.True(okno.Visible);
+            Assert.Equal("10", Wszystkie(okno).OfType<TextBox>().First(t => (string)t.Tag == "sprzedaz").Text);
             using (new Okna(f => { if (f is PodajNazwe) return Nazwa(f, "VAT-7K nowy"); f.DialogResult = DialogResult.Yes; return true; }))
                 okno.Close();
             Assert.Equal(1, Ile("sNazwa='VAT-7K nowy'"));
