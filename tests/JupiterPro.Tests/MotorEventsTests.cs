@@ -166,6 +166,25 @@ namespace JupiterPro.Tests
             Assert.Equal(k[0], o.IdKlienta);
             // The chosen person already has this payer's PIT-11 for the year.
             Assert.Equal("1", Pole(o, "pit11_zapisany"));
+
+            // in the annual return every field of the person comes from the one chosen
+            int[] k2 = Procedura("spKlient", new[] { "@idkout", "@idaout" }, "@simie", "Ewa", "@snazwisko", "Wybrana",
+                "@snazwiskorodowe", "Rodowa", "@skodus", "1207", "@sgmina", "Wieliczka", "@smiejscowosc", "Wieliczka");
+            o.Dispose();
+            try
+            {
+                o = Okno(201, 1, k[0], -1);
+                using (new Okna(w => w is WybierzOsobe && Wybierz(w, null, "btnWybierz", k2[0])))
+                    Akcja(o, "Wybierz podatnika");
+                Assert.Equal("Wybrana", Pole(o, "nazwisko"));
+                Assert.Equal("Rodowa", Pole(o, "nazwisko_rodowe"));
+                Assert.Equal("Wieliczka", Pole(o, "gmina"));
+                Assert.Equal("10 1010 1270 0000 0000 0000 1207", Pole(o, "us_rachunek"));
+            }
+            finally
+            {
+                Wykonaj("DELETE FROM tKlient WHERE id=@k; DELETE FROM tadres WHERE id=@a", "@k", k2[0], "@a", k2[1]);
+            }
         }
 
         [Fact]
@@ -192,19 +211,23 @@ namespace JupiterPro.Tests
         [Fact]
         public void J38_ZmianaIdentyfikatoraPodatnika()
         {
+            Wykonaj("UPDATE tKlient SET sNIP='' WHERE id=@k", "@k", k[0]);
             OknoMotoru o = Okno(201, 1, k[0], -1);
             Assert.Equal("0", Pole(o, "_idnip"));
+            Assert.Equal("", Pole(o, "nip"));
             int proby = 0;
             using (new Okna(w =>
             {
                 if (!(w is KlientFrm)) return false;
                 if (proby++ > 0) return proby < 50;
                 ((KlientFrm)w).cmpDaneKlienta.rdNip.Checked = true;
+                ((KlientFrm)w).cmpDaneKlienta.nipc.SetNIP("1234563218");
                 w.BeginInvoke((Action)(() => Klik(w, "btnOK")));
                 return true;
             }))
                 Akcja(o, "Identyfikator podatnika");
             Assert.Equal("1", Pole(o, "_idnip"));
+            Assert.Equal("1234563218", Pole(o, "nip"));
             Assert.Equal("n", Skalar("SELECT cIdentyfikatorPodatkowy FROM tKlient WHERE id=@k", "@k", k[0]));
         }
 
