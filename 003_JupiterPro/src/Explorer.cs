@@ -1767,8 +1767,8 @@ namespace JupiterPro
         private void dateTimePicker1_ValueChanged(object sender, System.EventArgs e)
         {
             // Order matters here. Init reads dt, and MoveRadios must run after Init. The rebuilt
-            // buttons are all unchecked, so after a date change no module stays selected and the
-            // id and type are reset.
+            // buttons are all unchecked, so after a date change no module stays selected; the person,
+            // company and return (with their panes and menus) are reset as choosing a module does.
             dt = dateTimePicker1.Value;
             Init();
             MoveRadios();
@@ -1778,7 +1778,6 @@ namespace JupiterPro
             cmpListaRozliczen.lvRozlicz.Items.Clear();
             KlientChanged(-1);
             FirmaChanged(-1);
-            RozliczenieChanged(-1, -1);
         }
 
         /// <summary>

@@ -144,11 +144,12 @@ namespace JupiterPro.Tests
                 Application.DoEvents();
                 zwroty.Items.Cast<TreeListViewItem>().First().Selected = true;
                 Application.DoEvents();
-                Assert.True(Pole<ToolBar>(Pole<cmpListaRozliczen>(e, "cmpListaRozliczen"), "toolBar1").Buttons[1].Enabled);
+                ToolBar pasek = Pole<ToolBar>(Pole<cmpListaRozliczen>(e, "cmpListaRozliczen"), "toolBar1");
+                Assert.True(pasek.Buttons[1].Enabled);
                 Pole<DateTimePicker>(e, "dateTimePicker1").Value = e.dt.AddDays(-1);
                 Application.DoEvents();
                 Assert.Empty(zwroty.Items);
-                Assert.False(Pole<ToolBar>(Pole<cmpListaRozliczen>(e, "cmpListaRozliczen"), "toolBar1").Buttons[1].Enabled);
+                Assert.False(pasek.Buttons[1].Enabled);
                 Assert.DoesNotContain("rozliczenie roczne", rozliczenie.Controls[0].Text);
                 Assert.DoesNotContain("Ewa Eksplorator", Pole<cmpWebBrowser>(e, "cmpWebBrowser2").Controls[0].Text);
             }
