@@ -273,6 +273,7 @@ namespace JupiterPro
 
 		private void ImportFromCsvFrm_Load(object sender, System.EventArgs e)
 		{
+			dgDane.DataSource = new DataTable("dane");
 			// Amounts are booked for the selected payer, so without one there is nothing to import.
 			if (rodzaj == "finansowe" && id_platnika <= 0)
 			{
@@ -336,7 +337,8 @@ namespace JupiterPro
 		private void Wczytaj()
 		{
 			btnImportuj.Enabled = false;
-			dgDane.DataSource = null;
+			// The grid stays bound: Mono's DataGrid ends the edit of its list manager on leaving focus.
+			dgDane.DataSource = new DataTable("dane");
 			string[] linie;
 			try
 			{

@@ -128,8 +128,12 @@ namespace JupiterPro.Tests
             ImportFromCsvFrm frm = new ImportFromCsvFrm { rodzaj = rodzaj, id_rodzaju_rozliczenia = 16, id_platnika = id_platnika };
             Jupiter.Pokaz(frm, f =>
             {
+                // the grid gives the focus away before and after a read, good or not
+                Action klik = () => { Pole<DataGrid>(f, "dgDane").Focus(); Pole<TextBox>(f, "txtPlik").Focus(); };
+                klik();
                 Pole<TextBox>(f, "txtPlik").Text = plik;
                 Pole<Button>(f, "btnWczytaj").PerformClick();
+                klik();
                 if (importuj) Pole<Button>(f, "btnImportuj").PerformClick();
             });
             File.Delete(plik);
