@@ -169,6 +169,9 @@ namespace JupiterPro
     public void InitMotor(string sNazwaWizzarda)
     {
       nazwa_wizzarda = sNazwaWizzarda;
+      // With no stored id the return starts as new, also one that Nowy starts in a window opened on a saved one.
+      if(id_rozliczenia == -1)
+        rozliczenie_nowe = "1";
       me = new MotorEvents();
       try
       {

@@ -934,6 +934,9 @@ namespace JupiterPro
             this.OknoMotoru.IdKlienta = Convert.ToInt32(this.lvRozlicz.SelectedItems[0].SubItems[12].Text);
             this.OknoMotoru.IdFirmy = Convert.ToInt32(this.lvRozlicz.SelectedItems[0].SubItems[13].Text);
             this.OknoMotoru.RozliczenieNowe = "0";
+            // The new-return context, for a return started by Nowy in this window.
+            this.OknoMotoru.DataKontekstowa = Expl.dt;
+            this.OknoMotoru.IloscZalacznikow = zal;
             // The loading flag is raised around InitMotor and lowered before Show, so that loading
             // is not treated as user editing.
             this.OknoMotoru.RozliczenieIsLoading = true;

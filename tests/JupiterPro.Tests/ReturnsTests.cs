@@ -141,7 +141,18 @@ namespace JupiterPro.Tests
                 Assert.Equal(1, lista.lvRozlicz.Items.Count);
                 Assert.Equal(" Nowa deklaracja: rozliczenie roczne", okna.Pokazane[0]);
                 Assert.Equal(3, okna.Pokazane.Count);
+                okno.Close();
             }
+            // J19: opened, it shows its own date; Nowy there starts a new one on the context date
+            e.dt = new DateTime(2014, 4, 1);
+            Zaznacz(Pole<cmpListaRozliczen>(e, "cmpListaRozliczen"), "PIT-37 Zwrotny");
+            Przycisk(Pole<cmpListaRozliczen>(e, "cmpListaRozliczen"), "toolBarButton2");
+            OknoMotoru otwarte = Explorer.OknoMotoru;
+            Assert.Contains("<var name=\"data_wypelnienia\" type=\"text\">10-03-2014</var>", otwarte.MotorGetUserData());
+            Pole<MenuItem>(otwarte, "menuPlikNowy").PerformClick();
+            Assert.Contains("<var name=\"data_wypelnienia\" type=\"text\">01-04-2014</var>", otwarte.MotorGetUserData());
+            Assert.Contains("<var name=\"_nowe\" type=\"text\">1</var>", otwarte.MotorGetUserData());
+            Assert.Contains("<var name=\"zal_pit_o\" type=\"int\">0</var>", otwarte.MotorGetUserData());
         }
 
         /// <summary>J15 for a company, J18 save as, J22 close: two returns listed, the list usable again, the placement kept.</summary>
