@@ -202,6 +202,7 @@ namespace JupiterPro.Tests
                 string[] teksty = Directory.GetFiles(wydruki).Select(File.ReadAllText).OrderBy(t => t).ToArray();
                 Assert.Equal(2, teksty.Length);
                 Assert.Contains("Nazwisko: Seryjna", teksty[0]);
+                Assert.Contains("Płatnik - nazwa skrócona: Ekspert\n", teksty[0]);
                 Assert.Contains("Przychód: 3000.50", teksty[0]);
                 Assert.Contains("Sporządzający - nazwisko: Kadrowa", teksty[0]);
                 Assert.Contains("UPO - numer referencyjny: 0a1b2c3d", teksty[0]);
