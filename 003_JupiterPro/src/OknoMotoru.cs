@@ -169,9 +169,6 @@ namespace JupiterPro
     public void InitMotor(string sNazwaWizzarda)
     {
       nazwa_wizzarda = sNazwaWizzarda;
-      // With no stored id the return starts as new, also one that Nowy starts in a window opened on a saved one.
-      if(id_rozliczenia == -1)
-        rozliczenie_nowe = "1";
       me = new MotorEvents();
       try
       {
@@ -1609,17 +1606,20 @@ namespace JupiterPro
             return;
           // The id is cleared after saving, so InitMotor starts a blank settlement from the
           // current version.
+          SetNew();
           this.id_rozliczenia = -1;
           InitMotor(null);
         }
         else if(result == System.Windows.Forms.DialogResult.No)
         {
+          SetNew();
           this.id_rozliczenia = -1;
           InitMotor(null);
         }
       }
       else
       {
+        SetNew();
         this.id_rozliczenia = -1;
         InitMotor(null);
       }
@@ -1675,11 +1675,13 @@ namespace JupiterPro
               // A save that was cancelled or failed leaves the data modified, and it stays open.
               if(this.axMotorX1.IsModified(-1)!=0)
                 return;
+              SetNew();
               this.id_rozliczenia = -1;
               InitMotor(null);
             }
             else if(result == System.Windows.Forms.DialogResult.No)
             {
+              SetNew();
               this.id_rozliczenia = -1;
               InitMotor(null);
             }
