@@ -117,6 +117,7 @@ namespace JupiterPro.Tests
         [Fact]
         public void New_annual_return_takes_period_and_attachments_and_saves()
         {
+            cmpListaRozliczen lista = Lista(1);
             using (Okna okna = new Okna(f =>
             {
                 if (f is PodajOkres) return Kliknij(f, "button1");
@@ -128,7 +129,6 @@ namespace JupiterPro.Tests
                 return Nazwa(f, "PIT-37 Zwrotny");
             }))
             {
-                cmpListaRozliczen lista = Lista(1);
                 Przycisk(lista, "toolBarButton1");
                 OknoMotoru okno = Explorer.OknoMotoru;
                 Assert.True(okno.Visible);
@@ -145,14 +145,15 @@ namespace JupiterPro.Tests
             }
             // J19: opened, it shows its own date; Nowy there starts a new one on the context date
             e.dt = new DateTime(2014, 4, 1);
-            Zaznacz(Pole<cmpListaRozliczen>(e, "cmpListaRozliczen"), "PIT-37 Zwrotny");
-            Przycisk(Pole<cmpListaRozliczen>(e, "cmpListaRozliczen"), "toolBarButton2");
+            Zaznacz(lista, "PIT-37 Zwrotny");
+            Przycisk(lista, "toolBarButton2");
             OknoMotoru otwarte = Explorer.OknoMotoru;
             Assert.Contains("<var name=\"data_wypelnienia\" type=\"text\">10-03-2014</var>", otwarte.MotorGetUserData());
             Pole<MenuItem>(otwarte, "menuPlikNowy").PerformClick();
-            Assert.Contains("<var name=\"data_wypelnienia\" type=\"text\">01-04-2014</var>", otwarte.MotorGetUserData());
-            Assert.Contains("<var name=\"_nowe\" type=\"text\">1</var>", otwarte.MotorGetUserData());
-            Assert.Contains("<var name=\"zal_pit_o\" type=\"int\">0</var>", otwarte.MotorGetUserData());
+            string nowe = otwarte.MotorGetUserData();
+            Assert.Contains("<var name=\"data_wypelnienia\" type=\"text\">01-04-2014</var>", nowe);
+            Assert.Contains("<var name=\"_nowe\" type=\"text\">1</var>", nowe);
+            Assert.Contains("<var name=\"zal_pit_o\" type=\"int\">0</var>", nowe);
         }
 
         /// <summary>J15 for a company, J18 save as, J22 close: two returns listed, the list usable again, the placement kept.</summary>
