@@ -30,7 +30,7 @@ namespace JupiterPro.Tests
                 "@snip", "5261040828", "@sregon", "123456785", "@cformaprawna", "op", "@skodus", "1207",
                 "@simiereprezentant", "Anna", "@snazwiskoreprezentant", "Sporządzająca");
             f2 = Procedura("spFirma", new[] { "@idfout", "@idaout" }, "@snazwa", "Druga Silnikowa S.A.", "@snazwaskr", "Druga",
-                "@snip", "7740001454", "@cformaprawna", "op", "@skodus", "3064");
+                "@snip", "7740001454", "@cformaprawna", "op", "@skodus", "3064", "@simiereprezentant", "Piotr", "@snazwiskoreprezentant", "Drugi");
             Wykonaj("INSERT INTO tFirmaKlient (id_klient, id_firma, sPowiazanie) VALUES (@k, @f, 'właściciel')", "@k", k[0], "@f", f[0]);
         }
 
@@ -197,6 +197,24 @@ namespace JupiterPro.Tests
             Assert.Single(okna.Pokazane);
             Assert.Equal("7740001454", Pole(o, "p_nip"));
             Assert.Equal("Druga Silnikowa S.A.", Pole(o, "p_nazwa"));
+            // every field that reads the company follows the choice, its signer too
+            Assert.Equal("Druga", Pole(o, "p_nazwa_skr"));
+            Assert.Equal("Drugi", Pole(o, "sp_nazwisko"));
+            o.Dispose();
+
+            o = Okno(203, 18, -1, f[0]);
+            using (new Okna(w => w is WybierzFirme && Wybierz(w, "Druga", "btnWybierz")))
+                Akcja(o, "Wybierz płatnika");
+            Assert.Equal("Drugi", Pole(o, "sp_nazwisko"));
+            o.Dispose();
+
+            o = Okno(204, 29, -1, f[0], "M", 3);
+            using (new Okna(w => w is WybierzFirme && Wybierz(w, "Druga", "btnWybierz")))
+                Akcja(o, "Wybierz firmę");
+            Assert.Equal("7740001454", Pole(o, "nip"));
+            Assert.Equal("Drugi", Pole(o, "spo_nazwisko"));
+            // the second company has no owner
+            Assert.Equal("", Pole(o, "wl_nip"));
         }
 
         [Fact]
