@@ -1498,15 +1498,23 @@ namespace JupiterPro
         {
             // This restores the panels hidden by the Osoby/Firmy views and unchecks both of those
             // menu items.
+            bool widok = this.menuDane.MenuItems[0].Checked || this.menuDane.MenuItems[1].Checked;
             this.SetDefaultView();
             this.menuDane.MenuItems[0].Checked = false;
             this.menuDane.MenuItems[1].Checked = false;
 
             // Setting Checked raises rbModulRozliczen_CheckedChanged, which does the actual
-            // switch. If no button has the menu text, only the default view is restored.
+            // switch. If no button has the menu text, only the default view is restored. Back from
+            // a view to the module already checked, no event is raised, so the chosen type's list
+            // is restored here as the views' second click does.
             for (int i = 0; i < listaModulow.Count; i++)
                 if (((RadioButton)listaModulow[i]).Text == ((MenuItem)sender).Text)
                 {
+                    if (widok && ((RadioButton)listaModulow[i]).Checked)
+                    {
+                        lvRodzajlRozliczen_Click(this, e);
+                        lvRodzajlRozliczen_SelectedIndexChanged(this, e);
+                    }
                     ((RadioButton)listaModulow[i]).Checked = true;
                     return;
                 }
@@ -1517,15 +1525,18 @@ namespace JupiterPro
         /// </summary>
         private void menuItemWariant_Click(object sender, System.EventArgs e)
         {
+            bool widok = this.menuDane.MenuItems[0].Checked || this.menuDane.MenuItems[1].Checked;
             this.SetDefaultView();
             this.menuDane.MenuItems[0].Checked = false;
             this.menuDane.MenuItems[1].Checked = false;
             // Changing the selection raises lvRodzajlRozliczen_SelectedIndexChanged, which loads
-            // the client or company list.
+            // the client or company list. Back from a view to the type already selected, no event
+            // is raised, so the handler is run here.
             for (int i = 0; i < lvRodzajlRozliczen.Items.Count; i++)
             {
                 if (lvRodzajlRozliczen.Items[i].Text == ((MenuItem)sender).Text)
                 {
+                    if (widok && lvRodzajlRozliczen.Items[i].Selected) lvRodzajlRozliczen_SelectedIndexChanged(this, e);
                     lvRodzajlRozliczen.Items[i].Selected = true;
                 }
                 else

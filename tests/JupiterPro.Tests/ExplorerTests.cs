@@ -165,6 +165,7 @@ namespace JupiterPro.Tests
         public void Persons_and_companies_views_take_the_window_and_a_second_click_gives_it_back()
         {
             Explorer e = Jupiter.Explorer();
+            int[] k = Jupiter.Procedura("spKlient", new[] { "@idkout", "@idaout" }, "@simie", "Ola", "@snazwisko", "Widokowa", "@cplec", "k");
             try
             {
                 Control lewy = e.Controls.Find("panelLewy", true)[0], prawy = e.Controls.Find("panelPrawy", true)[0];
@@ -189,10 +190,28 @@ namespace JupiterPro.Tests
                 Klik(e, "menuDane_firmy_Click", firmy);
                 Assert.True(Pole<cmpListaKlientow>(e, "cmpListaKlientow").Visible);
                 Assert.False(Pole<cmpListaFirm>(e, "cmpListaFirm").Visible);
+
+                // back from a view through Rozliczenia to the module or kind already chosen: the kind's company list, no person
+                Modul(e, "VAT").Checked = true;
+                Pole<ListView>(e, "lvRodzajlRozliczen").Items.Cast<ListViewItem>().Single(i => i.Text == "VAT-7 - deklaracja miesięczna").Selected = true;
+                Application.DoEvents();
+                MenuItem vat = Pole<MenuItem>(e, "menuRozliczenia").MenuItems.Cast<MenuItem>().Single(m => m.Text == "VAT");
+                foreach (MenuItem wroc in new[] { vat, vat.MenuItems.Cast<MenuItem>().Single(m => m.Text == "VAT-7 - deklaracja miesięczna") })
+                {
+                    Klik(e, "menuDane_osoby_Click", osoby);
+                    if (wroc != vat) Klik(e, "menuDane_firmy_Click", firmy);
+                    Assert.NotEqual(-1, Pole<cmpListaRozliczen>(e, "cmpListaRozliczen").IdKlienta);
+                    wroc.PerformClick();
+                    Application.DoEvents();
+                    Assert.True(Pole<cmpListaFirm>(e, "cmpListaFirm").Visible);
+                    Assert.False(Pole<cmpListaKlientow>(e, "cmpListaKlientow").Visible);
+                    Assert.Equal(-1, Pole<cmpListaRozliczen>(e, "cmpListaRozliczen").IdKlienta);
+                }
             }
             finally
             {
                 e.Close();
+                Jupiter.Wykonaj("DELETE FROM tKlient WHERE id=@k; DELETE FROM tadres WHERE id=@a", "@k", k[0], "@a", k[1]);
             }
         }
 
